@@ -1,0 +1,47 @@
+using UnityEngine;
+
+public class ApplicationUtilities : MonoBehaviour {
+
+    /// <summary>
+    /// Always goes through the Android Java plugin, whatever the platform.
+    /// </summary>
+    public static bool OpenURL(string url)
+    {
+			return OpenURL_Android(url);
+    }
+
+
+    public static bool CanOpenURL(string url)
+    {
+			return CanOpenURL_Android(url);
+    }
+
+    ////////////////
+    // Android: //
+    ////////////////
+	#region Android
+
+	private static bool CanOpenURL_Android(string url)
+    {
+        // The plugin's static methods take the current Unity activity as their first argument, so
+        // it is fetched from UnityPlayer here.
+        AndroidJavaClass class1 = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject obj1 = class1.GetStatic<AndroidJavaObject>("currentActivity");
+        AndroidJavaClass class2 = new AndroidJavaClass("com.solnenix.triangleutilities.ApplicationUtilities");
+
+        return class2.CallStatic<bool>("CanOpenURL", obj1, url);
+    }
+
+    private static bool OpenURL_Android(string url)
+    {
+        AndroidJavaClass class1 = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+
+        AndroidJavaObject obj1 = class1.GetStatic<AndroidJavaObject>("currentActivity");
+
+        AndroidJavaClass class2 = new AndroidJavaClass("com.solnenix.triangleutilities.ApplicationUtilities");
+
+        return class2.CallStatic<bool>("OpenURL", obj1, url);
+    }
+
+	#endregion
+}

@@ -1,0 +1,64 @@
+using System.Linq;
+using Hydra.HydraCommon.DTO.ClientServer;
+
+/// <summary>
+/// Wraps the battle data and resolves sides by the local user ID.
+/// </summary>
+public class Battle
+{
+    private BattleDTO currentBattle;
+
+    public ReplayDTO playerReplay;
+    public ReplayDTO opponentReplay;
+    public Battle(BattleDTO battleDTO)
+    {
+        currentBattle = battleDTO;
+    }
+
+    public BattlePlayerDTO GetPlayer()
+    {
+        BattlePlayerDTO player = currentBattle.Players.FirstOrDefault(p => p.PlayerID == Singleton<GameParameters>.Instance.User.ID);
+
+        return player;
+    }
+
+    public BattlePlayerDTO GetOpponent()
+    {
+        // Returns the first player whose ID differs from the local user; with more than two
+        // players others are ignored.
+        BattlePlayerDTO opponent = currentBattle.Players.FirstOrDefault(p => p.PlayerID != Singleton<GameParameters>.Instance.User.ID);
+
+        return opponent;
+    }
+
+    public string DanceID
+    {
+        get { return currentBattle.DanceID; }
+    }
+
+    public Dance.Difficulty DanceDifficulty
+    {
+        get { return currentBattle.GetDanceDifficulty; }
+    }
+
+    public int TurnCount
+    {
+        get { return currentBattle.TurnCount; }
+    }
+
+    public string BattleID
+    {
+        get
+        {
+            return currentBattle.Id;
+        }
+    }
+
+    public bool IsBattleFinished
+    {
+        get
+        {
+            return currentBattle.State == BattleStateDTO.Finished;
+        }
+    }
+}

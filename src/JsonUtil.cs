@@ -1,0 +1,25 @@
+using DownloaderLib;
+using JsonFx.Bson;
+using JsonFx.Json;
+using JsonFx.Unity3D;
+
+public static class JsonUtil {
+
+	public static T FromJson<T>(byte[] bytes)
+	{
+		// The bytes are decoded as UTF-8 before parsing.
+		string jsonString = System.Text.Encoding.UTF8.GetString(bytes);
+		return JsonUtil.FromJson<T>(jsonString);
+	}
+	
+	public static T FromJson<T>(string jsonString)
+	{
+		T result = JsonReader.Deserialize<T>(jsonString);
+		return result;
+	}
+	
+	public static string ToJson(object obj)
+	{
+		return JsonWriter.Serialize(obj);
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using LitJson;
+
+public class SceneDecoration : TimelineElement 
+{	
+	protected override void Start()
+	{
+		this.elementType = TimelineElementType.SceneDecoration;
+		base.Start();
+	}
+}
