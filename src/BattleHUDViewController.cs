@@ -167,7 +167,7 @@ public class BattleHUDViewController : FENRIREX.ViewController
 
 	public void UpdateWinIcon(BattleScene.WinningPlayer winningPlayer)
 	{
-		if (winningPlayer == BattleScene.WinningPlayer.CurrentPlayer)
+		if (winningPlayer == BattleScene.WinningPlayer.Current)
 		{
 			playerWinIcon.gameObject.SetActive(true);
 			opponentWinIcon.gameObject.SetActive(false);

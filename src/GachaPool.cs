@@ -13,7 +13,10 @@ public class GachaPool
 	{
 		Parts,
 		Sets,
-		Bundle
+		Bundle,
+		None,
+		Part = Parts,
+		Pool = Parts
 	}
 	
 	public enum Currency

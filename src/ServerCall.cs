@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
-using UI;
-using UI.DanceBlurbControl;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -84,9 +82,11 @@ public class ServerCall : MonoBehaviour
 
     /// <summary>
     /// Adds loginToken to the body unless the caller already set one. An existing entry is kept.
+    /// Every call runs on its own object, so calls already run in parallel whatever
+    /// actionInParallel says.
     /// </summary>
     public static ServerCall ExecuteAuthedCall(string loginToken, string urlMethodCall, CompleteCallback callBack, Hashtable callData,
-                                              ProgressCallback progressCall, bool internetRequired)
+                                              ProgressCallback progressCall = null, bool internetRequired = true, bool actionInParallel = false)
     {
         if (callData == null)
             callData = new Hashtable();
