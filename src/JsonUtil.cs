@@ -1,7 +1,4 @@
-using DownloaderLib;
-using JsonFx.Bson;
 using JsonFx.Json;
-using JsonFx.Unity3D;
 
 public static class JsonUtil {
 

@@ -155,7 +155,7 @@ namespace Ixdalor {
 			for(int i = 0; i < length; i++) {
 				UInt32 index = (UInt32)i * sizeOfInt;
 				// One byte per element, and any nonzero byte reads as true.
-				bool item = BitConverter.ToBoolean(BitConverter.GetBytes(Marshal.ReadByte(elements, (int)index)), 0);
+				bool item = BitConverter.ToBoolean(BitConverter.GetBytes((short)Marshal.ReadByte(elements, (int)index)), 0);
 				items.Add(Convert.toCS_Bool(item));
 			}
 			

@@ -1,0 +1,32 @@
+// Stand-in for Unity's AnimationCurve and Keyframe: keys evaluated linearly between neighbours.
+namespace UnityEngine
+{
+    public struct Keyframe
+    {
+        public float time, value;
+        public Keyframe(float time, float value) { this.time = time; this.value = value; }
+    }
+
+    public class AnimationCurve
+    {
+        public Keyframe[] keys;
+        public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
+        public int length => keys.Length;
+
+        public float Evaluate(float time)
+        {
+            if (keys.Length == 0) return 0f;
+            if (time <= keys[0].time) return keys[0].value;
+            for (int i = 1; i < keys.Length; i++)
+            {
+                if (time <= keys[i].time)
+                {
+                    Keyframe a = keys[i - 1], b = keys[i];
+                    float span = b.time - a.time;
+                    return span <= 0f ? b.value : a.value + (b.value - a.value) * (time - a.time) / span;
+                }
+            }
+            return keys[keys.Length - 1].value;
+        }
+    }
+}

@@ -1,0 +1,36 @@
+// Stand-in for Unity's Resources: nothing is in the Resources folders here. A component type gives a blank
+// inactive prefab carrying it; a texture, font, audio clip or text asset a blank one; anything else null.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        internal static readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object>();
+
+        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
+        public static Object Load(string path) => Load(path, typeof(Object));
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            string key = systemTypeInstance.FullName + ":" + path;
+            if (prefabs.TryGetValue(key, out var found) && found != null) return found;
+            Object made = null;
+            if (typeof(Component).IsAssignableFrom(systemTypeInstance))
+                made = Engine.MakePrefab(systemTypeInstance);
+            else if (systemTypeInstance == typeof(Texture) || systemTypeInstance == typeof(Texture2D))
+                made = new Texture2D(1, 1);
+            else if (systemTypeInstance == typeof(Font) || systemTypeInstance == typeof(AudioClip) || systemTypeInstance == typeof(TextAsset))
+                made = (Object)Activator.CreateInstance(systemTypeInstance);
+            if (made != null)
+            {
+                made.name = path.Substring(path.LastIndexOf('/') + 1);
+                prefabs[key] = made;
+            }
+            return made;
+        }
+
+        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true };
+        public static void UnloadAsset(Object assetToUnload) { }
+    }
+}

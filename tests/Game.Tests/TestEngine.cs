@@ -1,0 +1,30 @@
+// Shared setup: the player's scene table and a fresh engine with its own data folder for each test.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class TestEngine
+{
+    static readonly (string scene, string type)[] SceneTable =
+    {
+        ("Boot", "IxdalorInitializer"), ("LoginScene", "LoginScene"), ("SplashScreen", "SplashScreenViewController"),
+        ("MainMenuLoadingScene", "MainMenuLoadingScene"), ("MainMenu", "MainMenuViewController"),
+        ("DanceSceneLoadingScene", "DanceLoadingScene"), ("DanceScene", "DanceScene"),
+        ("BattleSceneLoadingScene", "BattleSceneLoadingScene"), ("BattleScene", "BattleScene"),
+    };
+
+    public static void Start()
+    {
+        var game = typeof(GameConstants).Assembly;
+        Engine.Scenes.Clear();
+        foreach (var (scene, type) in SceneTable)
+            if (game.GetType(type) is Type root) Engine.Scenes[scene] = root;
+        Engine.ElementType = game.GetType("FENRIREX.InteractableElement");
+        Engine.ScreenOn = false;
+        Engine.Log = null;
+        Engine.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
+    }
+}
