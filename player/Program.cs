@@ -29,7 +29,9 @@ static class Program
         Engine.ScreenOn = true;
         Engine.Reset(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "RobotDanceGame"));
 
-        // (The server stand-in and HttpClient.DefaultProxy are set up here.)
+        // The game's URLs stay as written; the proxy setting points them at the server stand-in on this machine.
+        var server = GameServer.Server.Start();
+        System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:" + server.Port);
 
         var commands = new BlockingCollection<string>();
         new Thread(() =>
