@@ -1,5 +1,4 @@
 using System.Linq;
-using Hydra.HydraCommon.DTO.ClientServer;
 
 /// <summary>
 /// Wraps the battle data and resolves sides by the local user ID.

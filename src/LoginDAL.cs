@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 using Facebook;
-using UI;
 
 /// <summary>
 /// Static wrappers for the login endpoints. Every call here passes internetRequired true, so a lost

@@ -1,6 +1,4 @@
 using System.Collections;
-using BEPUphysics;
-using DG.Tweening;
 using UnityEngine;
 
 /// <summary>

@@ -1,9 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using FluffyUnderware.DevTools.Extensions;
-using Game;
-using UI.DanceBlurbControl;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Net;
 using System.Net.Http;
 using UnityEngine;
@@ -12,14 +11,13 @@ public class LoginTests : System.IDisposable
     public LoginTests()
     {
         HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + server.Port);
-        Engine.Scenes["LoginScene"] = typeof(LoginScene);
     }
 
     public void Dispose() => server.Dispose();
 
     static string LogIn()
     {
-        Engine.Reset(Directory.CreateTempSubdirectory().FullName);
+        TestEngine.Start();
         Engine.LoadFirstScene("LoginScene");
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "SplashScreen"));
         Assert.False(string.IsNullOrEmpty(GameParameters.Instance.loginToken));

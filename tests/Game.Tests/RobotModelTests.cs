@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
-using UnityEngine;
 using Xunit;
 
 // The user's parts and robots as User and ReplayDTO read them against the game info.
@@ -8,7 +6,7 @@ public class RobotModelTests
 {
     public RobotModelTests()
     {
-        Engine.Reset(Directory.CreateTempSubdirectory().FullName);
+        TestEngine.Start();
         // Parts 1-5 are the gold set, part 6 is a silver head.
         var gameInfo = new GameInfoDTO();
         string[] types = { "legs", "torso", "arm_left", "arm_right", "head" };
