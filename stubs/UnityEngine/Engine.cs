@@ -404,6 +404,7 @@ namespace UnityEngine
         {
             var c = CreateBlank(componentType, false);
             foreach (var (go, _) in ActiveStates(c.gameObject)) objects.Remove(go);
+            c.gameObject.active = true; // saved active, as a popup prefab is; outside the scene nothing of it runs
             return c;
         }
 

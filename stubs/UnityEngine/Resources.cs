@@ -1,5 +1,5 @@
 // Stand-in for Unity's Resources: nothing is in the Resources folders here. A component type gives a blank
-// inactive prefab carrying it; a texture, font, audio clip or text asset a blank one; anything else null.
+// prefab carrying it; a texture, font, audio clip or text asset a blank one; anything else null.
 using System;
 using System.Collections.Generic;
 
