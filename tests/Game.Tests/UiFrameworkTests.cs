@@ -184,4 +184,20 @@ public class UiFrameworkTests
         Assert.True(plain == null);
         Assert.Empty(Engine.Errors);
     }
+
+    [Fact]
+    public void LoadingPopupShowsTheProgressAndCancelCallsBack()
+    {
+        TestEngine.Start();
+        int cancels = 0;
+        LoadingPopupViewController popup = LoadingPopupViewController.CreatePopup();
+        popup.Show("ONE TIME DANCE DOWNLOAD", "PROGRESS... {0}%", "DOWNLOADING", () => cancels++);
+        Engine.Frame();
+
+        popup.Progress = 0.456f;
+        Assert.Equal("PROGRESS... 45%", popup.FindChildWithName<UILabel>("lbl_loading_popup_progress").text);
+        Assert.True(Engine.Tap("btn_popup_cancel"));
+        Assert.Equal(1, cancels);
+        Assert.Empty(Engine.Errors);
+    }
 }
