@@ -17,12 +17,8 @@ public class AudioCategory
 
 public class AudioController : SingletonMonoBehaviour<AudioController>
 {
-    // The categories the game's audio setup names; their items come from AddToCategory here.
-    public AudioCategory[] AudioCategories = new AudioCategory[]
-    {
-        new AudioCategory { Name = "Music" },
-        new AudioCategory { Name = "SFX" },
-    };
+    // The category the game names (GetCategory("Music")); its items come from AddToCategory here.
+    public AudioCategory[] AudioCategories = new AudioCategory[] { new AudioCategory { Name = "Music" } };
 
     private AudioObject currentMusic;
 
