@@ -61,6 +61,7 @@ public class ServerCallTests
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
+            // Any host: proxied requests name the game's host, not 127.0.0.1.
             listener.Prefixes.Add("http://+:" + port + "/");
             listener.Start();
             HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port);
