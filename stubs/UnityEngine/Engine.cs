@@ -392,17 +392,39 @@ namespace UnityEngine
         }
 
         // Blank objects: what a scene or prefab load makes of a behaviour when no scene file is there.
-        public static Component CreateBlank(Type componentType, bool active)
+        public static Component CreateBlank(Type componentType, bool active) => CreateBlank(componentType, active, true);
+
+        static Component CreateBlank(Type componentType, bool active, bool inScene)
         {
             var go = new GameObject(componentType.Name) { active = false };
             var c = Blank(go, componentType);
+            if (inScene && go.GetComponent(typeof(Engine).Assembly.GetType("UIPanel")) != null)
+            {
+                // A screen sits under the scene's NGUI root and its camera, as in NGUI's hierarchy.
+                go.transform.parent = UiCamera();
+                go.transform.localPosition = Vector3.zero;
+                go.transform.localScale = Vector3.one;
+            }
             go.SetActive(active);
             return c;
         }
 
+        // The scene's "UI Root" (scaled to 720 units high, as NGUI's root is) with its "Camera", made blank when there is none.
+        static Transform UiCamera()
+        {
+            var root = objects.FirstOrDefault(o => o.name == "UI Root" && !o.destroyed && o.transform.parent == null);
+            if (root != null) return root.transform.GetChild(0);
+            root = new GameObject("UI Root");
+            root.transform.localScale = Vector3.one * (2f / 720f);
+            var camera = Child(root, "Camera", typeof(Camera));
+            var uiCamera = typeof(Engine).Assembly.GetType("UICamera");
+            if (uiCamera != null) camera.gameObject.AddComponent(uiCamera);
+            return camera.transform;
+        }
+
         internal static Component MakePrefab(Type componentType)
         {
-            var c = CreateBlank(componentType, false);
+            var c = CreateBlank(componentType, false, false);
             foreach (var (go, _) in ActiveStates(c.gameObject)) objects.Remove(go);
             c.gameObject.active = true; // saved active, as a popup prefab is; outside the scene nothing of it runs
             return c;
