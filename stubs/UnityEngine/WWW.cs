@@ -63,7 +63,10 @@ namespace UnityEngine
         }
 
         public string url { get; }
-        public bool isDone => request.IsCompleted;
+        // As in Unity, a request is never done in the frame that made it (AssetBundleDownloader attaches its
+        // callback after starting the download).
+        readonly float madeAt = Time.time;
+        public bool isDone => request.IsCompleted && Time.time > madeAt;
         public float progress => isDone ? 1f : 0f;
         public byte[] bytes => isDone ? request.Result.body : new byte[0];
         public string text => System.Text.Encoding.UTF8.GetString(bytes);
@@ -78,6 +81,8 @@ namespace UnityEngine
         }
         bool bundleMade;
         AssetBundle bundle;
+        // A picture's pixels are not read: a finished download gives a blank texture.
+        public Texture2D texture => isDone && error == null ? new Texture2D(1, 1) : null;
 
         public void Dispose() => cancel.Cancel();
     }
