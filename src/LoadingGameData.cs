@@ -101,7 +101,10 @@ public class LoadingGameData : MonoBehaviour
 			yield break;
 		}
 
-		List<AssetBundleDTO> assetBundlesList = assetBundleResult.GetData<List<AssetBundleDTO>>();
+		// An unchanged entry keeps the instance from an earlier load: AssetBundles keeps a bundle's
+		// assets registered under the entry they were first loaded with.
+		List<AssetBundleDTO> knownBundles = Singleton<GameParameters>.Instance.AssetBundlesList;
+		List<AssetBundleDTO> assetBundlesList = assetBundleResult.GetData<List<AssetBundleDTO>>().ConvertAll(a => knownBundles.Find(k => k.BundleName == a.BundleName && k.MD5Hash == a.MD5Hash) ?? a);
 		Singleton<GameParameters>.Instance.AssetBundlesList = assetBundlesList;
 		Singleton<FlurryController>.Instance.AssetBundleInfoEnd();
 
@@ -187,6 +190,12 @@ public class LoadingGameData : MonoBehaviour
 				{
 					activeDownloads.Add(downloader);
 				}
+			}
+
+			// A downloader whose bytes were no asset bundle is destroyed without calling back.
+			foreach(AssetBundleDownloader finished in activeDownloads.FindAll(d => d == null))
+			{
+				OnAssetBundleDownloaded(finished.AssetBundleDTO, "invalid_asset_bundle");
 			}
 
 			int downloadedBytes = finishedBytes;
