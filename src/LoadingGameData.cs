@@ -37,6 +37,7 @@ public class LoadingGameData : MonoBehaviour
 	private int finishedBytes;
 	private string downloadError;
 	private bool isSlowConnection;
+	private float progress;
 
 	#endregion
 
@@ -150,10 +151,7 @@ public class LoadingGameData : MonoBehaviour
 			Singleton<FlurryController>.Instance.BundleDownloaderEnd();
 		}
 
-		if(DownloadProgress != null)
-		{
-			DownloadProgress(1.0f);
-		}
+		ReportProgress(1.0f);
 
 		if(OnDownloadCompleteEvent != null)
 		{
@@ -204,10 +202,7 @@ public class LoadingGameData : MonoBehaviour
 				downloadedBytes += Mathf.FloorToInt(downloader.Progress * BundleBytes(downloader.AssetBundleDTO));
 			}
 
-			if(DownloadProgress != null)
-			{
-				DownloadProgress((float)downloadedBytes / totalBytes);
-			}
+			ReportProgress((float)downloadedBytes / totalBytes);
 
 			if(Time.time - speedCheckTime >= 1.0f)
 			{
@@ -271,11 +266,24 @@ public class LoadingGameData : MonoBehaviour
 		return Mathf.Max(assetBundleInfo.Filesize, 1);
 	}
 
+	/// <summary>
+	/// The progress is reported again after each state change, so the new state's text shows at once.
+	/// </summary>
 	void ChangeState(LoadingGameDataSate state)
 	{
 		if(SetStateChange != null)
 		{
 			SetStateChange(state);
+		}
+		ReportProgress(progress);
+	}
+
+	void ReportProgress(float newProgress)
+	{
+		progress = newProgress;
+		if(DownloadProgress != null)
+		{
+			DownloadProgress(progress);
 		}
 	}
 

@@ -1,6 +1,4 @@
-using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -165,11 +163,21 @@ public class MainMenuViewController : FENRIREX.ViewController
 		NewsPopupController.ShowHelpPopup(GameConstants.HelpURL);
 	}
 
+	/// <summary>
+	/// Opens the fan page in the Facebook app when it is installed, else in the browser.
+	/// </summary>
 	public void btn_fan_page_OnClick()
 	{
 		AudioController.Play("Btn_Forward");
 		Singleton<FlurryController>.Instance.RDPFanPagePressed();
-		Application.OpenURL(GameConstants.FacebookFanPageURL);
+		if (ApplicationUtilities.CanOpenURL(GameConstants.FacebookFanPageProfile))
+		{
+			ApplicationUtilities.OpenURL(GameConstants.FacebookFanPageProfile);
+		}
+		else
+		{
+			Application.OpenURL(GameConstants.FacebookFanPageURL);
+		}
 	}
 
 	#endregion
