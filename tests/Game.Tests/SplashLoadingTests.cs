@@ -5,10 +5,10 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-// The splash loader (J3) and the main menu opening the panel it was asked for.
-public class LoadingAndMenuTests
+// The splash loader (J3): game information, splash pictures and bundles, then on to the main menu.
+public class SplashLoadingTests
 {
-    static GameServer.Server StartServer()
+    public static GameServer.Server StartServer()
     {
         TestEngine.Start();
         var server = GameServer.Server.Start();
@@ -35,20 +35,5 @@ public class LoadingAndMenuTests
         AssetBundles assetBundles = Singleton<AssetBundles>.Instance;
         Assert.True(assetBundles.IsAssetBundleDownloaded("Icons_Test"));
         Assert.False(assetBundles.IsAssetBundleDownloaded("Dance_Test"));
-    }
-
-    [Fact]
-    public void MainMenuOpensThePanelMenuPanelControllerWasAskedFor()
-    {
-        using var server = StartServer();
-        MenuPanelController.SetMenuPanel(MenuPanelController.MenuPanel.MoreBatteries);
-
-        Engine.LoadFirstScene("SplashScreen");
-
-        Assert.True(Engine.RunUntil(() => MainMenuViewController.currentActivePanel is StoreViewController));
-        StoreViewController store = Object.FindObjectOfType<StoreViewController>();
-        Assert.True(store.gameObject.activeSelf);
-        Assert.Same(Object.FindObjectOfType<MainMenuViewController>(), store.backViewController);
-        Assert.Equal(MenuPanelController.MenuPanel.Main, MenuPanelController.CurrentMenuPanel);
     }
 }
