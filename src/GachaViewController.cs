@@ -4,8 +4,6 @@ using FENRIREX;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Digit;
-using LitJson;
 
 public class GachaViewController : HorizontalListViewController<GachaListViewCell> 
 {
