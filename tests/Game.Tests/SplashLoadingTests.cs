@@ -29,7 +29,7 @@ public class SplashLoadingTests
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MainMenuLoadingScene"));
         GameParameters parameters = Singleton<GameParameters>.Instance;
         Assert.Equal(server.State.Catalogue.GameInfo["Dances"].Count(), parameters.GameInfo.Dances.Count);
-        Assert.Equal(3, parameters.SplashScreensInfo.Count);
+        Assert.Equal(server.State.Catalogue.Root["Splash"].Count(), parameters.SplashScreensInfo.Count);
         Assert.Equal(new[] { "Icons_Test", "Dance_Test" }, parameters.AssetBundlesList.Select(a => a.Name).OrderByDescending(n => n));
         // Only the bundle marked for the first download is fetched; dances wait until they are played.
         AssetBundles assetBundles = Singleton<AssetBundles>.Instance;
