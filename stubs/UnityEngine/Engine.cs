@@ -475,8 +475,9 @@ namespace UnityEngine
             foreach (var m in gameTypes.SelectMany(t => t.GetMethods(Declared)).Where(m => m.Name.EndsWith("_OnClick") && m.Name.Length > 8))
             {
                 var element = m.Name.Substring(0, m.Name.Length - 8);
-                if (c.go.GetComponentsInChildren<Transform>(true).All(t => t.name != element))
-                    Child(c.go, element, ElementType);
+                var found = c.go.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == element);
+                if (found == null) Child(c.go, element, ElementType);
+                else if (ElementType != null && found.GetComponent(ElementType) == null) Blank(found.gameObject, ElementType);
             }
         }
 
