@@ -70,7 +70,15 @@ namespace UnityEngine
 
         public Renderer renderer => GetComponent<Renderer>();
 
-        public static GameObject Find(string name) => Engine.objects.FirstOrDefault(o => !o.destroyed && o.name == name && o.activeInHierarchy);
+        // A name with '/' is a path: each part names the parent of the next.
+        public static GameObject Find(string name) => Engine.objects.FirstOrDefault(o => !o.destroyed && o.activeInHierarchy && OnPath(o.transform, name.Trim('/').Split('/')));
+
+        static bool OnPath(Transform t, string[] parts)
+        {
+            for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
+                if (t == null || t.name != parts[i]) return false;
+            return true;
+        }
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
