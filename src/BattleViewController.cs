@@ -42,6 +42,8 @@ public class BattleViewController : FENRIREX.ViewController
 		NotificationCenter.PostNotification("NotificationSetMenuTitle", this, data);
 		MainMenuViewController.currentActivePanel = this;
 
+		// Nothing is selected until the list arrives.
+		SelectBattle(null);
 		LoadBattles();
 	}
 

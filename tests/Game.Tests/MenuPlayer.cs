@@ -1,0 +1,50 @@
+using System.Net;
+using System.Net.Http;
+using UnityEngine;
+using Xunit;
+
+// Players of the server stand-in signed in as the login scene signs in, with the game info and the
+// user data loaded as the loading scenes load them; then the main menu.
+public class MenuPlayer : System.IDisposable
+{
+    public readonly GameServer.Server Server = GameServer.Server.Start();
+
+    public MenuPlayer()
+    {
+        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + Server.Port);
+        TestEngine.Start();
+    }
+
+    public void Dispose() => Server.Dispose();
+
+    public GameServer.UserRecord NewUser(string name) => Server.State.CreateUser(name, name);
+
+    public void SignIn(GameServer.UserRecord user)
+    {
+        GameParameters.Instance.loginToken = Server.State.IssueLoginToken(user);
+        GameParameters.Instance.User.ID = user.ID;
+        Result gameInfo = null;
+        GameInfoDAL.GetGameInfo(r => gameInfo = r);
+        Assert.True(Engine.RunUntil(() => gameInfo != null));
+        GameParameters.Instance.GameInfo = gameInfo.GetData<GameInfoDTO>();
+
+        bool updated = false;
+        System.Action done = () => updated = true;
+        User player = GameParameters.Instance.User;
+        player.OnUserUpdate += done;
+        player.UpdateUserData();
+        Assert.True(Engine.RunUntil(() => updated));
+        player.OnUserUpdate -= done;
+    }
+
+    // The main menu scene opening the given panel, as a screen that returns to the menu opens it.
+    public static MainMenuViewController OpenMainMenu(MenuPanelController.MenuPanel panel)
+    {
+        MenuPanelController.SetMenuPanel(panel);
+        Engine.LoadFirstScene("MainMenu");
+        Engine.Run(0.2f);
+        return Object.FindObjectOfType<MainMenuViewController>();
+    }
+
+    public static string Label(string name) => GameObject.Find(name).GetComponent<UILabel>().text;
+}

@@ -1,0 +1,75 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Selling, assembling and repairing the player's parts against the server stand-in.
+public class RobotPartsTests : MenuPlayer
+{
+    [Fact]
+    public void SellingTwoPartsInTheJunkyardRaisesNutsAndBoltsByTheirValue()
+    {
+        GameServer.UserRecord player = NewUser("Ada");
+        Server.State.AddPart(player, "GOLD_HEAD");
+        Server.State.AddPart(player, "CONSTRUCTION_LEGS").Level = 2;
+        SignIn(player);
+
+        OpenMainMenu(MenuPanelController.MenuPanel.Junkyard);
+        // The worn starter parts are not for sale; the two spare ones are listed.
+        Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<PartElement>().Length == 2));
+        foreach (PartElement cell in Object.FindObjectsOfType<PartElement>())
+            cell.SendMessage("OnClick");
+        Assert.Equal("90", Label("lbl_total_sell_value"));
+
+        Assert.True(Engine.Tap("btn_sell"));
+        Assert.True(Engine.RunUntil(() => GameParameters.Instance.User.CurrencyNutsAndBolts == 1090 && Label("lbl_total_sell_value") == "0"));
+        Assert.Equal(1090, player.currencyNutsAndBolts);
+        Assert.Equal(5, player.RobotParts.Count);
+        Assert.Empty(Object.FindObjectsOfType<PartElement>());
+    }
+
+    [Fact]
+    public void APartPutOnInTheAssemblyIsKeptByTheServer()
+    {
+        GameServer.UserRecord player = NewUser("Ada");
+        string goldHead = Server.State.AddPart(player, "GOLD_HEAD").GUID;
+        SignIn(player);
+
+        MainMenuViewController menu = OpenMainMenu(MenuPanelController.MenuPanel.Main);
+        // The robot the main menu shows, which a scene file would hold active.
+        menu.robotAssemblyViewController.switchRobotViewController.gameObject.SetActive(true);
+        Engine.Frame();
+        Assert.True(Engine.Tap("btn_robot"));
+        Engine.Run(0.1f);
+        PartElement gold = Object.FindObjectsOfType<PartElement>().Single(p => p.PartTitle == "GOLD BOT");
+        gold.SendMessage("OnClick");
+        Assert.Equal(goldHead, GameParameters.Instance.User.RobotConfigurations[0].Head.GUID);
+
+        Assert.True(Engine.Tap("btn_back"));
+        Assert.True(Engine.RunUntil(() => player.RobotConfigurations[0].HeadGUID == goldHead && menu.gameObject.activeSelf));
+    }
+
+    [Fact]
+    public void ABrokenPartIsRepairedWithScrapAndNutsAndBoltsForTheRest()
+    {
+        GameServer.UserRecord player = NewUser("Ada");
+        GameServer.RobotPart head = player.RobotParts.Single(p => p.GUID == player.RobotConfigurations[0].HeadGUID);
+        head.Durability = 0;
+        head.Level = 3;
+        string scrap = Server.State.AddPart(player, "MAID_LEGS").GUID;
+        SignIn(player);
+
+        var evolution = (RobotPartEvolutionViewController)Engine.CreateBlank(typeof(RobotPartEvolutionViewController), true);
+        RobotPartData repaired = null;
+        evolution.repairPopup.OnRepairSuccessfull += part => repaired = part;
+        Assert.True(Engine.Tap("btn_head_repair"));
+        Object.FindObjectsOfType<PartElement>().Single().SendMessage("OnClick");
+        // The maid head at level 3 needs 3 x 10, the scrap legs give 10, nuts and bolts the other 20.
+        Assert.Equal("20", Label("lbl_repair_nuts_and_bolts"));
+
+        Assert.True(Engine.Tap("btn_repair_scrap"));
+        Assert.True(Engine.RunUntil(() => repaired != null));
+        Assert.Equal(100, repaired.robotPart.Durability);
+        Assert.Equal(980, player.currencyNutsAndBolts);
+        Assert.DoesNotContain(player.RobotParts, p => p.GUID == scrap);
+    }
+}
