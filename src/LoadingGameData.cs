@@ -37,6 +37,7 @@ public class LoadingGameData : MonoBehaviour
 	private int finishedBytes;
 	private string downloadError;
 	private bool isSlowConnection;
+	private float progress;
 
 	#endregion
 
@@ -101,7 +102,10 @@ public class LoadingGameData : MonoBehaviour
 			yield break;
 		}
 
-		List<AssetBundleDTO> assetBundlesList = assetBundleResult.GetData<List<AssetBundleDTO>>();
+		// An unchanged entry keeps the instance from an earlier load: AssetBundles keeps a bundle's
+		// assets registered under the entry they were first loaded with.
+		List<AssetBundleDTO> knownBundles = Singleton<GameParameters>.Instance.AssetBundlesList;
+		List<AssetBundleDTO> assetBundlesList = assetBundleResult.GetData<List<AssetBundleDTO>>().ConvertAll(a => knownBundles.Find(k => k.BundleName == a.BundleName && k.MD5Hash == a.MD5Hash) ?? a);
 		Singleton<GameParameters>.Instance.AssetBundlesList = assetBundlesList;
 		Singleton<FlurryController>.Instance.AssetBundleInfoEnd();
 
@@ -147,10 +151,7 @@ public class LoadingGameData : MonoBehaviour
 			Singleton<FlurryController>.Instance.BundleDownloaderEnd();
 		}
 
-		if(DownloadProgress != null)
-		{
-			DownloadProgress(1.0f);
-		}
+		ReportProgress(1.0f);
 
 		if(OnDownloadCompleteEvent != null)
 		{
@@ -189,16 +190,19 @@ public class LoadingGameData : MonoBehaviour
 				}
 			}
 
+			// A downloader whose bytes were no asset bundle is destroyed without calling back.
+			foreach(AssetBundleDownloader finished in activeDownloads.FindAll(d => d == null))
+			{
+				OnAssetBundleDownloaded(finished.AssetBundleDTO, "invalid_asset_bundle");
+			}
+
 			int downloadedBytes = finishedBytes;
 			foreach(AssetBundleDownloader downloader in activeDownloads)
 			{
 				downloadedBytes += Mathf.FloorToInt(downloader.Progress * BundleBytes(downloader.AssetBundleDTO));
 			}
 
-			if(DownloadProgress != null)
-			{
-				DownloadProgress((float)downloadedBytes / totalBytes);
-			}
+			ReportProgress((float)downloadedBytes / totalBytes);
 
 			if(Time.time - speedCheckTime >= 1.0f)
 			{
@@ -262,11 +266,24 @@ public class LoadingGameData : MonoBehaviour
 		return Mathf.Max(assetBundleInfo.Filesize, 1);
 	}
 
+	/// <summary>
+	/// The progress is reported again after each state change, so the new state's text shows at once.
+	/// </summary>
 	void ChangeState(LoadingGameDataSate state)
 	{
 		if(SetStateChange != null)
 		{
 			SetStateChange(state);
+		}
+		ReportProgress(progress);
+	}
+
+	void ReportProgress(float newProgress)
+	{
+		progress = newProgress;
+		if(DownloadProgress != null)
+		{
+			DownloadProgress(progress);
 		}
 	}
 
