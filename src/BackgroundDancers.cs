@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Hydra.HydraCommon.DTO.ClientServer;
 
 /// <summary>
 /// Shows two randomly assembled robots and confetti during interludes, but only when the combo bar

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using LitJson;
 
 /// <summary>
 /// Groups child elements and drives them on a timeline that starts at this cycle's own beat.

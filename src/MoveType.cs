@@ -1,0 +1,7 @@
+/// <summary>
+/// Kind of a freestyle gesture.
+/// </summary>
+public enum MoveType
+{
+	Tap
+}
