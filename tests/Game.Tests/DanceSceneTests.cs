@@ -1,0 +1,158 @@
+// J7/J8 through the dance scene (held back until DanceScene builds): a dance, tapped through the device stand-in, scored, submitted and shown.
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class DanceSceneTests : IDisposable
+{
+    const string DanceAsset = "ClubNight";
+    static readonly int NGUI = LayerMask.NameToLayer("NGUI");
+
+    readonly GameServer.Server server = GameServer.Server.Start();
+    readonly Func<byte[], AssetBundle> createFromBytes = AssetBundle.CreateFromBytes;
+    GameObject prefab;
+
+    public DanceSceneTests()
+    {
+        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + server.Port);
+        // A dance is a prefab in a bundle, content that isn't here: the asset server lists a bundle
+        // and the game opening it finds the least dance, built in code.
+        server.State.AddBundle("dances", new byte[] { 1 });
+        AssetBundle.CreateFromBytes = bytes => DanceBundle();
+    }
+
+    public void Dispose()
+    {
+        AssetBundle.CreateFromBytes = createFromBytes;
+        server.Dispose();
+    }
+
+    AssetBundle DanceBundle()
+    {
+        var bundle = new AssetBundle();
+        bundle.mainAsset = new TextAsset { text = "{ \"Name\": \"dances\", \"ObjectsList\": [\"" + DanceAsset + "\"] }" };
+        // A prefab is no scene object; kept across the loads until the scene has its copy.
+        prefab = BuildDance();
+        Object.DontDestroyOnLoad(prefab);
+        bundle.objects[DanceAsset] = prefab;
+        return bundle;
+    }
+
+    // Four tap buttons in the easy bar at beats (sixteenths) 64, 96, 128 and 160: 2, 3, 4 and 5 s
+    // at 120 bpm, apart on screen. The song lasts 6 s.
+    static GameObject BuildDance()
+    {
+        var root = new GameObject(DanceAsset);
+        root.AddComponent<AudioSource>().clip = new AudioClip { length = 6f };
+        Dance dance = root.AddComponent<Dance>();
+        TimelineBar bar = dance.CreateNewTimeline(TimelineBarType.ButtonsEasy);
+        bar.gameObject.SetActive(false);
+        for (int i = 0; i < 4; i++)
+        {
+            var button = new GameObject("Button" + i) { layer = NGUI };
+            button.transform.parent = bar.transform;
+            button.transform.localPosition = new Vector3(i % 2 == 0 ? -0.6f : 0.6f, i < 2 ? 0.3f : -0.3f, 0f);
+            button.AddComponent<UISprite>();
+            button.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 1f);
+            button.AddComponent<Button>().SetInitialTiming(64 + 32 * i, 16);
+        }
+        return root;
+    }
+
+    // What the scene file and its stage hold: the GUI camera, the particles and materials of the
+    // buttons, and the robot's body on screen as the tap regions.
+    static Camera BuildStage(DanceScene scene)
+    {
+        var cameraObject = new GameObject("GUICamera") { layer = NGUI };
+        cameraObject.transform.position = new Vector3(0f, 0f, -10f);
+        Camera camera = cameraObject.AddComponent<Camera>();
+        cameraObject.AddComponent<UICamera>();
+
+        var particles = new GameObject("ButtonParticles").AddComponent<ButtonParticles>();
+        particles.missEmitter = new GameObject("MissEmitter").AddComponent<ParticleSystem>();
+        var tapEmitter = new GameObject("TapEmitter").AddComponent<ParticleSystem>();
+        particles.particleEmitters.Add(new ButtonParticles.ButtonParticleEmitter { buttonType = Button.ButtonType.Tap, particleSystem = tapEmitter, magnatizedParticleSystem = tapEmitter });
+        new GameObject("ButtonMaterials").AddComponent<ButtonMaterials>();
+
+        scene.inputRecognizer.gameObject.SetActive(true);
+        TapRegion tapRegion = scene.inputRecognizer.tapRegion;
+        tapRegion.tapRegionPolygons.Add(new TapRegion.TapRegionPolygon
+        {
+            tapRegionType = RegionType.Torso,
+            vertices = new[] { new Vector2(-1f, -1f), new Vector2(1f, -1f), new Vector2(1f, 1f), new Vector2(-1f, 1f) }
+        });
+        tapRegion.gameObject.SetActive(true);
+        return camera;
+    }
+
+    [Fact]
+    public void ATappedDanceIsScoredSubmittedAndShownOnTheResults()
+    {
+        TestEngine.Start();
+        Engine.LoadFirstScene("LoginScene");
+        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MainMenu"));
+
+        // The song selection's start: the dance and difficulty chosen, the battery taken and the
+        // result token handed out.
+        User user = GameParameters.Instance.User;
+        DanceInfoDTO clubNight = GameParameters.Instance.GameInfo.Dances.Find(d => d.AssetIdentifier == DanceAsset);
+        user.SelectedDance = clubNight;
+        user.SelectedDifficulty = Dance.Difficulty.Easy;
+        Result started = null;
+        typeof(GameConstants).Assembly.GetType("DanceDAL").GetMethod("StartDance")
+            .Invoke(null, new object[] { clubNight.ID, Dance.Difficulty.Easy, (ServerCall.CompleteCallback)(r => started = r) });
+        Assert.True(Engine.RunUntil(() => started != null));
+        user.danceResultToken = started.GetData<DanceStartResultDTO>().danceResultToken;
+        // The song's one-time download, as the dance loading screen makes it.
+        string downloadError = "pending";
+        Singleton<AssetBundles>.Instance.DownloadAssetBundle(GameParameters.Instance.AssetBundlesList.Find(b => b.Name == "dances"), (info, error) => downloadError = error);
+        Assert.True(Engine.RunUntil(() => downloadError != "pending"));
+        Assert.Null(downloadError);
+
+        Application.LoadLevel("DanceScene");
+        Engine.Frame();
+        DanceScene scene = Object.FindObjectOfType<DanceScene>();
+        Camera camera = BuildStage(scene);
+
+        // The bundle's prefab stays behind once the scene has its copy of the dance.
+        Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<Dance>().Length == 2));
+        Object.DestroyImmediate(prefab);
+        Dance dance = Dance.ActiveDance;
+        Button[] buttons = dance.GetComponentsInChildren<Button>(true);
+
+        var hitStates = new List<Button.HitState>();
+        NotificationDelegate onHit = n => hitStates.Add((Button.HitState)(int)n.Data["hitState"]);
+        NotificationCenter.AddObserver(ButtonInput.NotificationButtonHit, onHit);
+        NotificationCenter.AddObserver(ButtonInput.NotificationButtonMissed, onHit);
+
+        // On the beat, 0.15 s late, 0.3 s late; the last button is never tapped.
+        float[] lateBy = { 0f, 0.15f, 0.3f };
+        for (int i = 0; i < lateBy.Length; i++)
+        {
+            float tapTime = 2f + i + lateBy[i] - Time.deltaTime;
+            Assert.True(Engine.RunUntil(() => dance.AudioTime >= tapTime));
+            Vector3 point = camera.WorldToScreenPoint(buttons[i].transform.position);
+            Engine.SetTouches(new Touch { fingerId = i, position = new Vector2(point.x, point.y), phase = TouchPhase.Began });
+            Engine.Frame();
+        }
+
+        GameResultsViewController results = scene.gameResultsViewController;
+        Assert.True(Engine.RunUntil(() => results.gameObject.activeSelf));
+        NotificationCenter.RemoveObserver(ButtonInput.NotificationButtonHit, onHit);
+        NotificationCenter.RemoveObserver(ButtonInput.NotificationButtonMissed, onHit);
+
+        Assert.Equal(new[] { Button.HitState.Perfect, Button.HitState.Good, Button.HitState.Late, Button.HitState.Miss }, hitStates);
+        DanceScores scores = scene.DanceScores;
+        Assert.Equal("1", results.FindChildWithName<UILabel>("lbl_miss_amount").text);
+        Assert.Equal(scores.TotalScore.ToString(), results.FindChildWithName<UILabel>("lbl_total_score").text);
+        // Perfect, good and late, plus the combo the perfect completes, pass all three thresholds.
+        Assert.True(results.FindChildWithName<UISprite>("img_star_3").gameObject.activeSelf);
+        GameServer.DanceHighScores onServer = server.State.Users[user.ID].DanceScoresList.Find(s => s.SongID == clubNight.ID);
+        Assert.Equal(scores.TotalScore, onServer.EasyHighScore);
+        Assert.Equal(3, onServer.EasyStars);
+    }
+}
