@@ -100,8 +100,9 @@ public class InputTracker : Singleton<InputTracker>
 	{
 		touch.isDown = true;
 
+		// Back in the menus the last scene's camera is gone until FindCamera is called again.
 		RaycastHit hit;
-		if (Physics.Raycast(GUICamera.ScreenPointToRay(touch.downPosition), out hit))
+		if (GUICamera != null && Physics.Raycast(GUICamera.ScreenPointToRay(touch.downPosition), out hit))
 		{
 			touch.hitCollider = hit.collider;
 		}
