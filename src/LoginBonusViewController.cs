@@ -82,10 +82,10 @@ public class LoginBonusViewController : ViewController
 
     private void SetContinueActive(bool active)
     {
-        GameObject continueButton = FindChildWithName("btn_continue");
+        InteractableElement continueButton = FindChildWithName<InteractableElement>("btn_continue");
         if (continueButton != null)
         {
-            continueButton.SetActive(active);
+            continueButton.gameObject.SetActive(active);
         }
     }
 

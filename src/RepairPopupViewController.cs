@@ -40,10 +40,10 @@ public class RepairPopupViewController : ViewController
 			partName.text = part.robotPartInfoDTO.Name.ToUpper();
 		}
 
-		GameObject duplicateButton = FindChildWithName("btn_repair_duplicate");
+		InteractableElement duplicateButton = FindChildWithName<InteractableElement>("btn_repair_duplicate");
 		if (duplicateButton != null)
 		{
-			duplicateButton.SetActive(duplicatePart != null);
+			duplicateButton.gameObject.SetActive(duplicatePart != null);
 		}
 
 		scrapPartsViewController.gameObject.SetActive(true);
