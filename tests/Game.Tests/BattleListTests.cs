@@ -54,4 +54,32 @@ public class BattleListTests : MenuPlayer
         Assert.True(Engine.Tap("btn_delete"));
         Assert.True(Engine.RunUntil(() => battle.State == "Deleted"));
     }
+
+    [Fact]
+    public void ChallengingAFriendFromTheOpponentsScreenListsTheNewBattle()
+    {
+        GameServer.UserRecord player = NewUser("Ada"), friend = NewUser("Bob");
+        SignIn(player);
+        PlayerPrefs.SetInt("songSelectionTutorialDone", 1);
+        MainMenuViewController menu = OpenMainMenu(MenuPanelController.MenuPanel.Battle);
+        // The UI camera the carousels measure their cells with.
+        Transform camera = new GameObject("UI Camera").AddComponent<Camera>().transform;
+        menu.songSelectionViewController.transform.parent = camera;
+        menu.battleViewController.battleOpponentsViewController.transform.parent = camera;
+
+        // The opponents come from the server's friends, the song from the song selection.
+        Assert.True(Engine.Tap("btn_new_battle"));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("lbl_opponent_selected_title") != null && Label("lbl_opponent_selected_title") == "Bob"));
+        Engine.Run(0.1f);
+        Assert.True(Engine.Tap("btn_challenge"));
+        Assert.True(Engine.RunUntil(() => GameParameters.Instance.User.SelectedDance != null));
+        Engine.Run(0.1f);
+        Assert.True(Engine.Tap("btn_challenge"));
+
+        Assert.True(Engine.RunUntil(() => GameObject.Find("lbl_cell_battle_title") != null && Label("lbl_cell_battle_title") == "Bob"));
+        Assert.Equal("Waiting", Label("lbl_cell_typ"));
+        GameServer.BattleRecord battle = Server.State.Battles.Values.Single();
+        Assert.Equal(friend.ID, battle.CurrentPlayerID);
+        Assert.Equal(GameParameters.Instance.User.SelectedDance.ID.ToString(), battle.DanceID);
+    }
 }

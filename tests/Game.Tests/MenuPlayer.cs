@@ -42,8 +42,9 @@ public class MenuPlayer : System.IDisposable
     {
         MenuPanelController.SetMenuPanel(panel);
         Engine.LoadFirstScene("MainMenu");
+        MainMenuViewController menu = Object.FindObjectOfType<MainMenuViewController>();
         Engine.Run(0.2f);
-        return Object.FindObjectOfType<MainMenuViewController>();
+        return menu;
     }
 
     public static string Label(string name) => GameObject.Find(name).GetComponent<UILabel>().text;
