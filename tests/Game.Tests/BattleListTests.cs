@@ -20,10 +20,8 @@ public class BattleListTests : MenuPlayer
     [Fact]
     public void AnAcceptedChallengeIsListedAsThePlayersTurnAndOpensTheBattleScene()
     {
-        // The practice song needs no download, so the battle opens at once.
-        Server.State.Catalogue.Dance(1)["IsAllowedInBattle"] = true;
         GameServer.UserRecord player = NewUser("Ada");
-        ChallengedBy(NewUser("Bob"), player, "1");
+        ChallengedBy(NewUser("Bob"), player, "2");
         Assert.Equal("Challenged", Label("lbl_cell_typ"));
         Assert.Null(GameObject.Find("btn_play"));
 
@@ -32,8 +30,11 @@ public class BattleListTests : MenuPlayer
         Assert.True(Engine.RunUntil(() => battle.State == "Started" && GameObject.Find("btn_play") != null));
         Assert.Equal("Your turn", Label("lbl_cell_typ"));
 
+        // The song is not downloaded yet: once confirmed, it downloads while the battle loads.
         Assert.True(Engine.Tap("btn_play"));
+        Assert.True(Engine.RunUntil(() => Engine.Tap("btn_yes")));
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "BattleSceneLoadingScene"));
+        Assert.True(GameParameters.Instance.User.DownloadDanceWhileLoading);
         Battle current = GameParameters.Instance.CurrentBattle;
         Assert.Equal(battle.Id, current.BattleID);
         Assert.NotNull(current.playerReplay);
