@@ -83,4 +83,38 @@ public class BattleListTests : MenuPlayer
         Assert.Equal(friend.ID, battle.CurrentPlayerID);
         Assert.Equal(GameParameters.Instance.User.SelectedDance.ID.ToString(), battle.DanceID);
     }
+
+    [Fact]
+    public void AfterABattleTheNextBattleOnThePlayersTurnOpens()
+    {
+        GameServer.UserRecord player = NewUser("Ada");
+        string played = Accepted(NewUser("Bob"), player), next = Accepted(NewUser("Cy"), player);
+
+        var finished = (BattleFinishedViewController)Engine.CreateBlank(typeof(BattleFinishedViewController), false);
+        // The next-battle button as the scene file holds it: a sprite with a collider that taps.
+        finished.FindChildWithName("btn_next_battle").AddComponent<BoxCollider>();
+        finished.FindChildWithName("btn_next_battle").AddComponent<FENRIREX.InteractableElement>();
+        finished.Show(new Battle(new BattleDTO { Id = played }));
+        Assert.True(Engine.RunUntil(() => finished.FindChildWithName<UISprite>("btn_next_battle").collider.enabled));
+
+        Assert.True(Engine.Tap("btn_next_battle"));
+        Assert.True(Engine.RunUntil(() => Engine.Tap("btn_yes")));
+        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "BattleSceneLoadingScene"));
+        Assert.Equal(next, GameParameters.Instance.CurrentBattle.BattleID);
+    }
+
+    // A friend's challenge, accepted by the player, who is then signed in.
+    string Accepted(GameServer.UserRecord friend, GameServer.UserRecord player)
+    {
+        SignIn(friend);
+        Result challenge = null;
+        BattleDAL.RequestFriendsMatch(0, player.ID, "2", 0, r => challenge = r);
+        Assert.True(Engine.RunUntil(() => challenge != null) && challenge.Success);
+        string battleId = challenge.GetData<BattleDTO>().Id;
+        SignIn(player);
+        Result accepted = null;
+        BattleDAL.BattleAccepted(0, battleId, r => accepted = r);
+        Assert.True(Engine.RunUntil(() => accepted != null) && accepted.Success);
+        return battleId;
+    }
 }
