@@ -1,6 +1,8 @@
-// J7/J8 through the dance scene (held back until DanceScene builds): a dance, tapped through the device stand-in, scored, submitted and shown.
+// J7/J8: a dance in the dance scene, tapped through the device stand-in, scored, recorded for the
+// replay, submitted and shown on the results.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using UnityEngine;
@@ -90,7 +92,7 @@ public class DanceSceneTests : IDisposable
     }
 
     [Fact]
-    public void ATappedDanceIsScoredSubmittedAndShownOnTheResults()
+    public void ATappedDanceIsScoredRecordedSubmittedAndShownOnTheResults()
     {
         TestEngine.Start();
         Engine.LoadFirstScene("LoginScene");
@@ -154,5 +156,8 @@ public class DanceSceneTests : IDisposable
         GameServer.DanceHighScores onServer = server.State.Users[user.ID].DanceScoresList.Find(s => s.SongID == clubNight.ID);
         Assert.Equal(scores.TotalScore, onServer.EasyHighScore);
         Assert.Equal(3, onServer.EasyStars);
+        // The robot danced each hit and shook at the miss, and the recorder kept that for the replay.
+        ReplayDTO replay = scene.robotPartEvolutionViewController.danceReplayRecorder.GetReplayDTO;
+        Assert.Equal(new[] { "dance_torso", "dance_torso", "dance_torso", "ERROR" }, replay.MovePlayList.Select(m => m.Name));
     }
 }
