@@ -11,12 +11,12 @@ using Object = UnityEngine.Object;
 
 public class DanceSceneTests : IDisposable
 {
-    const string DanceAsset = "ClubNight";
     static readonly int NGUI = LayerMask.NameToLayer("NGUI");
 
     readonly GameServer.Server server = GameServer.Server.Start();
     readonly Func<byte[], AssetBundle> createFromBytes = AssetBundle.CreateFromBytes;
     GameObject prefab;
+    DanceInfoDTO danceInfo;
 
     public DanceSceneTests()
     {
@@ -36,21 +36,22 @@ public class DanceSceneTests : IDisposable
     AssetBundle DanceBundle()
     {
         var bundle = new AssetBundle();
-        bundle.mainAsset = new TextAsset { text = "{ \"Name\": \"dances\", \"ObjectsList\": [\"" + DanceAsset + "\"] }" };
+        bundle.mainAsset = new TextAsset { text = "{ \"Name\": \"dances\", \"ObjectsList\": [\"" + danceInfo.AssetIdentifier + "\"] }" };
         // A prefab is no scene object; kept across the loads until the scene has its copy.
-        prefab = BuildDance();
+        prefab = BuildDance(danceInfo);
         Object.DontDestroyOnLoad(prefab);
-        bundle.objects[DanceAsset] = prefab;
+        bundle.objects[danceInfo.AssetIdentifier] = prefab;
         return bundle;
     }
 
     // Four tap buttons in the easy bar at beats (sixteenths) 64, 96, 128 and 160: 2, 3, 4 and 5 s
     // at 120 bpm, apart on screen. The song lasts 6 s.
-    static GameObject BuildDance()
+    static GameObject BuildDance(DanceInfoDTO danceInfo)
     {
-        var root = new GameObject(DanceAsset);
+        var root = new GameObject(danceInfo.AssetIdentifier);
         root.AddComponent<AudioSource>().clip = new AudioClip { length = 6f };
         Dance dance = root.AddComponent<Dance>();
+        dance.isTutorial = danceInfo.Genre == "TUTORIAL";
         TimelineBar bar = dance.CreateNewTimeline(TimelineBarType.ButtonsEasy);
         bar.gameObject.SetActive(false);
         for (int i = 0; i < 4; i++)
@@ -91,38 +92,50 @@ public class DanceSceneTests : IDisposable
         return camera;
     }
 
-    [Fact]
-    public void ATappedDanceIsScoredRecordedSubmittedAndShownOnTheResults()
+    // Signed in, with the dance the scene will play downloaded, as the dance loading screen makes
+    // a song's one-time download.
+    User SignInWithDance(string assetIdentifier)
     {
         TestEngine.Start();
         Engine.LoadFirstScene("LoginScene");
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MainMenu"));
+        danceInfo = GameParameters.Instance.GameInfo.Dances.Find(d => d.AssetIdentifier == assetIdentifier);
 
-        // The song selection's start: the dance and difficulty chosen, the battery taken and the
-        // result token handed out.
-        User user = GameParameters.Instance.User;
-        DanceInfoDTO clubNight = GameParameters.Instance.GameInfo.Dances.Find(d => d.AssetIdentifier == DanceAsset);
-        user.SelectedDance = clubNight;
-        user.SelectedDifficulty = Dance.Difficulty.Easy;
-        Result started = null;
-        typeof(GameConstants).Assembly.GetType("DanceDAL").GetMethod("StartDance")
-            .Invoke(null, new object[] { clubNight.ID, Dance.Difficulty.Easy, (ServerCall.CompleteCallback)(r => started = r) });
-        Assert.True(Engine.RunUntil(() => started != null));
-        user.danceResultToken = started.GetData<DanceStartResultDTO>().danceResultToken;
-        // The song's one-time download, as the dance loading screen makes it.
         string downloadError = "pending";
         Singleton<AssetBundles>.Instance.DownloadAssetBundle(GameParameters.Instance.AssetBundlesList.Find(b => b.Name == "dances"), (info, error) => downloadError = error);
         Assert.True(Engine.RunUntil(() => downloadError != "pending"));
         Assert.Null(downloadError);
+        GameParameters.Instance.User.SelectedDance = danceInfo;
+        GameParameters.Instance.User.SelectedDifficulty = Dance.Difficulty.Easy;
+        return GameParameters.Instance.User;
+    }
 
+    // The dance scene, its stage, and its copy of the dance.
+    DanceScene LoadDanceScene(out Camera camera)
+    {
         Application.LoadLevel("DanceScene");
         Engine.Frame();
         DanceScene scene = Object.FindObjectOfType<DanceScene>();
-        Camera camera = BuildStage(scene);
+        camera = BuildStage(scene);
 
-        // The bundle's prefab stays behind once the scene has its copy of the dance.
+        // The bundle's prefab goes once the scene has its copy of the dance.
         Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<Dance>().Length == 2));
         Object.DestroyImmediate(prefab);
+        return scene;
+    }
+
+    [Fact]
+    public void ATappedDanceIsScoredRecordedSubmittedAndShownOnTheResults()
+    {
+        User user = SignInWithDance("ClubNight");
+        // The song selection's start: the battery taken and the result token handed out.
+        Result started = null;
+        typeof(GameConstants).Assembly.GetType("DanceDAL").GetMethod("StartDance")
+            .Invoke(null, new object[] { danceInfo.ID, Dance.Difficulty.Easy, (ServerCall.CompleteCallback)(r => started = r) });
+        Assert.True(Engine.RunUntil(() => started != null));
+        user.danceResultToken = started.GetData<DanceStartResultDTO>().danceResultToken;
+
+        DanceScene scene = LoadDanceScene(out Camera camera);
         Dance dance = Dance.ActiveDance;
         Button[] buttons = dance.GetComponentsInChildren<Button>(true);
 
@@ -153,11 +166,24 @@ public class DanceSceneTests : IDisposable
         Assert.Equal(scores.TotalScore.ToString(), results.FindChildWithName<UILabel>("lbl_total_score").text);
         // Perfect, good and late, plus the combo the perfect completes, pass all three thresholds.
         Assert.True(results.FindChildWithName<UISprite>("img_star_3").gameObject.activeSelf);
-        GameServer.DanceHighScores onServer = server.State.Users[user.ID].DanceScoresList.Find(s => s.SongID == clubNight.ID);
+        GameServer.DanceHighScores onServer = server.State.Users[user.ID].DanceScoresList.Find(s => s.SongID == danceInfo.ID);
         Assert.Equal(scores.TotalScore, onServer.EasyHighScore);
         Assert.Equal(3, onServer.EasyStars);
         // The robot danced each hit and shook at the miss, and the recorder kept that for the replay.
         ReplayDTO replay = scene.robotPartEvolutionViewController.danceReplayRecorder.GetReplayDTO;
         Assert.Equal(new[] { "dance_torso", "dance_torso", "dance_torso", "ERROR" }, replay.MovePlayList.Select(m => m.Name));
+    }
+
+    [Fact]
+    public void AFinishedTutorialDanceIsStoredAndTheNextTutorialLoads()
+    {
+        // The first song starts its tutorial dance, not yet completed, in its place.
+        User user = SignInWithDance("FirstSteps");
+        user.SelectedDance = GameParameters.Instance.GameInfo.Dances.Find(d => d.StartsTutorial == danceInfo.ID);
+        LoadDanceScene(out _);
+
+        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "DanceSceneLoadingScene"));
+        Assert.Contains(danceInfo.ID, server.State.Users[user.ID].CompletedTutorialDances);
+        Assert.Equal(danceInfo.ContinuesDance, user.SelectedDance.ID);
     }
 }
