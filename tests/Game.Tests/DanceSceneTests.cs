@@ -1,5 +1,5 @@
-// J7/J8: a dance in the dance scene, tapped through the device stand-in, scored, recorded for the
-// replay, submitted and shown on the results.
+// J7/J8/J15: a dance in the dance scene, tapped through the device stand-in, scored, recorded,
+// submitted, shown on the results and replayed to share; J9: a tutorial dance.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -89,6 +89,11 @@ public class DanceSceneTests : IDisposable
             vertices = new[] { new Vector2(-1f, -1f), new Vector2(1f, -1f), new Vector2(1f, 1f), new Vector2(-1f, 1f) }
         });
         tapRegion.gameObject.SetActive(true);
+
+        // The stage's cameras for the replay, and the end panel, on from the start as its Start
+        // hides its children.
+        new GameObject("MovingCameras").AddComponent<MovingCameras>();
+        scene.robotPartEvolutionViewController.endResultViewController.gameObject.SetActive(true);
         return camera;
     }
 
@@ -172,6 +177,20 @@ public class DanceSceneTests : IDisposable
         // The robot danced each hit and shook at the miss, and the recorder kept that for the replay.
         ReplayDTO replay = scene.robotPartEvolutionViewController.danceReplayRecorder.GetReplayDTO;
         Assert.Equal(new[] { "dance_torso", "dance_torso", "dance_torso", "ERROR" }, replay.MovePlayList.Select(m => m.Name));
+
+        // On past the parts' evolution to the end panel, which replays the dance to share it.
+        Assert.True(Engine.Tap("btn_tap_to_continue"));
+        Engine.Run(1f);
+        Assert.True(Engine.Tap("btn_continue"));
+        Engine.Run(1f);
+        Assert.True(dance.audio.isPlaying);
+        Kamcord.Calls.Clear();
+        // The share button is looked up by name, so the blank scene makes it without the
+        // InteractableElement a tap goes through; it gets the one the scene's button carries.
+        EndResultViewController end = scene.robotPartEvolutionViewController.endResultViewController;
+        end.FindChildWithName("btn_share").AddComponent<FENRIREX.InteractableElement>();
+        Assert.True(Engine.Tap("btn_share"));
+        Assert.Equal(new[] { "ShowView" }, Kamcord.Calls);
     }
 
     [Fact]
