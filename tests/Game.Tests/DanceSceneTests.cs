@@ -23,7 +23,8 @@ public class DanceSceneTests : IDisposable
         HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + server.Port);
         // A dance is a prefab in a bundle, content that isn't here: the asset server lists a bundle
         // and the game opening it finds the least dance, built in code.
-        server.State.AddBundle("dances", new byte[] { 1 });
+        server.State.AddBundle("Dance_ClubNight", new byte[] { 1 });
+        server.State.AddBundle("Dance_FirstSteps", new byte[] { 2 });
         AssetBundle.CreateFromBytes = bytes => DanceBundle();
     }
 
@@ -36,7 +37,7 @@ public class DanceSceneTests : IDisposable
     AssetBundle DanceBundle()
     {
         var bundle = new AssetBundle();
-        bundle.mainAsset = new TextAsset { text = "{ \"Name\": \"dances\", \"ObjectsList\": [\"" + danceInfo.AssetIdentifier + "\"] }" };
+        bundle.mainAsset = new TextAsset { text = "{ \"Name\": \"" + danceInfo.AssetBundle + "\", \"ObjectsList\": [\"" + danceInfo.AssetIdentifier + "\"] }" };
         // A prefab is no scene object; kept across the loads until the scene has its copy.
         prefab = BuildDance(danceInfo);
         Object.DontDestroyOnLoad(prefab);
@@ -107,7 +108,7 @@ public class DanceSceneTests : IDisposable
         danceInfo = GameParameters.Instance.GameInfo.Dances.Find(d => d.AssetIdentifier == assetIdentifier);
 
         string downloadError = "pending";
-        Singleton<AssetBundles>.Instance.DownloadAssetBundle(GameParameters.Instance.AssetBundlesList.Find(b => b.Name == "dances"), (info, error) => downloadError = error);
+        Singleton<AssetBundles>.Instance.DownloadAssetBundle(GameParameters.Instance.AssetBundlesList.Find(b => b.Name == danceInfo.AssetBundle), (info, error) => downloadError = error);
         Assert.True(Engine.RunUntil(() => downloadError != "pending"));
         Assert.Null(downloadError);
         GameParameters.Instance.User.SelectedDance = danceInfo;
