@@ -117,4 +117,18 @@ public class BattleListTests : MenuPlayer
         Assert.True(Engine.RunUntil(() => accepted != null) && accepted.Success);
         return battleId;
     }
+
+    [Fact]
+    public void InvitingFriendsUpgradesTheAccountWithFacebookAndTellsWhenItIsCancelled()
+    {
+        SignIn(NewUser("Ada"));
+        OpenMainMenu(MenuPanelController.MenuPanel.Battle);
+        Assert.True(Engine.Tap("btn_new_battle"));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("btn_invite") != null));
+        Engine.Run(0.1f);
+
+        Assert.True(Engine.Tap("btn_invite"));
+        Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<UILabel>().Any(l => l.text == "Could not upgrade your account with facebook.")));
+        Assert.Equal("ixdalor", GameParameters.Instance.User.accountType);
+    }
 }
