@@ -57,6 +57,8 @@ public class RobotAssemblyViewController : ViewController
 	{
 		ownedPartsViewController.OmSelectionUpdate -= OnPartSelected;
 		ownedPartsViewController.ClearList();
+		// The list may be the junkyard's too, which lists every spare part.
+		ownedPartsViewController.filter = GarageFilter.None;
 		ownedPartsViewController.gameObject.SetActive(false);
 		switchRobotViewController.ShowSwitchButtons();
 	}
