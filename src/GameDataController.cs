@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Legacy holder of the game data lookups.
 /// </summary>
