@@ -62,11 +62,7 @@ public class BattleListTests : MenuPlayer
         GameServer.UserRecord player = NewUser("Ada"), friend = NewUser("Bob");
         SignIn(player);
         PlayerPrefs.SetInt("songSelectionTutorialDone", 1);
-        MainMenuViewController menu = OpenMainMenu(MenuPanelController.MenuPanel.Battle);
-        // The UI camera the carousels measure their cells with.
-        Transform camera = new GameObject("UI Camera").AddComponent<Camera>().transform;
-        menu.songSelectionViewController.transform.parent = camera;
-        menu.battleViewController.battleOpponentsViewController.transform.parent = camera;
+        OpenMainMenu(MenuPanelController.MenuPanel.Battle);
 
         // The opponents come from the server's friends, the song from the song selection.
         Assert.True(Engine.Tap("btn_new_battle"));
