@@ -1,0 +1,130 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The battle list of the main menu against the server stand-in, with a friend who has challenged
+// the player.
+public class BattleListTests : MenuPlayer
+{
+    void ChallengedBy(GameServer.UserRecord friend, GameServer.UserRecord player, string danceId)
+    {
+        SignIn(friend);
+        Result challenge = null;
+        BattleDAL.RequestFriendsMatch(0, player.ID, danceId, 1, r => challenge = r);
+        Assert.True(Engine.RunUntil(() => challenge != null) && challenge.Success);
+        SignIn(player);
+        OpenMainMenu(MenuPanelController.MenuPanel.Battle);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("lbl_cell_battle_title") != null && Label("lbl_cell_battle_title") == friend.Name));
+    }
+
+    [Fact]
+    public void AnAcceptedChallengeIsListedAsThePlayersTurnAndOpensTheBattleScene()
+    {
+        GameServer.UserRecord player = NewUser("Ada");
+        ChallengedBy(NewUser("Bob"), player, "2");
+        Assert.Equal("Challenged", Label("lbl_cell_typ"));
+        Assert.Null(GameObject.Find("btn_play"));
+
+        Assert.True(Engine.Tap("btn_accept"));
+        GameServer.BattleRecord battle = Server.State.Battles.Values.Single();
+        Assert.True(Engine.RunUntil(() => battle.State == "Started" && GameObject.Find("btn_play") != null));
+        Assert.Equal("Your turn", Label("lbl_cell_typ"));
+
+        // The song is not downloaded yet: once confirmed, it downloads while the battle loads.
+        Assert.True(Engine.Tap("btn_play"));
+        Assert.True(Engine.RunUntil(() => Engine.Tap("btn_yes")));
+        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "BattleSceneLoadingScene"));
+        Assert.True(GameParameters.Instance.User.DownloadDanceWhileLoading);
+        Battle current = GameParameters.Instance.CurrentBattle;
+        Assert.Equal(battle.Id, current.BattleID);
+        Assert.NotNull(current.playerReplay);
+        Assert.NotNull(current.opponentReplay);
+        Assert.Equal(Dance.Difficulty.Medium, GameParameters.Instance.User.SelectedDifficulty);
+    }
+
+    [Fact]
+    public void ARejectedChallengeReachesTheServerAndLeavesOnlyDelete()
+    {
+        ChallengedBy(NewUser("Bob"), NewUser("Ada"), "3");
+
+        Assert.True(Engine.Tap("btn_reject"));
+        GameServer.BattleRecord battle = Server.State.Battles.Values.Single();
+        Assert.True(Engine.RunUntil(() => battle.State == "Rejected" && GameObject.Find("btn_delete") != null));
+        Assert.Null(GameObject.Find("btn_accept"));
+
+        Assert.True(Engine.Tap("btn_delete"));
+        Assert.True(Engine.RunUntil(() => battle.State == "Deleted"));
+    }
+
+    [Fact]
+    public void ChallengingAFriendFromTheOpponentsScreenListsTheNewBattle()
+    {
+        GameServer.UserRecord player = NewUser("Ada"), friend = NewUser("Bob");
+        SignIn(player);
+        PlayerPrefs.SetInt("songSelectionTutorialDone", 1);
+        OpenMainMenu(MenuPanelController.MenuPanel.Battle);
+
+        // The opponents come from the server's friends, the song from the song selection.
+        Assert.True(Engine.Tap("btn_new_battle"));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("lbl_opponent_selected_title") != null && Label("lbl_opponent_selected_title") == "Bob"));
+        Engine.Run(0.1f);
+        Assert.True(Engine.Tap("btn_challenge"));
+        Assert.True(Engine.RunUntil(() => GameParameters.Instance.User.SelectedDance != null));
+        Engine.Run(0.1f);
+        Assert.True(Engine.Tap("btn_challenge"));
+
+        Assert.True(Engine.RunUntil(() => GameObject.Find("lbl_cell_battle_title") != null && Label("lbl_cell_battle_title") == "Bob"));
+        Assert.Equal("Waiting", Label("lbl_cell_typ"));
+        GameServer.BattleRecord battle = Server.State.Battles.Values.Single();
+        Assert.Equal(friend.ID, battle.CurrentPlayerID);
+        Assert.Equal(GameParameters.Instance.User.SelectedDance.ID.ToString(), battle.DanceID);
+    }
+
+    [Fact]
+    public void AfterABattleTheNextBattleOnThePlayersTurnOpens()
+    {
+        GameServer.UserRecord player = NewUser("Ada");
+        string played = Accepted(NewUser("Bob"), player), next = Accepted(NewUser("Cy"), player);
+
+        var finished = (BattleFinishedViewController)Engine.CreateBlank(typeof(BattleFinishedViewController), false);
+        // The next-battle button as the scene file holds it: a sprite with a collider that taps.
+        finished.FindChildWithName("btn_next_battle").AddComponent<BoxCollider>();
+        finished.FindChildWithName("btn_next_battle").AddComponent<FENRIREX.InteractableElement>();
+        finished.Show(new Battle(new BattleDTO { Id = played }));
+        Assert.True(Engine.RunUntil(() => finished.FindChildWithName<UISprite>("btn_next_battle").collider.enabled));
+
+        Assert.True(Engine.Tap("btn_next_battle"));
+        Assert.True(Engine.RunUntil(() => Engine.Tap("btn_yes")));
+        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "BattleSceneLoadingScene"));
+        Assert.Equal(next, GameParameters.Instance.CurrentBattle.BattleID);
+    }
+
+    // A friend's challenge, accepted by the player, who is then signed in.
+    string Accepted(GameServer.UserRecord friend, GameServer.UserRecord player)
+    {
+        SignIn(friend);
+        Result challenge = null;
+        BattleDAL.RequestFriendsMatch(0, player.ID, "2", 0, r => challenge = r);
+        Assert.True(Engine.RunUntil(() => challenge != null) && challenge.Success);
+        string battleId = challenge.GetData<BattleDTO>().Id;
+        SignIn(player);
+        Result accepted = null;
+        BattleDAL.BattleAccepted(0, battleId, r => accepted = r);
+        Assert.True(Engine.RunUntil(() => accepted != null) && accepted.Success);
+        return battleId;
+    }
+
+    [Fact]
+    public void InvitingFriendsUpgradesTheAccountWithFacebookAndTellsWhenItIsCancelled()
+    {
+        SignIn(NewUser("Ada"));
+        OpenMainMenu(MenuPanelController.MenuPanel.Battle);
+        Assert.True(Engine.Tap("btn_new_battle"));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("btn_invite") != null));
+        Engine.Run(0.1f);
+
+        Assert.True(Engine.Tap("btn_invite"));
+        Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<UILabel>().Any(l => l.text == "Could not upgrade your account with facebook.")));
+        Assert.Equal("ixdalor", GameParameters.Instance.User.accountType);
+    }
+}
