@@ -87,9 +87,8 @@ public class BattleListTests : MenuPlayer
         string played = Accepted(NewUser("Bob"), player), next = Accepted(NewUser("Cy"), player);
 
         var finished = (BattleFinishedViewController)Engine.CreateBlank(typeof(BattleFinishedViewController), false);
-        // The next-battle button as the scene file holds it: a sprite with a collider that taps.
+        // The next-battle button as the scene file holds it: a sprite with a collider.
         finished.FindChildWithName("btn_next_battle").AddComponent<BoxCollider>();
-        finished.FindChildWithName("btn_next_battle").AddComponent<FENRIREX.InteractableElement>();
         finished.Show(new Battle(new BattleDTO { Id = played }));
         Assert.True(Engine.RunUntil(() => finished.FindChildWithName<UISprite>("btn_next_battle").collider.enabled));
 
