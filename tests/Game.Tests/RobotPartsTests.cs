@@ -45,7 +45,7 @@ public class RobotPartsTests : MenuPlayer
         Assert.Equal(goldHead, GameParameters.Instance.User.RobotConfigurations[0].Head.GUID);
 
         Assert.True(Engine.Tap("btn_back"));
-        Assert.True(Engine.RunUntil(() => player.RobotConfigurations[0].HeadGUID == goldHead && menu.gameObject.activeSelf));
+        Assert.True(Engine.RunUntil(() => { lock (Server.State) return player.RobotConfigurations[0].HeadGUID == goldHead && menu.gameObject.activeSelf; }));
     }
 
     [Fact]
