@@ -24,10 +24,11 @@ namespace GameServer
                 .Skip(index * size).Take(size).ToList();
         }
 
-        // The high scores of the user's friends (every other player, as User/GetFriends has it).
+        // The high scores of the user's friends (every other player, as User/GetFriends has it) and
+        // the user's own, which the client marks IsLocalUser.
         public static object GetFriendSongScores(Call c)
         {
-            var friends = c.State.Users.Values.Where(u => u != c.User).Select(u => new JObject
+            var friends = c.State.Users.Values.Select(u => new JObject
             {
                 ["FriendId"] = u.ID,
                 ["FacebookID"] = u.FacebookId ?? "",

@@ -1,4 +1,4 @@
-// The dance's rules: the hit windows of a beat button and the freestyle move chain.
+// The dance's rules: the hit windows of a beat button, the affinity bonus and the freestyle move chain.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,6 +18,47 @@ public class DanceTests
         Assert.Equal(Button.HitState.Early, button.GetHitState(-0.3f));
         Assert.Equal(Button.HitState.Late, button.GetHitState(0.4f));
         Assert.Equal(Button.HitState.Miss, button.GetHitState(-0.41f));
+    }
+
+    // A good hit of 100 in a region of the robot's body scores its magnetism: the part's affinity
+    // bonus (0.1 for every catalogue part) when its set suits the song, plus the set's bonus (0.1
+    // for the maid set) when all five parts are of one set.
+    [Fact]
+    public void AHitOnAPartSuitingTheSongGetsItsBonusAndAFullSetAlsoTheSetBonus()
+    {
+        using var player = new MenuPlayer();
+        GameServer.UserRecord record = player.NewUser("Dancer");
+        Assert.Equal(20, Magnetism(player, record, RegionType.Torso));
+
+        // The head of the construction set (street songs only) breaks the set.
+        record.RobotConfigurations[0].HeadGUID = player.Server.State.AddPart(record, "CONSTRUCTION_HEAD").GUID;
+        Assert.Equal(10, Magnetism(player, record, RegionType.Torso));
+        Assert.Equal(0, Magnetism(player, record, RegionType.Head));
+    }
+
+    // The magnetism DanceScores gives a hit in the region on the club song (ClubNight).
+    static int Magnetism(MenuPlayer player, GameServer.UserRecord record, RegionType region)
+    {
+        player.SignIn(record);
+        var tapRegion = new GameObject("TapRegion").AddComponent<TapRegion>();
+        tapRegion.tapRegionPolygons.Add(new TapRegion.TapRegionPolygon
+        {
+            tapRegionType = region,
+            vertices = new[] { new Vector2(0f, 0f), new Vector2(10f, 0f), new Vector2(10f, 10f), new Vector2(0f, 10f) }
+        });
+        DanceScores scores = new GameObject("DanceScores").AddComponent<DanceScores>();
+        Engine.Frame();
+        scores.SetScoreSettings(tapRegion, GameParameters.Instance.GameInfo.Dances.Find(d => d.AssetIdentifier == "ClubNight"), Dance.Difficulty.Easy);
+        var buttonObject = new GameObject("Button");
+        buttonObject.AddComponent<UISprite>();
+        Button button = buttonObject.AddComponent<Button>();
+        NotificationCenter.PostNotification(ButtonInput.NotificationButtonHit, button, new Hashtable
+        {
+            { "button", button }, { "hitState", (int)Button.HitState.Good }, { "scoreValue", 100 }, { "screenPosition", new Vector3(5f, 5f, 0f) }
+        });
+        Object.Destroy(scores.gameObject);
+        Assert.Equal(100 + scores.PhaseMagnetismScore, scores.DanceScore);
+        return scores.PhaseMagnetismScore;
     }
 
     [Fact]
