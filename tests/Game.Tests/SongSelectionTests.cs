@@ -5,19 +5,16 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class SongSelectionTests : System.IDisposable
+public class SongSelectionTests : MenuPlayer
 {
-    readonly MenuPlayer player = new MenuPlayer();
     readonly GameServer.UserRecord record;
     User user;
 
     public SongSelectionTests()
     {
-        record = player.NewUser("Dancer");
-        player.Server.State.AddBundle("Dance_ClubNight", AssetBundleTests.Bundle("Dance_ClubNight", "ClubNight.prefab"));
+        record = NewUser("Dancer");
+        Server.State.AddBundle("Dance_ClubNight", AssetBundleTests.Bundle("Dance_ClubNight", "ClubNight.prefab"));
     }
-
-    public void Dispose() => player.Dispose();
 
     static DanceInfoDTO Dance(string assetIdentifier) => GameParameters.Instance.GameInfo.Dances.Find(d => d.AssetIdentifier == assetIdentifier);
 
@@ -25,8 +22,8 @@ public class SongSelectionTests : System.IDisposable
     // on medium last time; the song selection's tutorial already seen.
     void SignIn(string assetIdentifier)
     {
-        player.SignIn(record);
-        GameParameters.Instance.AssetBundlesList = JsonUtil.FromJson<List<AssetBundleDTO>>(player.Server.State.BundleList().ToString());
+        SignIn(record);
+        GameParameters.Instance.AssetBundlesList = JsonUtil.FromJson<List<AssetBundleDTO>>(Server.State.BundleList().ToString());
         user = GameParameters.Instance.User;
         user.SelectedDance = Dance(assetIdentifier);
         user.SelectedDifficulty = global::Dance.Difficulty.Medium;
@@ -42,11 +39,12 @@ public class SongSelectionTests : System.IDisposable
     }
 
     // The main menu's solo button opens the song selection, with what its prefab holds beyond the
-    // blank scene: the difficulty buttons' sprites, 300-wide cells in a list whose first cell sits where the selection is read
-    // (260, 603 on screen), the widgets it finds by names it builds, and the robot's highlight curve.
+    // blank scene: the difficulty buttons' sprites, 300-wide cells in a list whose first cell sits
+    // where the selection is read (260, 603 on screen), the widgets it finds by names it builds or
+    // passes to its helpers, and the robot's highlight curve.
     static SongSelectionViewController OpenSongSelection()
     {
-        SongSelectionViewController songs = MenuPlayer.OpenMainMenu(MenuPanelController.MenuPanel.Main).songSelectionViewController;
+        SongSelectionViewController songs = OpenMainMenu(MenuPanelController.MenuPanel.Main).songSelectionViewController;
         songs.cellPrefab.width = songs.cellPrefab.height = 300f;
         songs.FindChildWithName<FENRIREX.ListView>("tbl_select_dance").transform.localPosition = new Vector3(260f - 640f, 603f - 360f, 0f);
         foreach (string difficulty in new[] { "easy", "medium", "hard" })
@@ -95,9 +93,12 @@ public class SongSelectionTests : System.IDisposable
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "DanceSceneLoadingScene"));
         Assert.Equal(global::Dance.Difficulty.Easy, user.SelectedDifficulty);
         Assert.Equal(battery - dance.BatteryCost, user.BatteryCharge);
-        Assert.Equal(user.BatteryCharge, record.BatteryCharge);
-        Assert.Equal(record.Dance.Token, user.danceResultToken);
-        Assert.Equal(new[] { dance.ID, 0 }, new[] { record.Dance.DanceId, record.Dance.Difficulty });
+        lock (Server.State)
+        {
+            Assert.Equal(user.BatteryCharge, record.BatteryCharge);
+            Assert.Equal(record.Dance.Token, user.danceResultToken);
+            Assert.Equal(new[] { dance.ID, 0 }, new[] { record.Dance.DanceId, record.Dance.Difficulty });
+        }
     }
 
     [Fact]
@@ -119,7 +120,8 @@ public class SongSelectionTests : System.IDisposable
         Assert.Contains("ONE TIME DANCE DOWNLOAD", seen);
         Assert.Contains(seen, text => text.StartsWith("PROGRESS... "));
         Assert.True(Singleton<AssetBundles>.Instance.IsAssetBundleDownloaded("Dance_ClubNight"));
-        Assert.Equal(record.Dance.Token, user.danceResultToken);
+        lock (Server.State)
+            Assert.Equal(record.Dance.Token, user.danceResultToken);
     }
 
     [Fact]
@@ -132,7 +134,8 @@ public class SongSelectionTests : System.IDisposable
 
         Assert.True(Engine.Tap("btn_play"));
         Assert.True(Engine.RunUntil(() => songs.batteryPopupViewController.gameObject.activeSelf));
-        Assert.Equal(1, record.BatteryCharge);
+        lock (Server.State)
+            Assert.Equal(1, record.BatteryCharge);
         Assert.True(Engine.Tap("btn_use"));
         Assert.Equal("BATTERIES", songs.storeViewController.scrollToCategory);
         Engine.Run(1f);
@@ -153,7 +156,7 @@ public class SongSelectionTests : System.IDisposable
     [Fact]
     public void FriendsScoresOnTheSongShowBestFirst()
     {
-        GameServer.UserRecord friend = player.NewUser("Friend");
+        GameServer.UserRecord friend = NewUser("Friend");
         friend.DanceScoresList.Add(new GameServer.DanceHighScores { SongID = 2, EasyHighScore = 1500 });
         record.DanceScoresList.Add(new GameServer.DanceHighScores { SongID = 2, EasyHighScore = 900 });
         SignIn("ClubNight");
