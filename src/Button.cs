@@ -53,10 +53,10 @@ public class Button : TimelineElement
 	}
 
 	#region Inherited and Overrides
-	protected override void Start()
+	// Awake rather than Start: a battle turn starts the song at a later section, where a button
+	// shows as soon as it is switched on, before it would have started.
+	void Awake()
 	{
-		base.Start();
-
 		buttonMaterials = FindObjectOfType<ButtonMaterials>();
 
 		// The ring is drawn in the button's own space.

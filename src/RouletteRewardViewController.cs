@@ -35,6 +35,32 @@ public class RouletteRewardViewController : FENRIREX.ViewController
 	private List<Texture> flashIconTextures = new List<Texture>();
 	
 	/// <summary>
+	/// Finds its parts and loads the flash icons, as BattleRewardViewController, the wheel it
+	/// replaces, does.
+	/// </summary>
+	IEnumerator Start()
+	{
+		pinkButton = FindChildWithName<UIPanel>("btn_tap");
+		rewardPopup = FindChildWithName<UIPanel>("reward_popup");
+		continueButton = FindChildWithName<UISprite>("btn_continue");
+		rewardMessageLabel = FindChildWithName<UILabel>("ShowContents_Label");
+		tapMessageLabel = FindChildWithName<UILabel>("TapToStop_Label");
+		rewardNameLabel = FindChildWithName<UILabel>("RewardName_Label");
+		rewardTypeLabel = FindChildWithName<UILabel>("RewardType_Label");
+		rewardTexture = FindChildWithName<UITexture>("Reward_Texture");
+		continueButton.gameObject.SetActive(false);
+		
+		List<string> flashIcons = new List<string>(){"flash_icon_arm1", "flash_icon_arm2", "flash_icon_arm3", "flash_icon_arm4", "flash_icon_body1", "flash_icon_body2", "Complete_CoreParts", "Complete_ArmParts", 
+													 "Complete_BodyParts", "Complete_SpecialParts"}; 
+		foreach(string icon in flashIcons)
+		{
+			yield return Singleton<AssetBundles>.Instance.LoadAsset(icon, "Icons/", true, (asset) => {
+				flashIconTextures.Add(asset as Texture);
+			});
+		}
+	}
+	
+	/// <summary>
 	/// The message key follows animateRoulette, won when animating and lost otherwise. If no
 	/// message has that key, both labels keep their current text.
 	/// </summary>

@@ -98,21 +98,6 @@ public class BattleListTests : MenuPlayer
         Assert.Equal(next, GameParameters.Instance.CurrentBattle.BattleID);
     }
 
-    // A friend's challenge, accepted by the player, who is then signed in.
-    string Accepted(GameServer.UserRecord friend, GameServer.UserRecord player)
-    {
-        SignIn(friend);
-        Result challenge = null;
-        BattleDAL.RequestFriendsMatch(0, player.ID, "2", 0, r => challenge = r);
-        Assert.True(Engine.RunUntil(() => challenge != null) && challenge.Success);
-        string battleId = challenge.GetData<BattleDTO>().Id;
-        SignIn(player);
-        Result accepted = null;
-        BattleDAL.BattleAccepted(0, battleId, r => accepted = r);
-        Assert.True(Engine.RunUntil(() => accepted != null) && accepted.Success);
-        return battleId;
-    }
-
     [Fact]
     public void InvitingFriendsUpgradesTheAccountWithFacebookAndTellsWhenItIsCancelled()
     {

@@ -11,91 +11,20 @@ using Object = UnityEngine.Object;
 
 public class DanceSceneTests : IDisposable
 {
-    static readonly int NGUI = LayerMask.NameToLayer("NGUI");
-
     readonly GameServer.Server server = GameServer.Server.Start();
-    readonly Func<byte[], AssetBundle> createFromBytes = AssetBundle.CreateFromBytes;
-    GameObject prefab;
+    readonly DanceContent content;
     DanceInfoDTO danceInfo;
 
     public DanceSceneTests()
     {
         HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + server.Port);
-        // A dance is a prefab in a bundle, content that isn't here: the asset server lists a bundle
-        // and the game opening it finds the least dance, built in code.
-        server.State.AddBundle("Dance_ClubNight", new byte[] { 1 });
-        server.State.AddBundle("Dance_FirstSteps", new byte[] { 2 });
-        AssetBundle.CreateFromBytes = bytes => DanceBundle();
+        content = new DanceContent(server.State);
     }
 
     public void Dispose()
     {
-        AssetBundle.CreateFromBytes = createFromBytes;
+        content.Dispose();
         server.Dispose();
-    }
-
-    AssetBundle DanceBundle()
-    {
-        var bundle = new AssetBundle();
-        bundle.mainAsset = new TextAsset { text = "{ \"Name\": \"" + danceInfo.AssetBundle + "\", \"ObjectsList\": [\"" + danceInfo.AssetIdentifier + "\"] }" };
-        // A prefab is no scene object; kept across the loads until the scene has its copy.
-        prefab = BuildDance(danceInfo);
-        Object.DontDestroyOnLoad(prefab);
-        bundle.objects[danceInfo.AssetIdentifier] = prefab;
-        return bundle;
-    }
-
-    // Four tap buttons in the easy bar at beats (sixteenths) 64, 96, 128 and 160: 2, 3, 4 and 5 s
-    // at 120 bpm, apart on screen. The song lasts 6 s.
-    static GameObject BuildDance(DanceInfoDTO danceInfo)
-    {
-        var root = new GameObject(danceInfo.AssetIdentifier);
-        root.AddComponent<AudioSource>().clip = new AudioClip { length = 6f };
-        Dance dance = root.AddComponent<Dance>();
-        dance.isTutorial = danceInfo.Genre == "TUTORIAL";
-        TimelineBar bar = dance.CreateNewTimeline(TimelineBarType.ButtonsEasy);
-        bar.gameObject.SetActive(false);
-        for (int i = 0; i < 4; i++)
-        {
-            var button = new GameObject("Button" + i) { layer = NGUI };
-            button.transform.parent = bar.transform;
-            button.transform.localPosition = new Vector3(i % 2 == 0 ? -0.6f : 0.6f, i < 2 ? 0.3f : -0.3f, 0f);
-            button.AddComponent<UISprite>();
-            button.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 1f);
-            button.AddComponent<Button>().SetInitialTiming(64 + 32 * i, 16);
-        }
-        return root;
-    }
-
-    // What the scene file and its stage hold: the GUI camera, the particles and materials of the
-    // buttons, and the robot's body on screen as the tap regions.
-    static Camera BuildStage(DanceScene scene)
-    {
-        var cameraObject = new GameObject("GUICamera") { layer = NGUI };
-        cameraObject.transform.position = new Vector3(0f, 0f, -10f);
-        Camera camera = cameraObject.AddComponent<Camera>();
-        cameraObject.AddComponent<UICamera>();
-
-        var particles = new GameObject("ButtonParticles").AddComponent<ButtonParticles>();
-        particles.missEmitter = new GameObject("MissEmitter").AddComponent<ParticleSystem>();
-        var tapEmitter = new GameObject("TapEmitter").AddComponent<ParticleSystem>();
-        particles.particleEmitters.Add(new ButtonParticles.ButtonParticleEmitter { buttonType = Button.ButtonType.Tap, particleSystem = tapEmitter, magnatizedParticleSystem = tapEmitter });
-        new GameObject("ButtonMaterials").AddComponent<ButtonMaterials>();
-
-        scene.inputRecognizer.gameObject.SetActive(true);
-        TapRegion tapRegion = scene.inputRecognizer.tapRegion;
-        tapRegion.tapRegionPolygons.Add(new TapRegion.TapRegionPolygon
-        {
-            tapRegionType = RegionType.Torso,
-            vertices = new[] { new Vector2(-1f, -1f), new Vector2(1f, -1f), new Vector2(1f, 1f), new Vector2(-1f, 1f) }
-        });
-        tapRegion.gameObject.SetActive(true);
-
-        // The stage's cameras for the replay, and the end panel, on from the start as its Start
-        // hides its children.
-        new GameObject("MovingCameras").AddComponent<MovingCameras>();
-        scene.robotPartEvolutionViewController.endResultViewController.gameObject.SetActive(true);
-        return camera;
     }
 
     // Signed in, with the dance the scene will play downloaded, as the dance loading screen makes
@@ -105,7 +34,7 @@ public class DanceSceneTests : IDisposable
         TestEngine.Start();
         Engine.LoadFirstScene("LoginScene");
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MainMenu"));
-        danceInfo = GameParameters.Instance.GameInfo.Dances.Find(d => d.AssetIdentifier == assetIdentifier);
+        danceInfo = content.Info = GameParameters.Instance.GameInfo.Dances.Find(d => d.AssetIdentifier == assetIdentifier);
 
         string downloadError = "pending";
         Singleton<AssetBundles>.Instance.DownloadAssetBundle(GameParameters.Instance.AssetBundlesList.Find(b => b.Name == danceInfo.AssetBundle), (info, error) => downloadError = error);
@@ -122,11 +51,13 @@ public class DanceSceneTests : IDisposable
         Application.LoadLevel("DanceScene");
         Engine.Frame();
         DanceScene scene = Object.FindObjectOfType<DanceScene>();
-        camera = BuildStage(scene);
+        camera = DanceContent.BuildStage(scene.inputRecognizer);
+        // The end panel, on from the start as its Start hides its children.
+        scene.robotPartEvolutionViewController.endResultViewController.gameObject.SetActive(true);
 
         // The bundle's prefab goes once the scene has its copy of the dance.
         Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<Dance>().Length == 2));
-        Object.DestroyImmediate(prefab);
+        Object.DestroyImmediate(content.Prefab);
         return scene;
     }
 
@@ -153,13 +84,7 @@ public class DanceSceneTests : IDisposable
         // On the beat, 0.15 s late, 0.3 s late; the last button is never tapped.
         float[] lateBy = { 0f, 0.15f, 0.3f };
         for (int i = 0; i < lateBy.Length; i++)
-        {
-            float tapTime = 2f + i + lateBy[i] - Time.deltaTime;
-            Assert.True(Engine.RunUntil(() => dance.AudioTime >= tapTime));
-            Vector3 point = camera.WorldToScreenPoint(buttons[i].transform.position);
-            Engine.SetTouches(new Touch { fingerId = i, position = new Vector2(point.x, point.y), phase = TouchPhase.Began });
-            Engine.Frame();
-        }
+            DanceContent.Tap(camera, dance, buttons[i], lateBy[i], i);
 
         GameResultsViewController results = scene.gameResultsViewController;
         Assert.True(Engine.RunUntil(() => results.gameObject.activeSelf));

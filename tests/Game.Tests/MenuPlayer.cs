@@ -15,7 +15,7 @@ public class MenuPlayer : System.IDisposable
         TestEngine.Start();
     }
 
-    public void Dispose() => Server.Dispose();
+    public virtual void Dispose() => Server.Dispose();
 
     public GameServer.UserRecord NewUser(string name) => Server.State.CreateUser(name, name);
 
@@ -35,6 +35,21 @@ public class MenuPlayer : System.IDisposable
         player.UpdateUserData();
         Assert.True(Engine.RunUntil(() => updated));
         player.OnUserUpdate -= done;
+    }
+
+    // A friend's challenge, accepted by the player, who is then signed in.
+    public string Accepted(GameServer.UserRecord friend, GameServer.UserRecord player)
+    {
+        SignIn(friend);
+        Result challenge = null;
+        BattleDAL.RequestFriendsMatch(0, player.ID, "2", 0, r => challenge = r);
+        Assert.True(Engine.RunUntil(() => challenge != null) && challenge.Success);
+        string battleId = challenge.GetData<BattleDTO>().Id;
+        SignIn(player);
+        Result accepted = null;
+        BattleDAL.BattleAccepted(0, battleId, r => accepted = r);
+        Assert.True(Engine.RunUntil(() => accepted != null) && accepted.Success);
+        return battleId;
     }
 
     // The main menu scene opening the given panel, as a screen that returns to the menu opens it.

@@ -1,0 +1,127 @@
+// J13: a battle turn in the battle scene, opened from the battle list, on the least dance with an
+// interlude between its two sections (3.5 s), tapped through the device stand-in; the friend's
+// turns go to the server through the DAL.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class BattleSceneTests : MenuPlayer
+{
+    readonly DanceContent content;
+
+    public BattleSceneTests()
+    {
+        content = new DanceContent(Server.State, 112);
+    }
+
+    public override void Dispose()
+    {
+        content.Dispose();
+        base.Dispose();
+    }
+
+    // The battle's song downloaded, then the battle opened from the list into the battle scene with
+    // what its scene file holds: the stage, the spawn points and the HUD, interlude and results on.
+    (BattleScene scene, Camera camera, Dance dance) OpenBattle()
+    {
+        content.Info = GameParameters.Instance.GameInfo.Dances.Find(d => d.AssetIdentifier == "ClubNight");
+        Result bundles = null;
+        GameInfoDAL.GetAssetBundleInfo(r => bundles = r);
+        Assert.True(Engine.RunUntil(() => bundles != null));
+        GameParameters.Instance.AssetBundlesList = bundles.GetData<List<AssetBundleDTO>>();
+        string downloadError = "pending";
+        Singleton<AssetBundles>.Instance.DownloadAssetBundle(GameParameters.Instance.AssetBundlesList.Find(b => b.Name == content.Info.AssetBundle), (info, error) => downloadError = error);
+        Assert.True(Engine.RunUntil(() => downloadError != "pending") && downloadError == null);
+
+        OpenMainMenu(MenuPanelController.MenuPanel.Battle);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("btn_play") != null));
+        Assert.True(Engine.Tap("btn_play"));
+        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "BattleScene"));
+
+        BattleScene scene = Object.FindObjectOfType<BattleScene>();
+        Camera camera = DanceContent.BuildStage(scene.inputRecognizer);
+        var spawnpoints = new GameObject("Spawnpoints");
+        new GameObject("RobotSpawnpoint").transform.parent = spawnpoints.transform;
+        new GameObject("OpponentRobotSpawnpoint").transform.parent = spawnpoints.transform;
+        BattleHUDViewController hud = scene.battleHUDViewController;
+        hud.gameObject.SetActive(true);
+        hud.FindChildWithName("btn_continue").transform.parent = hud.FindChildWithName<UIPanel>("PausePanel").transform;
+        // The end screen's buttons as the scene file holds them: sprites with colliders.
+        scene.battleFinishedViewController.FindChildWithName("btn_next_battle").AddComponent<BoxCollider>();
+        scene.battleFinishedViewController.FindChildWithName("btn_rematch").AddComponent<BoxCollider>();
+        scene.battleInterludeViewController.gameObject.SetActive(true);
+        scene.battleResultsViewController.gameObject.SetActive(true);
+        // The results' score labels, whose names the code puts together from a side and a score.
+        foreach (string side in new[] { "player", "opponent" })
+            foreach (string score in new[] { "perfect_amount", "perfect_score", "good_amount", "good_score", "bad_amount", "bad_score", "miss_amount", "special_dance_score", "freestyle_score", "combo_score", "magnetism_score", "total_score" })
+                new GameObject("lbl_" + side + "_" + score).AddComponent<UILabel>().transform.parent = scene.battleResultsViewController.transform;
+        scene.battleResultInterlude.gameObject.SetActive(true);
+        scene.rouletteRewardViewController.gameObject.SetActive(true);
+        scene.battleResultInterlude.resultMovingCamera.gameObject.SetActive(true);
+
+        Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<Dance>().Length == 2));
+        Object.DestroyImmediate(content.Prefab);
+        return (scene, camera, Dance.ActiveDance);
+    }
+
+    [Fact]
+    public void ASubmittedTurnPassesTheTurnToTheOpponent()
+    {
+        GameServer.UserRecord player = NewUser("Ada"), friend = NewUser("Bob");
+        GameServer.BattleRecord battle = Server.State.Battles[Accepted(friend, player)];
+        var (scene, camera, dance) = OpenBattle();
+        Assert.Equal("PlayerRobot", scene.playerRobotController.name);
+        Assert.Equal("OpponentRobot", scene.opponentRobotController.name);
+
+        // The first turn is the first section; its interlude offers the submit button.
+        DanceContent.Tap(camera, dance, dance.GetComponentsInChildren<Button>(true)[0], 0f, 0);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("btn_submit_turn") != null) && Engine.Tap("btn_submit_turn"));
+        Assert.True(Engine.RunUntil(() => battle.CurrentPlayerID == friend.ID));
+        Assert.Equal(1, battle.TurnCount);
+        Assert.True(battle.Player(player.ID).TotalScore > 0);
+    }
+
+    // Zero scores for each of the player's sections, sent as the battle scene sends a turn.
+    void SubmitTurn(GameServer.UserRecord user, string battleId, int sections)
+    {
+        SignIn(user);
+        var scores = Enumerable.Range(0, sections).Select(i => new BattleTurnScoresDTO()).ToList();
+        Result submitted = null;
+        BattleDAL.SubmitTurn(battleId, scores, null, r => submitted = r);
+        Assert.True(Engine.RunUntil(() => submitted != null) && submitted.Success);
+    }
+
+    [Fact]
+    public void TheLastTurnGivesAWinnerAPrizeAndTheWinsAndLosses()
+    {
+        GameServer.UserRecord player = NewUser("Ada"), friend = NewUser("Bob");
+        string battleId = Accepted(friend, player);
+        GameServer.BattleRecord battle = Server.State.Battles[battleId];
+        // The player danced the first section, the friend both; the player's last turn is the
+        // second section, from its interlude on.
+        SubmitTurn(player, battleId, 1);
+        SubmitTurn(friend, battleId, 2);
+        SignIn(player);
+        var (scene, camera, dance) = OpenBattle();
+
+        DanceContent.Tap(camera, dance, dance.GetComponentsInChildren<Button>(true)[2], 0f, 0);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("btn_tap_to_continue") != null) && Engine.Tap("btn_tap_to_continue"));
+        // The result sent, the player's record against the friend counts the win.
+        Assert.True(Engine.RunUntil(() => GameParameters.Instance.User.OpponentScores.Any(o => o.OpponentUserId == friend.ID)));
+        Assert.Equal(1, GameParameters.Instance.User.OpponentScores.Single(o => o.OpponentUserId == friend.ID).Wins);
+        Assert.Equal("Finished", battle.State);
+        GameServer.BattlePlayer winner = battle.Player(player.ID);
+        Assert.True(winner.IsWinner);
+        Assert.Single(winner.BattlePrizesIds);
+        Assert.True(winner.PrizedAwarded);
+        Assert.Equal(1, friend.OpponentScores.Single(o => o.OpponentUserId == player.ID).Losses);
+
+        // The won prize spins on the roulette until tapped, then the battle's end screen opens.
+        Engine.Run(1f);
+        Assert.True(Engine.Tap("btn_tap"));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("btn_continue") != null) && Engine.Tap("btn_continue"));
+        Assert.True(scene.battleFinishedViewController.gameObject.activeSelf);
+    }
+}
