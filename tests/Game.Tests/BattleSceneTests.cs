@@ -78,9 +78,13 @@ public class BattleSceneTests : MenuPlayer
         // The first turn is the first section; its interlude offers the submit button.
         DanceContent.Tap(camera, dance, dance.GetComponentsInChildren<Button>(true)[0], 0f, 0);
         Assert.True(Engine.RunUntil(() => GameObject.Find("btn_submit_turn") != null) && Engine.Tap("btn_submit_turn"));
-        Assert.True(Engine.RunUntil(() => battle.CurrentPlayerID == friend.ID));
+        // Sent, the turn is the friend's, and the battle's end screen opens.
+        Assert.True(Engine.RunUntil(() => scene.battleFinishedViewController.gameObject.activeSelf));
+        Assert.Equal(friend.ID, battle.CurrentPlayerID);
         Assert.Equal(1, battle.TurnCount);
         Assert.True(battle.Player(player.ID).TotalScore > 0);
+        // The robot's recorded dance goes with the turn, for the friend to dance against.
+        Assert.Equal("dance_torso", (string)Server.State.Replays[battle.Player(player.ID).ReplayID]["MovePlayList"][0]["Name"]);
     }
 
     // Zero scores for each of the player's sections, sent as the battle scene sends a turn.
