@@ -32,6 +32,8 @@ static class Program
         // The game's URLs stay as written; the proxy setting points them at the server stand-in on this machine.
         var server = GameServer.Server.Start();
         System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:" + server.Port);
+        // A friend who has the app is another user of the server stand-in.
+        lock (server.State) server.State.CreateUser("Robo Friend", "friend-device");
 
         var commands = new BlockingCollection<string>();
         new Thread(() =>
