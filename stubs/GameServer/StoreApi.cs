@@ -16,14 +16,16 @@ namespace GameServer
             return dated[start] != null && (DateTime)dated[start] <= now && now <= (DateTime)dated[end];
         }
 
-        private static JArray ActivePools(State state)
+        // The tutorial pool is listed only to the player the tutorial gave it to.
+        private static JArray ActivePools(State state, UserRecord user)
         {
-            return new JArray(state.Catalogue.List("GachaPools").Where(p => Running(state, p, "StartDate", "EndDate")));
+            return new JArray(state.Catalogue.List("GachaPools").Where(p => Running(state, p, "StartDate", "EndDate")
+                && ((string)p["PoolIdentifier"] != "1-TUTORIAL" || user.Tags.Contains(State.TutorialAwardTag))));
         }
 
         public static object GetGacha(Call c)
         {
-            return new JObject { ["gachaPools"] = ActivePools(c.State), ["receivedParts"] = null };
+            return new JObject { ["gachaPools"] = ActivePools(c.State, c.User), ["receivedParts"] = null };
         }
 
         // Each ticket after the first costs StepPrice more and raises the chance of a new part.
@@ -47,7 +49,7 @@ namespace GameServer
             if ((string)pool["Currency"] == "premium" && price > 0)
                 return c.State.NewTransaction(c.User, "gacha " + poolId + " x" + tickets, price, user => c.State.Draw(user, pool, tickets));
             c.State.Pay(c.User, price);
-            return new JObject { ["gachaPools"] = ActivePools(c.State), ["receivedParts"] = Json.Token(c.State.Draw(c.User, pool, tickets)) };
+            return new JObject { ["gachaPools"] = ActivePools(c.State, c.User), ["receivedParts"] = Json.Token(c.State.Draw(c.User, pool, tickets)) };
         }
 
         private static int Cost(State state, JObject item, string currency)

@@ -27,6 +27,7 @@ namespace UnityEngine
         static readonly List<(string name, bool additive, AsyncOperation op)> loads = new List<(string, bool, AsyncOperation)>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static readonly HashSet<Type> building = new HashSet<Type>();
+        static readonly Dictionary<Type, HashSet<FieldInfo>> madeByOwnCode = new Dictionary<Type, HashSet<FieldInfo>>();
         static int frameCount;
         const BindingFlags Declared = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly;
 
@@ -456,7 +457,7 @@ namespace UnityEngine
             var type = c.GetType();
             foreach (var f in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (f.IsInitOnly || f.GetValue(c) != null || f.FieldType.IsAbstract) continue;
+                if (f.IsInitOnly || f.GetValue(c) != null || f.FieldType.IsAbstract || MadeByOwnCode(f.DeclaringType).Contains(f)) continue;
                 if (f.FieldType == typeof(GameObject)) f.SetValue(c, Child(c.go, f.Name, null).gameObject);
                 else if (typeof(Component).IsAssignableFrom(f.FieldType))
                     f.SetValue(c, IsGame(f.FieldType)
@@ -487,6 +488,34 @@ namespace UnityEngine
             go.transform.parentTransform = parent.transform;
             parent.transform.children.Add(go.transform);
             return type == null ? go.transform : Blank(go, type);
+        }
+
+        // Public fields the type declares empty (`= null`) and then fills itself (a spinner it creates): the editor
+        // left them empty.
+        static HashSet<FieldInfo> MadeByOwnCode(Type type)
+        {
+            if (madeByOwnCode.TryGetValue(type, out var made)) return made;
+            var emptied = new HashSet<FieldInfo>();
+            made = new HashSet<FieldInfo>();
+            foreach (var t in new[] { type }.Concat(type.GetNestedTypes(BindingFlags.NonPublic | BindingFlags.Public)))
+                foreach (var m in t.GetMethods(Declared).Cast<MethodBase>().Concat(t.GetConstructors(Declared)))
+                {
+                    var il = m.GetMethodBody()?.GetILAsByteArray();
+                    for (int i = 1; il != null && i + 5 <= il.Length; i++)
+                    {
+                        if (il[i] != 0x7D) continue;
+                        try
+                        {
+                            var f = t.Module.ResolveField(BitConverter.ToInt32(il, i + 1), t.IsGenericType ? t.GetGenericArguments() : null, null);
+                            if (f.DeclaringType != type || !f.IsPublic) continue;
+                            if (m.IsConstructor && t == type && il[i - 1] == 0x14) emptied.Add(f);
+                            else if (!m.IsConstructor) made.Add(f);
+                        }
+                        catch (Exception) { }
+                    }
+                }
+            made.IntersectWith(emptied);
+            return madeByOwnCode[type] = made;
         }
 
         // The names a type's own code looks children up by: ldstr "x" followed at once by a call to
