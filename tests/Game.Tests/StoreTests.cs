@@ -131,6 +131,7 @@ public class StoreTests : MenuPlayer
         Assert.Equal(6, player.RobotParts.Count);
         Assert.Equal(700, player.currencyNutsAndBolts);
         GameServer.RobotPart drawn = player.RobotParts.Last();
+        Assert.Equal((string)Server.State.Catalogue.PartById(drawn.RobotPartInfoID)["Name"], Label("lbl_part_title"));
 
         Assert.True(Engine.Tap("btn_skip"));
         Engine.Run(0.5f);
