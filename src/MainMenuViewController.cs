@@ -20,6 +20,7 @@ public class MainMenuViewController : FENRIREX.ViewController
 	public JunkyardViewController junkyardViewController;
 	public RobotAssemblyViewController robotAssemblyViewController;
 	public SettingsViewController settingsViewController;
+	public TutorialFlowLoginBonusViewController tutorialFlowLoginBonusViewController;
 
 	private UILabel menuTitleLabel;
 
@@ -62,7 +63,16 @@ public class MainMenuViewController : FENRIREX.ViewController
 			TransitionToViewController(junkyardViewController, false);
 			break;
 		default:
-			WillTransitionIn();
+			// The first visit of a login day claims the login bonus, which then comes back here.
+			if (Singleton<GameParameters>.Instance.User.isLoginBonusAvailable)
+			{
+				tutorialFlowLoginBonusViewController.loginBonusViewController.backViewController = this;
+				TransitionToViewController(tutorialFlowLoginBonusViewController, false);
+			}
+			else
+			{
+				WillTransitionIn();
+			}
 			break;
 		}
 

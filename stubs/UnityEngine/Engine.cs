@@ -472,6 +472,8 @@ namespace UnityEngine
                     parent = parent.FindChild(part) ?? Child(parent.gameObject, part, null).transform;
                 if (childType != null && parent.GetComponent(childType) == null) Blank(parent.gameObject, childType);
             }
+            foreach (var own in gameTypes.SelectMany(OwnComponents).Distinct().ToList())
+                if (c.go.GetComponent(own) == null) c.go.AddComponent(own);
             foreach (var m in gameTypes.SelectMany(t => t.GetMethods(Declared)).Where(m => m.Name.EndsWith("_OnClick") && m.Name.Length > 8))
             {
                 var element = m.Name.Substring(0, m.Name.Length - 8);
@@ -518,6 +520,26 @@ namespace UnityEngine
                 }
             }
             return found;
+        }
+
+        // The engine components a type's own code takes from its own object (this.GetComponent<T>()), as its prefab carries them.
+        static IEnumerable<Type> OwnComponents(Type type)
+        {
+            foreach (var m in type.GetMethods(Declared))
+            {
+                var il = m.GetMethodBody()?.GetILAsByteArray();
+                if (il == null) continue;
+                for (int i = 0; i + 6 <= il.Length; i++)
+                {
+                    if (il[i] != 0x02 || (il[i + 1] != 0x28 && il[i + 1] != 0x6F)) continue;
+                    MethodBase callee;
+                    try { callee = type.Module.ResolveMethod(BitConverter.ToInt32(il, i + 2), null, m.IsGenericMethod ? m.GetGenericArguments() : null); }
+                    catch (Exception) { continue; }
+                    if (callee.Name != "GetComponent" || !callee.IsGenericMethod) continue;
+                    var t = callee.GetGenericArguments()[0];
+                    if (t.Namespace == "UnityEngine" && !t.IsAbstract && typeof(Component).IsAssignableFrom(t) && t != typeof(Transform)) yield return t;
+                }
+            }
         }
 
         // The device stand-in taps the element as NGUI's UICamera does: SendMessage("OnClick").
