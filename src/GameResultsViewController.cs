@@ -47,6 +47,8 @@ public class GameResultsViewController : FENRIREX.ViewController
 		FindChildWithName<UISprite>("img_star_2").gameObject.SetActive(result.Stars >= 2);
 		FindChildWithName<UISprite>("img_star_3").gameObject.SetActive(result.Stars >= 3);
 		FindChildWithName("img_new_high_score").SetActive(result.NewHighScore);
+		// The rate-app popup asks only after a three-star dance.
+		Singleton<GameParameters>.Instance.User.LatestPerformanceStars = result.Stars;
 	}
 
 	private string BonusText(int score)

@@ -12,7 +12,7 @@ namespace UnityEngine
 
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
-            Calls.Add("ReportProgress");
+            Calls.Add("ReportProgress " + achievementID);
             if (callback != null) callback(false);
         }
 

@@ -5,7 +5,7 @@ using Xunit;
 public class LoginBonusTests : MenuPlayer
 {
     [Fact]
-    public void TheFirstLoginOfTheDayShowsAndPaysTheBonusThenGoesBack()
+    public void TheFirstVisitOfTheMenuOnALoginDayShowsAndPaysTheBonusThenGoesBack()
     {
         GameServer.UserRecord player = NewUser("Ada");
         player.NewLoginBonus = true;
@@ -13,18 +13,17 @@ public class LoginBonusTests : MenuPlayer
         player.AmountMilestoneLogins = 5;
         SignIn(player);
 
-        var back = (FENRIREX.ViewController)Engine.CreateBlank(typeof(RobotAssemblyWelcomePopupViewController), true);
-        var flow = (TutorialFlowLoginBonusViewController)Engine.CreateBlank(typeof(TutorialFlowLoginBonusViewController), false);
-        flow.loginBonusViewController.backViewController = back;
-        back.TransitionToViewController(flow, false);
+        MainMenuViewController menu = OpenMainMenu(MenuPanelController.MenuPanel.Main);
 
         Assert.True(Engine.RunUntil(() => GameObject.Find("btn_continue") != null));
+        Assert.False(menu.gameObject.activeSelf);
         Assert.Equal("2", Label("lbl_day_amount"));
         // Day 2 pays 150 and the fifth login day's milestone 500.
         Assert.Equal(1650, player.currencyNutsAndBolts);
         Assert.False(GameParameters.Instance.User.isLoginBonusAvailable);
 
         Assert.True(Engine.Tap("btn_continue"));
-        Assert.True(Engine.RunUntil(() => back.gameObject.activeSelf && !flow.loginBonusViewController.gameObject.activeSelf));
+        Assert.True(Engine.RunUntil(() => menu.gameObject.activeSelf));
+        Assert.Equal("MAIN MENU", Label("lbl_menu_title"));
     }
 }
