@@ -26,4 +26,26 @@ public class LoginBonusTests : MenuPlayer
         Assert.True(Engine.RunUntil(() => menu.gameObject.activeSelf));
         Assert.Equal("MAIN MENU", Label("lbl_menu_title"));
     }
+
+    // The seventh day in a row and the thirtieth login day earn achievements: the first award tries the
+    // social sign-in, which the stand-in refuses, so social login is switched off and the next is reported directly.
+    [Fact]
+    public void TheSeventhDayInARowAndTheThirtiethLoginDayEarnAchievements()
+    {
+        GameServer.UserRecord player = NewUser("Ada");
+        player.NewLoginBonus = true;
+        player.ConsecutiveLogins = 7;
+        player.AmountMilestoneLogins = 30;
+        SignIn(player);
+        Social.Calls.Clear();
+        FlurryAndroid.Calls.Clear();
+
+        OpenMainMenu(MenuPanelController.MenuPanel.Main);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("btn_continue") != null));
+
+        Assert.Equal(new[] { "Authenticate", "ReportProgress CUMULATIVE_LOGIN_ACHIEVEMENT_ID" }, Social.Calls);
+        Assert.False(AchievementsUtil.IsSocialLoginEnabled());
+        Assert.Equal(new[] { "logEvent Consecutive login", "logEvent Social Login Start", "logEvent Social Platform Fialed", "logEvent Milestone Login" },
+            FlurryAndroid.Calls);
+    }
 }
