@@ -4,18 +4,27 @@ using Xunit;
 // The day's login bonus, claimed from the server stand-in and shown on the login bonus screens.
 public class LoginBonusTests : MenuPlayer
 {
-    [Fact]
-    public void TheFirstVisitOfTheMenuOnALoginDayShowsAndPaysTheBonusThenGoesBack()
+    // A player on a new login day, with the given streak and count of login days, opens the main menu
+    // and is shown the bonus up to its continue button.
+    GameServer.UserRecord ClaimLoginDay(int consecutiveLogins, int loginDays, out MainMenuViewController menu)
     {
         GameServer.UserRecord player = NewUser("Ada");
         player.NewLoginBonus = true;
-        player.ConsecutiveLogins = 2;
-        player.AmountMilestoneLogins = 5;
+        player.ConsecutiveLogins = consecutiveLogins;
+        player.AmountMilestoneLogins = loginDays;
         SignIn(player);
+        Social.Calls.Clear();
+        FlurryAndroid.Calls.Clear();
 
-        MainMenuViewController menu = OpenMainMenu(MenuPanelController.MenuPanel.Main);
-
+        menu = OpenMainMenu(MenuPanelController.MenuPanel.Main);
         Assert.True(Engine.RunUntil(() => GameObject.Find("btn_continue") != null));
+        return player;
+    }
+
+    [Fact]
+    public void TheFirstVisitOfTheMenuOnALoginDayShowsAndPaysTheBonusThenGoesBack()
+    {
+        GameServer.UserRecord player = ClaimLoginDay(2, 5, out MainMenuViewController menu);
         Assert.False(menu.gameObject.activeSelf);
         Assert.Equal("2", Label("lbl_day_amount"));
         // Day 2 pays 150 and the fifth login day's milestone 500.
@@ -32,17 +41,7 @@ public class LoginBonusTests : MenuPlayer
     [Fact]
     public void TheSeventhDayInARowAndTheThirtiethLoginDayEarnAchievements()
     {
-        GameServer.UserRecord player = NewUser("Ada");
-        player.NewLoginBonus = true;
-        player.ConsecutiveLogins = 7;
-        player.AmountMilestoneLogins = 30;
-        SignIn(player);
-        Social.Calls.Clear();
-        FlurryAndroid.Calls.Clear();
-
-        OpenMainMenu(MenuPanelController.MenuPanel.Main);
-        Assert.True(Engine.RunUntil(() => GameObject.Find("btn_continue") != null));
-
+        ClaimLoginDay(7, 30, out _);
         Assert.Equal(new[] { "Authenticate", "ReportProgress CUMULATIVE_LOGIN_ACHIEVEMENT_ID" }, Social.Calls);
         Assert.False(AchievementsUtil.IsSocialLoginEnabled());
         Assert.Equal(new[] { "logEvent Consecutive login", "logEvent Social Login Start", "logEvent Social Platform Fialed", "logEvent Milestone Login" },
