@@ -9,6 +9,7 @@ public class MainMenuTests
     {
         using var server = SplashLoadingTests.StartServer();
         MenuPanelController.SetMenuPanel(MenuPanelController.MenuPanel.MoreBatteries);
+        MainMenuViewController.currentActivePanel = null; // a static left by an earlier test
 
         Engine.LoadFirstScene("SplashScreen");
 
