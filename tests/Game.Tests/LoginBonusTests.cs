@@ -41,6 +41,8 @@ public class LoginBonusTests : MenuPlayer
     [Fact]
     public void TheSeventhDayInARowAndTheThirtiethLoginDayEarnAchievements()
     {
+        // The day's prize is a circuit board: a part's prize cell cycles its icons, which are art that isn't here.
+        Server.State.Catalogue.Root["ConsecutivePrizes"] = new Newtonsoft.Json.Linq.JArray("P3");
         ClaimLoginDay(7, 30, out _);
         Assert.Equal(new[] { "Authenticate", "ReportProgress CUMULATIVE_LOGIN_ACHIEVEMENT_ID" }, Social.Calls);
         Assert.False(AchievementsUtil.IsSocialLoginEnabled());

@@ -26,5 +26,8 @@ public static class TestEngine
         Engine.ScreenOn = false;
         Engine.Log = null;
         Engine.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
+        // A new start of the app: no message left for the login scene by an earlier test's failed call.
+        typeof(LoginScene).GetField("pendingErrorType", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+            .SetValue(null, LoginScene.LoginErrorType.None);
     }
 }
