@@ -309,7 +309,7 @@ public class AssemblyTutorialViewController : ViewController
 		confirmPopup.Show(partList);
 	}
 	
-	private GarageFilter GetGarageFilterForType(string partType)
+	internal static GarageFilter GetGarageFilterForType(string partType)
 	{
 		// Matching ignores case; any other type string maps to GarageFilter.None.
 		switch(partType.ToLower())

@@ -54,7 +54,7 @@ public class OwnedPartsViewController : ViewController
                     continue;
                 }
             }
-            else if (GetGarageFilterForType(info.Type) != filter)
+            else if (AssemblyTutorialViewController.GetGarageFilterForType(info.Type) != filter)
             {
                 continue;
             }
@@ -123,23 +123,5 @@ public class OwnedPartsViewController : ViewController
         {
             OmSelectionUpdate();
         }
-    }
-
-    private GarageFilter GetGarageFilterForType(string partType)
-    {
-        switch (partType.ToLower())
-        {
-        case "head":
-            return GarageFilter.Head;
-        case "torso":
-            return GarageFilter.Torso;
-        case "legs":
-            return GarageFilter.Legs;
-        case "arm_left":
-            return GarageFilter.LeftArms;
-        case "arm_right":
-            return GarageFilter.RightArms;
-        }
-        return GarageFilter.None;
     }
 }
