@@ -18,6 +18,8 @@ static class Program
         ("DanceSceneLoadingScene", "DanceLoadingScene"), ("DanceScene", "DanceScene"),
         ("BattleSceneLoadingScene", "BattleSceneLoadingScene"), ("BattleScene", "BattleScene"),
     };
+    // The views the menu scene shows beside its panels from the start: the robot and the store's filter bar.
+    static readonly string[] ShownFromStart = { "SwitchRobotViewController", "StoreFiltersViewController" };
 
     static void Main()
     {
@@ -25,6 +27,7 @@ static class Program
         foreach (var (scene, type) in SceneTable)
             if (game.GetType(type) is Type root) Engine.Scenes[scene] = root;
         Engine.ElementType = game.GetType("FENRIREX.InteractableElement");
+        Engine.ShownFromStart.UnionWith(ShownFromStart);
         Engine.Log = line => Console.Error.WriteLine(line);
         Engine.ScreenOn = true;
         Engine.Reset(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "RobotDanceGame"));

@@ -40,6 +40,7 @@ namespace Ixdalor
                 return;
             }
             Ixdalor.RaiseUIVisible(false);
+            Engine.Show("bank: closed, nothing bought");
             Destroy(gameObject);
         }
     }

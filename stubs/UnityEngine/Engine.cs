@@ -19,6 +19,8 @@ namespace UnityEngine
         public static Action<string> Log;
         public static readonly List<string> Errors = new List<string>();
         public static Type ElementType;
+        // The views a scene shows from the start (a robot view beside every menu panel): made blank, they start active.
+        public static readonly HashSet<string> ShownFromStart = new HashSet<string>();
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<(Object obj, float time)> destroyQueue = new List<(Object, float)>();
@@ -461,7 +463,7 @@ namespace UnityEngine
                 if (f.FieldType == typeof(GameObject)) f.SetValue(c, Child(c.go, f.Name, null).gameObject);
                 else if (typeof(Component).IsAssignableFrom(f.FieldType))
                     f.SetValue(c, IsGame(f.FieldType)
-                        ? FindAll(f.FieldType, true).FirstOrDefault() ?? CreateBlank(f.FieldType, false)
+                        ? FindAll(f.FieldType, true).FirstOrDefault() ?? CreateBlank(f.FieldType, ShownFromStart.Contains(f.FieldType.Name))
                         : Child(c.go, f.Name, f.FieldType));
             }
             var gameTypes = new List<Type>();
@@ -551,7 +553,8 @@ namespace UnityEngine
             return found;
         }
 
-        // The engine components a type's own code takes from its own object (this.GetComponent<T>()), as its prefab carries them.
+        // The engine components a type's own code takes from its own object (this.GetComponent<T>(), or InChildren from its
+        // model), as its prefab carries them.
         static IEnumerable<Type> OwnComponents(Type type)
         {
             foreach (var m in type.GetMethods(Declared))
@@ -564,14 +567,15 @@ namespace UnityEngine
                     MethodBase callee;
                     try { callee = type.Module.ResolveMethod(BitConverter.ToInt32(il, i + 2), null, m.IsGenericMethod ? m.GetGenericArguments() : null); }
                     catch (Exception) { continue; }
-                    if (callee.Name != "GetComponent" || !callee.IsGenericMethod) continue;
+                    if (callee.Name != "GetComponent" && callee.Name != "GetComponentInChildren" || !callee.IsGenericMethod) continue;
                     var t = callee.GetGenericArguments()[0];
                     if (t.Namespace == "UnityEngine" && !t.IsAbstract && typeof(Component).IsAssignableFrom(t) && t != typeof(Transform)) yield return t;
                 }
             }
         }
 
-        // The device stand-in taps the element as NGUI's UICamera does: SendMessage("OnClick").
+        // The device stand-in taps the element as NGUI's UICamera does: SendMessage("OnClick"). A list cell that takes
+        // the OnClick itself is tapped by its name too.
         public static bool Tap(string name)
         {
             foreach (var go in objects.Where(o => o.name == name && o.activeInHierarchy).ToList())
@@ -585,7 +589,10 @@ namespace UnityEngine
                     }
                 }
             }
-            return false;
+            var cell = objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy
+                && o.components.OfType<MonoBehaviour>().Any(b => b.GetType() != ElementType && FindMethod(b.GetType(), "OnClick", null) != null));
+            cell?.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+            return cell != null;
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for Unity's Resources: nothing is in the Resources folders here. A component type gives a blank
-// prefab carrying it; a texture, font, audio clip or text asset a blank one; anything else null.
+// prefab carrying it; a texture, font, audio clip or text asset a blank one; a particle effect (missing art) a blank
+// effect; anything else null.
 using System;
 using System.Collections.Generic;
 
@@ -22,6 +23,8 @@ namespace UnityEngine
                 made = new Texture2D(1, 1);
             else if (systemTypeInstance == typeof(Font) || systemTypeInstance == typeof(AudioClip) || systemTypeInstance == typeof(TextAsset))
                 made = (Object)Activator.CreateInstance(systemTypeInstance);
+            else if (path.StartsWith("Particles/"))
+                made = Engine.MakePrefab(typeof(ParticleSystem)).gameObject;
             if (made != null)
             {
                 made.name = path.Substring(path.LastIndexOf('/') + 1);

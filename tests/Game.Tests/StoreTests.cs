@@ -137,8 +137,8 @@ public class StoreTests : MenuPlayer
         Engine.Run(0.5f);
         Assert.True(Engine.Tap("btn_equip"));
         Assert.True(Engine.Tap("btn_continue"));
-        Assert.True(Engine.RunUntil(() => player.RobotConfigurations[0] is var robot
-            && new[] { robot.LegsGUID, robot.TorsoGUID, robot.ArmLeftGUID, robot.ArmRightGUID, robot.HeadGUID }.Contains(drawn.GUID)));
+        Assert.True(Engine.RunUntil(() => { lock (Server.State) return player.RobotConfigurations[0] is var robot
+            && new[] { robot.LegsGUID, robot.TorsoGUID, robot.ArmLeftGUID, robot.ArmRightGUID, robot.HeadGUID }.Contains(drawn.GUID); }));
     }
 
     [Fact]

@@ -15,6 +15,7 @@ public static class TestEngine
         ("DanceSceneLoadingScene", "DanceLoadingScene"), ("DanceScene", "DanceScene"),
         ("BattleSceneLoadingScene", "BattleSceneLoadingScene"), ("BattleScene", "BattleScene"),
     };
+    static readonly string[] ShownFromStart = { "SwitchRobotViewController", "StoreFiltersViewController" };
 
     public static void Start()
     {
@@ -23,6 +24,8 @@ public static class TestEngine
         foreach (var (scene, type) in SceneTable)
             if (game.GetType(type) is Type root) Engine.Scenes[scene] = root;
         Engine.ElementType = game.GetType("FENRIREX.InteractableElement");
+        Engine.ShownFromStart.Clear();
+        Engine.ShownFromStart.UnionWith(ShownFromStart);
         Engine.ScreenOn = false;
         Engine.Log = null;
         Engine.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
