@@ -35,9 +35,6 @@ public class RobotPartsTests : MenuPlayer
         SignIn(player);
 
         MainMenuViewController menu = OpenMainMenu(MenuPanelController.MenuPanel.Main);
-        // The robot the main menu shows, which a scene file would hold active.
-        menu.robotAssemblyViewController.switchRobotViewController.gameObject.SetActive(true);
-        Engine.Frame();
         Assert.True(Engine.Tap("btn_robot"));
         Engine.Run(0.1f);
         PartElement gold = Object.FindObjectsOfType<PartElement>().Single(p => p.PartTitle == "GOLD BOT");
@@ -46,6 +43,33 @@ public class RobotPartsTests : MenuPlayer
 
         Assert.True(Engine.Tap("btn_back"));
         Assert.True(Engine.RunUntil(() => { lock (Server.State) return player.RobotConfigurations[0].HeadGUID == goldHead && menu.gameObject.activeSelf; }));
+    }
+
+    [Fact]
+    public void ASecondRobotBoughtThroughTheBankIsSwitchedTo()
+    {
+        GameServer.UserRecord player = NewUser("Ada");
+        SignIn(player);
+        OpenMainMenu(MenuPanelController.MenuPanel.Main);
+        User user = GameParameters.Instance.User;
+
+        // The slot after the last robot is for sale.
+        Assert.True(Engine.Tap("btn_right_arrow"));
+        Assert.Equal("100", Label("lbl_amount"));
+        Assert.True(Engine.Tap("btn_tab_to_unlock"));
+        Engine.Run(0.4f);
+        // The test's own payment: the bank and the server both see it authorised.
+        Ixdalor.BankDebit.AuthorizeNextForTest();
+        Server.State.AuthorizeNewTransactions = true;
+        Assert.True(Engine.Tap("btn_buy_gears"));
+        Assert.True(Engine.RunUntil(() => user.RobotConfigurations.Count == 2));
+        Assert.Equal(1, user.SelectedRobot);
+        lock (Server.State) Assert.Equal(2, player.RobotConfigurations.Count);
+
+        Assert.True(Engine.Tap("btn_left_arrow"));
+        Assert.Equal(0, user.SelectedRobot);
+        Assert.True(Engine.Tap("btn_right_arrow"));
+        Assert.Equal(1, user.SelectedRobot);
     }
 
     [Fact]
