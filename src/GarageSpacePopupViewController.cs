@@ -21,37 +21,13 @@ public class GarageSpacePopupViewController : ViewController
 		this.gameObject.SetActive(true);
 
 		UIPanel panel = this.GetComponent<UIPanel>();
-		StartCoroutine(FadeRoutine(panel.alpha, 1.0f));
+		StartCoroutine(FadePanelRoutine(panel.alpha, 1.0f));
 	}
 
 	public void Hide()
 	{
 		var panel = GetComponent<UIPanel>();
-		StartCoroutine(FadeRoutine(panel.alpha, 0.0f));
-	}
-
-	private IEnumerator FadeRoutine(float from, float to)
-	{
-		float fadeTime = 0.0f;
-		float duration = 0.3f;
-
-		var panel = GetComponent<UIPanel>();
-		panel.alpha = from;
-
-		while(fadeTime < duration)
-		{
-			fadeTime += Time.deltaTime;
-			float progress = fadeTime / duration;
-			progress = progress * progress;
-			panel.alpha = Mathf.Lerp(from, to, progress);
-			yield return 0;
-		}
-
-		panel.alpha = to;
-		if(to <= 0.0f)
-		{
-			gameObject.SetActive(false);
-		}
+		StartCoroutine(FadePanelRoutine(panel.alpha, 0.0f));
 	}
 
 	private void btn_more_parts_OnClick()

@@ -32,39 +32,14 @@ public class RobotAssemblyConfirmPopupViewController : ViewController
 		gameObject.SetActive(true);
 
 		UIPanel panel = GetComponent<UIPanel>();
-		StartCoroutine(FadeRoutine(panel.alpha, 1f));
+		StartCoroutine(FadePanelRoutine(panel.alpha, 1f));
 	}
 
 	public void Hide()
 	{
 		isHiding = true;
 		UIPanel panel = GetComponent<UIPanel>();
-		StartCoroutine(FadeRoutine(panel.alpha, 0f));
-	}
-
-	private IEnumerator FadeRoutine(float from, float to)
-	{
-		float fadeTime = 0f;
-		float duration = 0.3f;
-
-		UIPanel panel = GetComponent<UIPanel>();
-		panel.alpha = from;
-
-		while (fadeTime < duration)
-		{
-			fadeTime += Time.deltaTime;
-			float progress = fadeTime / duration;
-			progress *= progress;
-			panel.alpha = Mathf.Lerp(from, to, progress);
-			yield return 0;
-		}
-
-		panel.alpha = to;
-
-		if (to <= 0)
-		{
-			gameObject.SetActive(false);
-		}
+		StartCoroutine(FadePanelRoutine(panel.alpha, 0f));
 	}
 
 	public void btn_no_OnClick()

@@ -31,32 +31,7 @@ namespace FENRIREX
 
         public T FindChildWithName<T>(string childName) where T : UnityEngine.Component
         {
-            return FindChildWithName<T>(transform, childName);
-        }
-
-        // Depth-first, as ViewController.FindChildWithName.
-        T FindChildWithName<T>(Transform parent, string childName) where T : UnityEngine.Component
-        {
-            foreach (Transform child in parent)
-            {
-                if (child.name == childName)
-                {
-                    T t = child.GetComponent<T>();
-                    if (t != null)
-                    {
-                        return t;
-                    }
-                }
-                else
-                {
-                    T t = FindChildWithName<T>(child, childName);
-                    if (t != null)
-                    {
-                        return t;
-                    }
-                }
-            }
-            return null;
+            return ViewController.FindChildWithName<T>(transform, childName);
         }
 
         #endregion

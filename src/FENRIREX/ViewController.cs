@@ -468,7 +468,7 @@ namespace FENRIREX
         }
 
 
-        T FindChildWithName<T>(Transform parent, string childName) where T : UnityEngine.Component
+        internal static T FindChildWithName<T>(Transform parent, string childName) where T : UnityEngine.Component
         {
             if (parent == null)
             {
@@ -497,6 +497,34 @@ namespace FENRIREX
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// The popups' eased 0.3 s fade of this screen's panel; a finished fade-out deactivates it.
+        /// </summary>
+        protected IEnumerator FadePanelRoutine(float from, float to)
+        {
+            float fadeTime = 0f;
+            float duration = 0.3f;
+
+            UIPanel panel = GetComponent<UIPanel>();
+            panel.alpha = from;
+
+            while (fadeTime < duration)
+            {
+                fadeTime += Time.deltaTime;
+                float progress = fadeTime / duration;
+                progress *= progress;
+                panel.alpha = Mathf.Lerp(from, to, progress);
+                yield return 0;
+            }
+
+            panel.alpha = to;
+
+            if (to <= 0)
+            {
+                gameObject.SetActive(false);
+            }
         }
 
         #endregion
