@@ -216,7 +216,7 @@ public class BattleFinishedViewController : FENRIREX.ViewController
 		}
 	}
 
-	bool IsSongDownloaded(DanceInfoDTO dance)
+	internal static bool IsSongDownloaded(DanceInfoDTO dance)
 	{
 		// The practice song is available without downloading (in case you don't have an internet connection)
 		if (dance.ID == 1)

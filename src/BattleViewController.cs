@@ -289,7 +289,7 @@ public class BattleViewController : FENRIREX.ViewController
 
 		AudioController.Play("StartDance");
 
-		if (IsSongDownloaded(dance))
+		if (BattleFinishedViewController.IsSongDownloaded(dance))
 		{
 			StartBattle(selectedBattle);
 			return;
@@ -313,18 +313,6 @@ public class BattleViewController : FENRIREX.ViewController
 				confirm.Hide();
 			}
 		);
-	}
-
-	bool IsSongDownloaded(DanceInfoDTO dance)
-	{
-		// The practice song is available without downloading (in case you don't have an internet connection)
-		if (dance.ID == 1)
-		{
-			return true;
-		}
-
-		AssetBundleDTO assetBundleDTO = Singleton<GameParameters>.Instance.AssetBundlesList.Find(a => a.Name == dance.AssetBundle);
-		return assetBundleDTO != null && Singleton<AssetBundles>.Instance.CanAssetBundleLoadedFromCache(assetBundleDTO);
 	}
 
 	void StartBattle(BattleDTO battleDTO)
