@@ -8,7 +8,7 @@ using System.IO;
 using System.Threading;
 using UnityEngine;
 
-static class Program
+public static class Program
 {
     // The scene table (DESIGN.md): scene name -> root behaviour, taken from the game when it is in the build.
     static readonly (string scene, string type)[] SceneTable =
@@ -21,13 +21,21 @@ static class Program
     // The views the menu scene shows beside its panels from the start: the robot and the store's filter bar.
     static readonly string[] ShownFromStart = { "SwitchRobotViewController", "StoreFiltersViewController" };
 
-    static void Main()
+    // The scenes as the game has them, for the player and the tests: the table, the tap target and the views shown from the start.
+    public static void SetUpScenes()
     {
         var game = typeof(GameConstants).Assembly;
+        Engine.Scenes.Clear();
         foreach (var (scene, type) in SceneTable)
             if (game.GetType(type) is Type root) Engine.Scenes[scene] = root;
         Engine.ElementType = game.GetType("FENRIREX.InteractableElement");
+        Engine.ShownFromStart.Clear();
         Engine.ShownFromStart.UnionWith(ShownFromStart);
+    }
+
+    static void Main()
+    {
+        SetUpScenes();
         Engine.Log = line => Console.Error.WriteLine(line);
         Engine.ScreenOn = true;
         Engine.Reset(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "RobotDanceGame"));
