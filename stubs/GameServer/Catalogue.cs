@@ -32,6 +32,15 @@ namespace GameServer
         public JObject Prize(string id) { return Find("PrizeItems", "ID", id); }
         public JObject Board(string id) { return Find("CircuitBoards", "ID", id); }
 
+        // The icons the game loads from "Icons/": the shop's, prizes' and login milestones' icons, and
+        // each part's and circuit board's.
+        public IEnumerable<string> IconNames()
+        {
+            return List("ShopItems").Concat(List("PrizeItems")).Concat(Root["LoginMilestones"].Cast<JObject>()).Select(o => (string)o["IconAssetIdentifier"])
+                .Concat(List("RobotParts").Select(p => p["AssetIdentifier"] + "_" + p["Type"] + "_icon"))
+                .Concat(List("CircuitBoards").Select(b => b["AssetIdentifier"] + "_icon")).Distinct();
+        }
+
         // The highest rank whose RequiredXP the XP reaches (GameInfoDTO.GetRankAtExperienceLevel).
         public JObject RankForXP(int xp)
         {

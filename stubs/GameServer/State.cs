@@ -2,6 +2,8 @@
 // it; the request handler holds its lock for every call.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography;
 using Newtonsoft.Json.Linq;
@@ -39,10 +41,39 @@ namespace GameServer
             Transactions[transactionId].Authorized = true;
         }
 
+        // The asset server's placeholders, made from the catalogue: the first download's blank icons
+        // (GameInfo's AssetBundles marks it) and each dance's bundle, with no dance in it.
+        public State()
+        {
+            AddBundle("Icons", Bundle("Icons", Catalogue.IconNames().Select(icon => icon + ".png")));
+            foreach (JObject dance in Catalogue.List("Dances"))
+                AddBundle("Dance_" + dance["AssetIdentifier"], Bundle("Dance_" + dance["AssetIdentifier"]));
+        }
+
         // Test hook: the asset server lists the bundle and serves its bytes.
         public void AddBundle(string name, byte[] bytes)
         {
             Bundles[name] = bytes;
+        }
+
+        // A bundle in the engine stand-in's format: a zip whose first entry is the AssetBundleMetaData
+        // JSON, then a blank picture (.png) or an empty text under each asset's name. The entries' fixed
+        // time keeps its MD5 from one start to the next.
+        public static byte[] Bundle(string name, IEnumerable<string> assets = null)
+        {
+            assets = assets ?? new string[0];
+            var meta = new JObject { ["Name"] = name, ["ObjectsList"] = new JArray(assets.Select(Path.GetFileNameWithoutExtension)) };
+            var stream = new MemoryStream();
+            using (var zip = new ZipArchive(stream, ZipArchiveMode.Create))
+                foreach (var (entry, bytes) in new[] { (name + "_meta.txt", System.Text.Encoding.UTF8.GetBytes(meta.ToString())) }
+                    .Concat(assets.Select(a => (a, a.EndsWith(".png") ? BlankPng : new byte[0]))))
+                {
+                    ZipArchiveEntry file = zip.CreateEntry(entry);
+                    file.LastWriteTime = new DateTimeOffset(2014, 1, 1, 0, 0, 0, TimeSpan.Zero);
+                    using (var writer = file.Open())
+                        writer.Write(bytes);
+                }
+            return stream.ToArray();
         }
 
         // A gears price waits for the bank as a transaction; grant runs when it is handled.

@@ -14,14 +14,14 @@ public sealed class DanceContent : IDisposable
     public GameObject Prefab;
     public DanceInfoDTO Info;
 
-    // The songs' bundles under the names DanceInfoDTO gives them; the dance has an interlude at each
-    // of the given beats.
+    // The songs' bundles under the names DanceInfoDTO gives them, one byte each (other bundles, the icons,
+    // open as the stand-in opens them); the dance has an interlude at each of the given beats.
     public DanceContent(GameServer.State server, params int[] interludes)
     {
         this.interludes = interludes;
         server.AddBundle("Dance_ClubNight", new byte[] { 1 });
         server.AddBundle("Dance_FirstSteps", new byte[] { 2 });
-        AssetBundle.CreateFromBytes = bytes => Bundle();
+        AssetBundle.CreateFromBytes = bytes => bytes.Length == 1 ? Bundle() : createFromBytes(bytes);
     }
 
     public void Dispose() => AssetBundle.CreateFromBytes = createFromBytes;

@@ -4,8 +4,8 @@ using Xunit;
 // The day's login bonus, claimed from the server stand-in and shown on the login bonus screens.
 public class LoginBonusTests : MenuPlayer
 {
-    // A player on a new login day, with the given streak and count of login days, opens the main menu
-    // and is shown the bonus up to its continue button.
+    // A player on a new login day, with the given streak and count of login days, goes through the splash
+    // (which downloads the icons) to the main menu and is shown the bonus up to its continue button.
     GameServer.UserRecord ClaimLoginDay(int consecutiveLogins, int loginDays, out MainMenuViewController menu)
     {
         GameServer.UserRecord player = NewUser("Ada");
@@ -13,10 +13,12 @@ public class LoginBonusTests : MenuPlayer
         player.ConsecutiveLogins = consecutiveLogins;
         player.AmountMilestoneLogins = loginDays;
         SignIn(player);
+
+        Engine.LoadFirstScene("SplashScreen");
+        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MainMenu"));
         Social.Calls.Clear();
         FlurryAndroid.Calls.Clear();
-
-        menu = OpenMainMenu(MenuPanelController.MenuPanel.Main);
+        menu = Object.FindObjectOfType<MainMenuViewController>();
         Assert.True(Engine.RunUntil(() => GameObject.Find("btn_continue") != null));
         return player;
     }
@@ -36,14 +38,17 @@ public class LoginBonusTests : MenuPlayer
         Assert.Equal("MAIN MENU", Label("lbl_menu_title"));
     }
 
-    // The seventh day in a row and the thirtieth login day earn achievements: the first award tries the
-    // social sign-in, which the stand-in refuses, so social login is switched off and the next is reported directly.
+    // The seventh day in a row gives a part, which its cell shows; it and the thirtieth login day earn achievements:
+    // the first award tries the social sign-in, which the stand-in refuses, so social login is switched off and the
+    // next is reported directly.
     [Fact]
-    public void TheSeventhDayInARowAndTheThirtiethLoginDayEarnAchievements()
+    public void TheSeventhDayInARowGivesAPartAndWithTheThirtiethLoginDayEarnsAchievements()
     {
-        // The day's prize is a circuit board: a part's prize cell cycles its icons, which are art that isn't here.
-        Server.State.Catalogue.Root["ConsecutivePrizes"] = new Newtonsoft.Json.Linq.JArray("P3");
-        ClaimLoginDay(7, 30, out _);
+        GameServer.UserRecord player = ClaimLoginDay(7, 30, out _);
+        Assert.Contains(player.RobotParts, part => part.RobotPartInfoID == 15);
+        ConsecutiveBonusListViewCell day7 = GameObject.Find("7").GetComponent<ConsecutiveBonusListViewCell>();
+        Assert.Equal("RobotGold_Prefab_head_icon", day7.IconTexture.name);
+        Assert.DoesNotContain(Engine.Errors, error => error.Contains("BonusViewController"));
         Assert.Equal(new[] { "Authenticate", "ReportProgress CUMULATIVE_LOGIN_ACHIEVEMENT_ID" }, Social.Calls);
         Assert.False(AchievementsUtil.IsSocialLoginEnabled());
         Assert.Equal(new[] { "logEvent Consecutive login", "logEvent Social Login Start", "logEvent Social Platform Fialed", "logEvent Milestone Login" },

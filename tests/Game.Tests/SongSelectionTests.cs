@@ -13,7 +13,7 @@ public class SongSelectionTests : MenuPlayer
     public SongSelectionTests()
     {
         record = NewUser("Dancer");
-        Server.State.AddBundle("Dance_ClubNight", AssetBundleTests.Bundle("Dance_ClubNight", "ClubNight.prefab"));
+        Server.State.AddBundle("Dance_ClubNight", GameServer.State.Bundle("Dance_ClubNight", new[] { "ClubNight.prefab" }));
     }
 
     static DanceInfoDTO Dance(string assetIdentifier) => GameParameters.Instance.GameInfo.Dances.Find(d => d.AssetIdentifier == assetIdentifier);

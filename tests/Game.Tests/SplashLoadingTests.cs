@@ -1,7 +1,8 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -17,12 +18,9 @@ public class SplashLoadingTests
     }
 
     [Fact]
-    public void SplashLoaderFillsGameParametersAndGoesOnToTheMainMenuLoadingScene()
+    public void SplashLoaderFillsGameParametersDownloadsTheFirstBundleAndOnlyChecksItAtTheNextStart()
     {
         using var server = StartServer();
-        server.State.AddBundle("Icons_Test", AssetBundleTests.Bundle("Icons_Test", "icon_test.png"));
-        server.State.AddBundle("Dance_Test", AssetBundleTests.Bundle("Dance_Test", "Dance_Test.txt"));
-        ((JArray)server.State.Catalogue.GameInfo["AssetBundles"]).Add(new JObject { ["Name"] = "Icons_Test", ["FirstDownload"] = true });
 
         Engine.LoadFirstScene("SplashScreen");
 
@@ -30,10 +28,21 @@ public class SplashLoadingTests
         GameParameters parameters = Singleton<GameParameters>.Instance;
         Assert.Equal(server.State.Catalogue.GameInfo["Dances"].Count(), parameters.GameInfo.Dances.Count);
         Assert.Equal(server.State.Catalogue.Root["Splash"].Count(), parameters.SplashScreensInfo.Count);
-        Assert.Equal(new[] { "Icons_Test", "Dance_Test" }, parameters.AssetBundlesList.Select(a => a.Name).OrderByDescending(n => n));
-        // Only the bundle marked for the first download is fetched; dances wait until they are played.
+        Assert.Equal(server.State.Bundles.Keys, parameters.AssetBundlesList.Select(a => a.Name));
+        // Only the icons, marked for the first download, are fetched; dances wait until they are played.
         AssetBundles assetBundles = Singleton<AssetBundles>.Instance;
-        Assert.True(assetBundles.IsAssetBundleDownloaded("Icons_Test"));
-        Assert.False(assetBundles.IsAssetBundleDownloaded("Dance_Test"));
+        Assert.True(assetBundles.IsAssetBundleDownloaded("Icons"));
+        Assert.False(assetBundles.IsAssetBundleDownloaded("Dance_ClubNight"));
+
+        // The next start, with the same data folder and a new server, finds the icons whole and keeps them.
+        string icons = Path.Combine(Application.persistentDataPath, "assetbundles", "Icons.unity3D");
+        DateTime downloaded = File.GetLastWriteTimeUtc(icons);
+        using var next = GameServer.Server.Start();
+        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + next.Port);
+        Engine.Reset(Application.persistentDataPath);
+        Engine.LoadFirstScene("SplashScreen");
+        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MainMenuLoadingScene"));
+        Assert.Equal(downloaded, File.GetLastWriteTimeUtc(icons));
+        Assert.Empty(Engine.Errors);
     }
 }
