@@ -41,8 +41,20 @@ namespace GameServer
         // Part level from the level rate table: the highest level whose total XP is reached.
         public int PartLevel(int xp)
         {
-            var rate = (JObject)GameInfo["RobotPartLevelRate"][(string)Root["Starter"]["LevelRate"]];
-            return rate.Properties().Where(p => (int)p.Value <= xp).Max(p => int.Parse(p.Name));
+            return LevelRate().Properties().Where(p => (int)p.Value <= xp).Max(p => int.Parse(p.Name));
         }
+
+        // A part whose XP reaches the level rate's top level turns into its MK2 part: the part of its
+        // set and slot that follows it in the catalogue. Null before that, and for an MK2 part.
+        public JObject EvolvedPart(int id, int xp)
+        {
+            JObject part = PartById(id);
+            if (xp < LevelRate().Properties().Max(p => (int)p.Value))
+                return null;
+            return List("RobotParts").SkipWhile(p => p != part).Skip(1)
+                .FirstOrDefault(p => (string)p["SetIdentifier"] == (string)part["SetIdentifier"] && (string)p["Type"] == (string)part["Type"]);
+        }
+
+        private JObject LevelRate() { return (JObject)GameInfo["RobotPartLevelRate"][(string)Root["Starter"]["LevelRate"]]; }
     }
 }

@@ -42,8 +42,9 @@ namespace GameServer
         }
 
         // Stars count the difficulty's thresholds reached. A dance with a star earns the
-        // difficulty's XP and nuts and bolts; the worn parts earn XP and lose WearAndTear
-        // durability either way; a first full-star result wins one of the dance's part prizes.
+        // difficulty's XP and nuts and bolts; the worn parts earn XP (and evolve at the level rate's
+        // top) and lose WearAndTear durability either way; a first full-star result wins one of the
+        // dance's part prizes.
         public static object SubmitDanceResult(Call c)
         {
             JObject dto = c.Obj("danceResult");
@@ -100,6 +101,9 @@ namespace GameServer
                 {
                     part.XP += (int)dance["RobotPartXP"][difficulty];
                     part.Level = state.Catalogue.PartLevel(part.XP);
+                    JObject evolved = state.Catalogue.EvolvedPart(part.RobotPartInfoID, part.XP);
+                    if (evolved != null)
+                        part.RobotPartInfoID = (int)evolved["ID"];
                     part.Durability = Math.Max(0, part.Durability - (int)dance["WearAndTear"]);
                     if (part.Durability == 0)
                         user.NumBustedRobotParts++;
