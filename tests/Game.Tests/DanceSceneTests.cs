@@ -61,16 +61,34 @@ public class DanceSceneTests : IDisposable
         return scene;
     }
 
-    [Fact]
-    public void ATappedDanceIsScoredRecordedSubmittedAndShownOnTheResults()
+    // The song selection's start: the battery taken and the result token handed out.
+    void StartDance(User user)
     {
-        User user = SignInWithDance("ClubNight");
-        // The song selection's start: the battery taken and the result token handed out.
         Result started = null;
         typeof(GameConstants).Assembly.GetType("DanceDAL").GetMethod("StartDance")
             .Invoke(null, new object[] { danceInfo.ID, Dance.Difficulty.Easy, (ServerCall.CompleteCallback)(r => started = r) });
         Assert.True(Engine.RunUntil(() => started != null));
         user.danceResultToken = started.GetData<DanceStartResultDTO>().danceResultToken;
+    }
+
+    // The device's player, made before the login finds it so that a test can set up its parts.
+    GameServer.UserRecord DevicePlayer() => server.State.CreateUser("Ada", "ixdalor:verifier-" + Ixdalor.People.DeviceUserId);
+
+    // The club song danced to its end with no tap, then on from its results to the parts' evolution.
+    RobotPartEvolutionViewController DancedToTheEvolution()
+    {
+        StartDance(SignInWithDance("ClubNight"));
+        DanceScene scene = LoadDanceScene(out _);
+        Assert.True(Engine.RunUntil(() => scene.gameResultsViewController.gameObject.activeSelf, 10));
+        Assert.True(Engine.Tap("btn_tap_to_continue"));
+        return scene.robotPartEvolutionViewController;
+    }
+
+    [Fact]
+    public void ATappedDanceIsScoredRecordedSubmittedAndShownOnTheResults()
+    {
+        User user = SignInWithDance("ClubNight");
+        StartDance(user);
 
         DanceScene scene = LoadDanceScene(out Camera camera);
         Dance dance = Dance.ActiveDance;
@@ -126,5 +144,25 @@ public class DanceSceneTests : IDisposable
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "DanceSceneLoadingScene"));
         Assert.Contains(danceInfo.ID, server.State.Users[user.ID].CompletedTutorialDances);
         Assert.Equal(danceInfo.ContinuesDance, user.SelectedDance.ID);
+    }
+
+    [Fact]
+    public void APartThatReachesTheTopLevelTurnsIntoItsMK2AndTheEvolutionScreenShowsItWithTheTip()
+    {
+        GameServer.UserRecord player = DevicePlayer();
+        GameServer.RobotPart arm = player.Part(player.RobotConfigurations[0].ArmLeftGUID);
+        // The easy dance's 30 XP takes the left arm to the level rate's top, 1000.
+        arm.XP = 970;
+        RobotPartEvolutionViewController evolution = DancedToTheEvolution();
+        // Achievements reported without the social sign-in, which the stand-in refuses.
+        AchievementsUtil.DisableSocialLogin();
+        Social.Calls.Clear();
+
+        Assert.True(Engine.RunUntil(() => GameObject.Find("lbl_alert_popup_title")?.GetComponent<UILabel>().text == "PART UPGRADED", 10));
+        Assert.StartsWith("Your left arm has earned enough XP to transform into a MK2 part.", MenuPlayer.Label("lbl_alert_popup_message"));
+        lock (server.State) Assert.Equal("MAID_ARM_LEFT_MK2", (string)server.State.Catalogue.PartById(arm.RobotPartInfoID)["DataKey"]);
+        Assert.True(evolution.FindChildWithName("left_arm_status").GetComponent<RobotPartStatus>().IsEvolved);
+        Assert.Equal(new Color(117f / 255f, 62f / 255f, 211f / 255f, 1f), evolution.FindChildWithName<UISprite>("img_point_left_arm").color);
+        Assert.Equal(new[] { "ReportProgress CgkI7qbqyJ8eEAIQCA" }, Social.Calls);
     }
 }
