@@ -146,6 +146,11 @@ public class DanceSceneTests : IDisposable
         Assert.Equal(danceInfo.ContinuesDance, user.SelectedDance.ID);
     }
 
+    static void WaitForTheTip(string title)
+    {
+        Assert.True(Engine.RunUntil(() => GameObject.Find("lbl_alert_popup_title")?.GetComponent<UILabel>().text == title, 10));
+    }
+
     [Fact]
     public void APartThatReachesTheTopLevelTurnsIntoItsMK2AndTheEvolutionScreenShowsItWithTheTip()
     {
@@ -158,11 +163,83 @@ public class DanceSceneTests : IDisposable
         AchievementsUtil.DisableSocialLogin();
         Social.Calls.Clear();
 
-        Assert.True(Engine.RunUntil(() => GameObject.Find("lbl_alert_popup_title")?.GetComponent<UILabel>().text == "PART UPGRADED", 10));
+        WaitForTheTip("PART UPGRADED");
         Assert.StartsWith("Your left arm has earned enough XP to transform into a MK2 part.", MenuPlayer.Label("lbl_alert_popup_message"));
         lock (server.State) Assert.Equal("MAID_ARM_LEFT_MK2", (string)server.State.Catalogue.PartById(arm.RobotPartInfoID)["DataKey"]);
         Assert.True(evolution.FindChildWithName("left_arm_status").GetComponent<RobotPartStatus>().IsEvolved);
         Assert.Equal(new Color(117f / 255f, 62f / 255f, 211f / 255f, 1f), evolution.FindChildWithName<UISprite>("img_point_left_arm").color);
         Assert.Equal(new[] { "ReportProgress CgkI7qbqyJ8eEAIQCA" }, Social.Calls);
+    }
+
+    // J21: the device's player, whose head (at the given XP) breaks in the dance and who owns one more part;
+    // past the PART BROKEN tip, the evolution screen's repair popup is opened on the head. Also the player's
+    // nuts and bolts then, and the robot on screen.
+    (GameServer.UserRecord, string, int, RobotPartEvolutionViewController, GameObject) RepairingAHeadBrokenInADance(int xp, string spareKey)
+    {
+        GameServer.UserRecord player = DevicePlayer();
+        GameServer.RobotPart head = player.Part(player.RobotConfigurations[0].HeadGUID);
+        // The dance's wear and tear, 10, uses it up.
+        head.Durability = 10;
+        head.XP = xp;
+        head.Level = server.State.Catalogue.PartLevel(xp);
+        string spare = server.State.AddPart(player, spareKey).GUID;
+        RobotPartEvolutionViewController evolution = DancedToTheEvolution();
+
+        WaitForTheTip("PART BROKEN");
+        Assert.True(Engine.Tap("btn_popup_ok"));
+        GameObject robot = GameObject.Find("PlayerRobot");
+        Assert.True(Engine.Tap("btn_head_repair"));
+        lock (server.State) return (player, spare, player.currencyNutsAndBolts, evolution, robot);
+    }
+
+    // What the evolution screen does once the repair succeeds: the head's panel shows the repaired head, and
+    // the robot is built again with the head whole.
+    static void AssertTheScreenShowsTheHeadRepaired(RobotPartEvolutionViewController evolution, GameObject robot)
+    {
+        RobotPartStatus panel = evolution.FindChildWithName("head_status").GetComponent<RobotPartStatus>();
+        RobotController rebuilt = null;
+        Assert.True(Engine.RunUntil(() => panel.robotPart.Durability == 100 && (rebuilt = GameObject.Find("PlayerRobot")?.GetComponent<RobotController>()) != null && rebuilt.gameObject != robot));
+        Assert.False(rebuilt.robot.configuration.Damaged[4]);
+    }
+
+    [Fact]
+    public void APartBrokenInADanceIsRepairedWithScrapAndNutsAndBoltsForTheRest()
+    {
+        var (player, scrap, nutsAndBolts, evolution, robot) = RepairingAHeadBrokenInADance(300, "MAID_LEGS");
+        Object.FindObjectsOfType<PartElement>().Single().SendMessage("OnClick");
+        // The maid head at level 3 needs 3 x 10, the scrap legs give 10, nuts and bolts the other 20.
+        Assert.Equal("20", MenuPlayer.Label("lbl_repair_nuts_and_bolts"));
+
+        Assert.True(Engine.Tap("btn_repair_scrap"));
+        AssertTheScreenShowsTheHeadRepaired(evolution, robot);
+        lock (server.State)
+        {
+            Assert.Equal(100, player.Part(player.RobotConfigurations[0].HeadGUID).Durability);
+            Assert.Equal(nutsAndBolts - 20, player.currencyNutsAndBolts);
+            Assert.DoesNotContain(player.RobotParts, p => p.GUID == scrap);
+        }
+    }
+
+    [Fact]
+    public void GearsForARepairGoThroughTheBankWhichRefusesAndADuplicateRepairs()
+    {
+        var (player, duplicate, nutsAndBolts, evolution, robot) = RepairingAHeadBrokenInADance(0, "MAID_HEAD");
+        Assert.True(Engine.Tap("btn_repair_gears"));
+        Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<SpinnerPopupViewController>().Length == 0));
+        lock (server.State)
+        {
+            Assert.False(server.State.Transactions.Values.Single().Settled);
+            Assert.Equal(0, player.Part(player.RobotConfigurations[0].HeadGUID).Durability);
+        }
+        Assert.True(GameObject.Find("PlayerRobot") == robot);
+
+        // The duplicate makes up the whole repair value, so no nuts and bolts are taken.
+        Assert.True(Engine.Tap("btn_repair_duplicate"));
+        AssertTheScreenShowsTheHeadRepaired(evolution, robot);
+        lock (server.State)
+        {
+            Assert.Equal(nutsAndBolts, player.currencyNutsAndBolts);
+            Assert.DoesNotContain(player.RobotParts, p => p.GUID == duplicate);
+        }
     }
 }

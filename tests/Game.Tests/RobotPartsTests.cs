@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Selling, assembling and repairing the player's parts against the server stand-in.
+// Selling and assembling the player's parts, and a second robot, against the server stand-in.
 public class RobotPartsTests : MenuPlayer
 {
     [Fact]
@@ -70,57 +70,5 @@ public class RobotPartsTests : MenuPlayer
         Assert.Equal(0, user.SelectedRobot);
         Assert.True(Engine.Tap("btn_right_arrow"));
         Assert.Equal(1, user.SelectedRobot);
-    }
-
-    RobotPartData repaired;
-
-    // A player whose head of the given level broke in a dance and who owns one more part, signed in, with the
-    // results screen's repair popup open on the head; repaired is set when a repair succeeds.
-    (GameServer.UserRecord, GameServer.RobotPart, string) RepairingABrokenHead(int level, string spareKey)
-    {
-        GameServer.UserRecord player = NewUser("Ada");
-        GameServer.RobotPart head = player.RobotParts.Single(p => p.GUID == player.RobotConfigurations[0].HeadGUID);
-        head.Durability = 0;
-        head.Level = level;
-        string spare = Server.State.AddPart(player, spareKey).GUID;
-        SignIn(player);
-
-        var evolution = (RobotPartEvolutionViewController)Engine.CreateBlank(typeof(RobotPartEvolutionViewController), true);
-        evolution.repairPopup.OnRepairSuccessfull += part => repaired = part;
-        Assert.True(Engine.Tap("btn_head_repair"));
-        return (player, head, spare);
-    }
-
-    [Fact]
-    public void ABrokenPartIsRepairedWithScrapAndNutsAndBoltsForTheRest()
-    {
-        var (player, head, scrap) = RepairingABrokenHead(3, "MAID_LEGS");
-        Object.FindObjectsOfType<PartElement>().Single().SendMessage("OnClick");
-        // The maid head at level 3 needs 3 x 10, the scrap legs give 10, nuts and bolts the other 20.
-        Assert.Equal("20", Label("lbl_repair_nuts_and_bolts"));
-
-        Assert.True(Engine.Tap("btn_repair_scrap"));
-        Assert.True(Engine.RunUntil(() => repaired != null));
-        Assert.Equal(100, repaired.robotPart.Durability);
-        Assert.Equal(980, player.currencyNutsAndBolts);
-        Assert.DoesNotContain(player.RobotParts, p => p.GUID == scrap);
-    }
-
-    [Fact]
-    public void GearsForARepairGoThroughTheBankWhichRefusesAndADuplicateRepairs()
-    {
-        var (player, head, duplicate) = RepairingABrokenHead(1, "MAID_HEAD");
-        Assert.True(Engine.Tap("btn_repair_gears"));
-        Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<SpinnerPopupViewController>().Length == 0));
-        lock (Server.State) Assert.False(Server.State.Transactions.Values.Single().Settled);
-        Assert.Equal(0, head.Durability);
-        Assert.Null(repaired);
-
-        // The duplicate makes up the whole repair value, so no nuts and bolts are taken.
-        Assert.True(Engine.Tap("btn_repair_duplicate"));
-        Assert.True(Engine.RunUntil(() => repaired != null));
-        Assert.Equal(100, repaired.robotPart.Durability);
-        Assert.Equal(1000, player.currencyNutsAndBolts);
-        Assert.DoesNotContain(player.RobotParts, p => p.GUID == duplicate);
     }
 }
