@@ -1,5 +1,6 @@
 // J7/J8/J15: a dance in the dance scene, tapped through the device stand-in, scored, recorded,
-// submitted, shown on the results and replayed to share; J9: a tutorial dance.
+// submitted, shown on the results and replayed to share; J9: a tutorial dance; J21: a part that
+// evolves in a dance, and one that breaks and is repaired from the evolution screen.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -146,11 +147,6 @@ public class DanceSceneTests : IDisposable
         Assert.Equal(danceInfo.ContinuesDance, user.SelectedDance.ID);
     }
 
-    static void WaitForTheTip(string title)
-    {
-        Assert.True(Engine.RunUntil(() => GameObject.Find("lbl_alert_popup_title")?.GetComponent<UILabel>().text == title, 10));
-    }
-
     [Fact]
     public void APartThatReachesTheTopLevelTurnsIntoItsMK2AndTheEvolutionScreenShowsItWithTheTip()
     {
@@ -163,7 +159,7 @@ public class DanceSceneTests : IDisposable
         AchievementsUtil.DisableSocialLogin();
         Social.Calls.Clear();
 
-        WaitForTheTip("PART UPGRADED");
+        MenuPlayer.WaitForAlert("PART UPGRADED");
         Assert.StartsWith("Your left arm has earned enough XP to transform into a MK2 part.", MenuPlayer.Label("lbl_alert_popup_message"));
         lock (server.State) Assert.Equal("MAID_ARM_LEFT_MK2", (string)server.State.Catalogue.PartById(arm.RobotPartInfoID)["DataKey"]);
         Assert.True(evolution.FindChildWithName("left_arm_status").GetComponent<RobotPartStatus>().IsEvolved);
@@ -185,7 +181,7 @@ public class DanceSceneTests : IDisposable
         string spare = server.State.AddPart(player, spareKey).GUID;
         RobotPartEvolutionViewController evolution = DancedToTheEvolution();
 
-        WaitForTheTip("PART BROKEN");
+        MenuPlayer.WaitForAlert("PART BROKEN");
         Assert.True(Engine.Tap("btn_popup_ok"));
         GameObject robot = GameObject.Find("PlayerRobot");
         Assert.True(Engine.Tap("btn_head_repair"));

@@ -63,4 +63,9 @@ public class MenuPlayer : System.IDisposable
     }
 
     public static string Label(string name) => GameObject.Find(name).GetComponent<UILabel>().text;
+
+    public static void WaitForAlert(string title)
+    {
+        Assert.True(Engine.RunUntil(() => GameObject.Find("lbl_alert_popup_title")?.GetComponent<UILabel>().text == title, 10));
+    }
 }

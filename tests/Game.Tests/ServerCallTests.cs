@@ -17,19 +17,40 @@ public class ServerCallTests
         TestEngine.Start();
     }
 
-    [Fact]
-    public void MaintenanceOpensTheLoginSceneWithoutCallingBack()
+    static (int, string, string) Failure(string error) =>
+        (200, "OK", "{\"Success\":false,\"ErrorInfo\":{\"ErrorCode\":1,\"Message\":\"" + error + "\",\"StackTrace\":\"\"},\"JSONData\":null}");
+
+    // A session error sends the player to the login scene, which shows why and logs in only on OK.
+    [Theory]
+    [InlineData("maintenance", "MAINTENANCE")]
+    [InlineData("login_expired", "SESSION EXPIRED")]
+    public void ASessionErrorOpensTheLoginSceneWhoseMessageLogsInAgainOnOk(string error, string title)
     {
-        using var proxy = new ScriptedProxy((200, "OK", "{\"Success\":false,\"ErrorInfo\":{\"ErrorCode\":1,\"Message\":\"maintenance\",\"StackTrace\":\"\"},\"JSONData\":null}"));
+        using var proxy = new ScriptedProxy(Failure(error));
         bool calledBack = false;
 
         UserDAL.GetUserData("u1", result => calledBack = true);
 
-        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LoginScene", 10));
-        Engine.Run(0.5f);
+        MenuPlayer.WaitForAlert(title);
+        Assert.Equal("LoginScene", Application.loadedLevelName);
+        Assert.True(proxy.NoOtherCallFor(1));
         Assert.False(calledBack);
-        // The login scene shows the message instead of logging in.
-        Assert.Single(proxy.Bodies);
+        Assert.True(Engine.Tap("btn_popup_ok"));
+        Assert.True(Engine.RunUntil(() => proxy.Paths.Count == 2, 10));
+        Assert.EndsWith("/Login/GetIxdalorTemporaryToken", proxy.Paths[1]);
+    }
+
+    [Fact]
+    public void AMandatoryUpdateShowsTheUpdatePopupWhoseDownloadOpensTheStoreWithoutLoggingIn()
+    {
+        using var proxy = new ScriptedProxy(Failure("mandatory_update"));
+
+        UserDAL.GetUserData("u1", result => { });
+
+        Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<UpdatePopupViewController>()?.GetComponent<UIPanel>().alpha == 1f, 10));
+        Assert.True(Engine.Tap("btn_download"));
+        Assert.Equal(new[] { "market://details?id=com.example.robot" }, Application.OpenedURLs);
+        Assert.True(proxy.NoOtherCallFor(1));
     }
 
     [Fact]
@@ -48,11 +69,12 @@ public class ServerCallTests
         Assert.Equal(proxy.Bodies[0], proxy.Bodies[1]);
     }
 
-    // An HTTP proxy for the game's calls that answers each request with the next scripted reply
-    // and keeps the bodies it received.
+    // An HTTP proxy for the game's calls that answers each request with the next scripted reply (the
+    // last one again once they run out) and keeps the paths and bodies it received.
     sealed class ScriptedProxy : IDisposable
     {
         readonly HttpListener listener = new HttpListener();
+        public readonly List<string> Paths = new List<string>();
         public readonly List<string> Bodies = new List<string>();
 
         public ScriptedProxy(params (int status, string reason, string body)[] replies)
@@ -67,11 +89,15 @@ public class ServerCallTests
             HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port);
             Task.Run(() =>
             {
-                foreach (var reply in replies)
+                for (int i = 0; ; i++)
                 {
                     HttpListenerContext context = listener.GetContext();
+                    var reply = replies[Math.Min(i, replies.Length - 1)];
                     lock (Bodies)
+                    {
+                        Paths.Add(context.Request.Url.AbsolutePath);
                         Bodies.Add(new StreamReader(context.Request.InputStream).ReadToEnd());
+                    }
                     context.Response.StatusCode = reply.status;
                     context.Response.StatusDescription = reply.reason;
                     context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(reply.body));
@@ -79,6 +105,9 @@ public class ServerCallTests
                 }
             });
         }
+
+        // Frames for the given seconds of real time with no request after the first.
+        public bool NoOtherCallFor(float seconds) => !Engine.RunUntil(() => Paths.Count > 1, seconds);
 
         public void Dispose() => listener.Close();
     }
