@@ -1,5 +1,6 @@
 // J7/J8/J15: a dance in the dance scene, tapped through the device stand-in, scored, recorded,
-// submitted, shown on the results and replayed to share; J9: a tutorial dance.
+// submitted, shown on the results and replayed to share; J9: a tutorial dance; J21: a part that
+// evolves in a dance, and one that breaks and is repaired from the evolution screen.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,16 +62,34 @@ public class DanceSceneTests : IDisposable
         return scene;
     }
 
-    [Fact]
-    public void ATappedDanceIsScoredRecordedSubmittedAndShownOnTheResults()
+    // The song selection's start: the battery taken and the result token handed out.
+    void StartDance(User user)
     {
-        User user = SignInWithDance("ClubNight");
-        // The song selection's start: the battery taken and the result token handed out.
         Result started = null;
         typeof(GameConstants).Assembly.GetType("DanceDAL").GetMethod("StartDance")
             .Invoke(null, new object[] { danceInfo.ID, Dance.Difficulty.Easy, (ServerCall.CompleteCallback)(r => started = r) });
         Assert.True(Engine.RunUntil(() => started != null));
         user.danceResultToken = started.GetData<DanceStartResultDTO>().danceResultToken;
+    }
+
+    // The device's player, made before the login finds it so that a test can set up its parts.
+    GameServer.UserRecord DevicePlayer() => server.State.CreateUser("Ada", "ixdalor:verifier-" + Ixdalor.People.DeviceUserId);
+
+    // The club song danced to its end with no tap, then on from its results to the parts' evolution.
+    RobotPartEvolutionViewController DancedToTheEvolution()
+    {
+        StartDance(SignInWithDance("ClubNight"));
+        DanceScene scene = LoadDanceScene(out _);
+        Assert.True(Engine.RunUntil(() => scene.gameResultsViewController.gameObject.activeSelf, 10));
+        Assert.True(Engine.Tap("btn_tap_to_continue"));
+        return scene.robotPartEvolutionViewController;
+    }
+
+    [Fact]
+    public void ATappedDanceIsScoredRecordedSubmittedAndShownOnTheResults()
+    {
+        User user = SignInWithDance("ClubNight");
+        StartDance(user);
 
         DanceScene scene = LoadDanceScene(out Camera camera);
         Dance dance = Dance.ActiveDance;
@@ -126,5 +145,97 @@ public class DanceSceneTests : IDisposable
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "DanceSceneLoadingScene"));
         Assert.Contains(danceInfo.ID, server.State.Users[user.ID].CompletedTutorialDances);
         Assert.Equal(danceInfo.ContinuesDance, user.SelectedDance.ID);
+    }
+
+    [Fact]
+    public void APartThatReachesTheTopLevelTurnsIntoItsMK2AndTheEvolutionScreenShowsItWithTheTip()
+    {
+        GameServer.UserRecord player = DevicePlayer();
+        GameServer.RobotPart arm = player.Part(player.RobotConfigurations[0].ArmLeftGUID);
+        // The easy dance's 30 XP takes the left arm to the level rate's top, 1000.
+        arm.XP = 970;
+        RobotPartEvolutionViewController evolution = DancedToTheEvolution();
+        // Achievements reported without the social sign-in, which the stand-in refuses.
+        AchievementsUtil.DisableSocialLogin();
+        Social.Calls.Clear();
+
+        MenuPlayer.WaitForAlert("PART UPGRADED");
+        Assert.StartsWith("Your left arm has earned enough XP to transform into a MK2 part.", MenuPlayer.Label("lbl_alert_popup_message"));
+        lock (server.State) Assert.Equal("MAID_ARM_LEFT_MK2", (string)server.State.Catalogue.PartById(arm.RobotPartInfoID)["DataKey"]);
+        Assert.True(evolution.FindChildWithName("left_arm_status").GetComponent<RobotPartStatus>().IsEvolved);
+        Assert.Equal(new Color(117f / 255f, 62f / 255f, 211f / 255f, 1f), evolution.FindChildWithName<UISprite>("img_point_left_arm").color);
+        Assert.Equal(new[] { "ReportProgress CgkI7qbqyJ8eEAIQCA" }, Social.Calls);
+    }
+
+    // J21: the device's player, whose head (at the given XP) breaks in the dance and who owns one more part;
+    // past the PART BROKEN tip, the evolution screen's repair popup is opened on the head. Also the player's
+    // nuts and bolts then, and the robot on screen.
+    (GameServer.UserRecord, string, int, RobotPartEvolutionViewController, GameObject) RepairingAHeadBrokenInADance(int xp, string spareKey)
+    {
+        GameServer.UserRecord player = DevicePlayer();
+        GameServer.RobotPart head = player.Part(player.RobotConfigurations[0].HeadGUID);
+        // The dance's wear and tear, 10, uses it up.
+        head.Durability = 10;
+        head.XP = xp;
+        head.Level = server.State.Catalogue.PartLevel(xp);
+        string spare = server.State.AddPart(player, spareKey).GUID;
+        RobotPartEvolutionViewController evolution = DancedToTheEvolution();
+
+        MenuPlayer.WaitForAlert("PART BROKEN");
+        Assert.True(Engine.Tap("btn_popup_ok"));
+        GameObject robot = GameObject.Find("PlayerRobot");
+        Assert.True(Engine.Tap("btn_head_repair"));
+        lock (server.State) return (player, spare, player.currencyNutsAndBolts, evolution, robot);
+    }
+
+    // What the evolution screen does once the repair succeeds: the head's panel shows the repaired head, and
+    // the robot is built again with the head whole.
+    static void AssertTheScreenShowsTheHeadRepaired(RobotPartEvolutionViewController evolution, GameObject robot)
+    {
+        RobotPartStatus panel = evolution.FindChildWithName("head_status").GetComponent<RobotPartStatus>();
+        RobotController rebuilt = null;
+        Assert.True(Engine.RunUntil(() => panel.robotPart.Durability == 100 && (rebuilt = GameObject.Find("PlayerRobot")?.GetComponent<RobotController>()) != null && rebuilt.gameObject != robot));
+        Assert.False(rebuilt.robot.configuration.Damaged[4]);
+    }
+
+    [Fact]
+    public void APartBrokenInADanceIsRepairedWithScrapAndNutsAndBoltsForTheRest()
+    {
+        var (player, scrap, nutsAndBolts, evolution, robot) = RepairingAHeadBrokenInADance(300, "MAID_LEGS");
+        Object.FindObjectsOfType<PartElement>().Single().SendMessage("OnClick");
+        // The maid head at level 3 needs 3 x 10, the scrap legs give 10, nuts and bolts the other 20.
+        Assert.Equal("20", MenuPlayer.Label("lbl_repair_nuts_and_bolts"));
+
+        Assert.True(Engine.Tap("btn_repair_scrap"));
+        AssertTheScreenShowsTheHeadRepaired(evolution, robot);
+        lock (server.State)
+        {
+            Assert.Equal(100, player.Part(player.RobotConfigurations[0].HeadGUID).Durability);
+            Assert.Equal(nutsAndBolts - 20, player.currencyNutsAndBolts);
+            Assert.DoesNotContain(player.RobotParts, p => p.GUID == scrap);
+        }
+    }
+
+    [Fact]
+    public void GearsForARepairGoThroughTheBankWhichRefusesAndADuplicateRepairs()
+    {
+        var (player, duplicate, nutsAndBolts, evolution, robot) = RepairingAHeadBrokenInADance(0, "MAID_HEAD");
+        Assert.True(Engine.Tap("btn_repair_gears"));
+        Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<SpinnerPopupViewController>().Length == 0));
+        lock (server.State)
+        {
+            Assert.False(server.State.Transactions.Values.Single().Settled);
+            Assert.Equal(0, player.Part(player.RobotConfigurations[0].HeadGUID).Durability);
+        }
+        Assert.True(GameObject.Find("PlayerRobot") == robot);
+
+        // The duplicate makes up the whole repair value, so no nuts and bolts are taken.
+        Assert.True(Engine.Tap("btn_repair_duplicate"));
+        AssertTheScreenShowsTheHeadRepaired(evolution, robot);
+        lock (server.State)
+        {
+            Assert.Equal(nutsAndBolts, player.currencyNutsAndBolts);
+            Assert.DoesNotContain(player.RobotParts, p => p.GUID == duplicate);
+        }
     }
 }
