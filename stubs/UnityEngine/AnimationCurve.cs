@@ -1,4 +1,6 @@
 // Stand-in for Unity's AnimationCurve and Keyframe: keys evaluated linearly between neighbours.
+using System;
+
 namespace UnityEngine
 {
     public struct Keyframe
@@ -7,6 +9,7 @@ namespace UnityEngine
         public Keyframe(float time, float value) { this.time = time; this.value = value; }
     }
 
+    [Serializable]
     public class AnimationCurve
     {
         public Keyframe[] keys;

@@ -465,6 +465,7 @@ namespace UnityEngine
                     f.SetValue(c, IsGame(f.FieldType)
                         ? FindAll(f.FieldType, true).FirstOrDefault() ?? CreateBlank(f.FieldType, ShownFromStart.Contains(f.FieldType.Name))
                         : Child(c.go, f.Name, f.FieldType));
+                else if (Serializable(f.FieldType) && !f.IsDefined(typeof(NonSerializedAttribute))) f.SetValue(c, Empty(f.FieldType));
             }
             var gameTypes = new List<Type>();
             for (var t = type; t != null && IsGame(t); t = t.BaseType) gameTypes.Add(t);
@@ -485,6 +486,11 @@ namespace UnityEngine
                 else if (ElementType != null && found.GetComponent(ElementType) == null) Blank(found.gameObject, ElementType);
             }
         }
+
+        // What Unity's serializer makes of a field the scene left empty: an array or list empty, a curve empty, a string "".
+        static object Empty(Type t) =>
+            t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : t == typeof(string) ? "" : t == typeof(AnimationCurve) ? new AnimationCurve()
+            : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(t) : null;
 
         static Component Child(GameObject parent, string name, Type type)
         {
@@ -523,7 +529,8 @@ namespace UnityEngine
         }
 
         // The names a type's own code looks children up by: ldstr "x" followed at once by a call to
-        // FindChildWithName / FindChildWithName<T> / FindChild.
+        // FindChildWithName / FindChildWithName<T> / FindChild, or by an index ("img_frame_" + i: ldloca.s or ldarga.s,
+        // int.ToString, string.Concat) first, which names the children x0 to x15 (a spinner's 13 frames, the garage's 3 slots).
         static IEnumerable<(string, Type)> LookedUpChildren(Type type)
         {
             var found = new List<(string, Type)>();
@@ -534,17 +541,20 @@ namespace UnityEngine
                 {
                     var il = m.GetMethodBody()?.GetILAsByteArray();
                     if (il == null) continue;
+                    MethodBase CallAt(int at) => il[at] != 0x28 && il[at] != 0x6F ? null : t.Module.ResolveMethod(BitConverter.ToInt32(il, at + 1),
+                        t.IsGenericType ? t.GetGenericArguments() : null, m.IsGenericMethod ? m.GetGenericArguments() : null);
                     for (int i = 0; i + 10 <= il.Length; i++)
                     {
-                        if (il[i] != 0x72 || il[i + 4] != 0x70 || (il[i + 5] != 0x28 && il[i + 5] != 0x6F)) continue;
+                        if (il[i] != 0x72 || il[i + 4] != 0x70) continue;
                         try
                         {
-                            var callee = t.Module.ResolveMethod(BitConverter.ToInt32(il, i + 6),
-                                t.IsGenericType ? t.GetGenericArguments() : null, m.IsGenericMethod ? m.GetGenericArguments() : null);
-                            if (callee.Name != "FindChildWithName" && callee.Name != "FindChild") continue;
+                            bool indexed = (il[i + 5] == 0x12 || il[i + 5] == 0x0F) && CallAt(i + 7)?.Name == "ToString" && CallAt(i + 12)?.Name == "Concat";
+                            var callee = CallAt(indexed ? i + 17 : i + 5);
+                            if (callee?.Name != "FindChildWithName" && callee?.Name != "FindChild") continue;
                             var childType = callee.IsGenericMethod ? callee.GetGenericArguments()[0] : null;
                             if (childType != null && (childType.IsGenericParameter || childType.IsAbstract)) childType = null;
-                            found.Add((t.Module.ResolveString(BitConverter.ToInt32(il, i + 1)), childType));
+                            string name = t.Module.ResolveString(BitConverter.ToInt32(il, i + 1));
+                            for (int n = 0; n < (indexed ? 16 : 1); n++) found.Add((indexed ? name + n : name, childType));
                         }
                         catch (Exception) { }
                     }
