@@ -442,6 +442,8 @@ namespace UnityEngine
             for (var t = type; t != null; t = t.BaseType)
                 if (t.FullName == "FENRIREX.ViewController" && panel != null) go.AddComponent(panel);
             var c = go.AddComponent(type);
+            // Missing sound is a silent clip, an hour long, so a beat played on it keeps looping.
+            if (c is AudioSource source) source.clip = new AudioClip { length = 3600f };
             if (!IsGame(type) || !building.Add(type)) return c;
             try
             {
@@ -477,7 +479,7 @@ namespace UnityEngine
                 if (childType != null && parent.GetComponent(childType) == null) Blank(parent.gameObject, childType);
             }
             foreach (var own in gameTypes.SelectMany(OwnComponents).Distinct().ToList())
-                if (c.go.GetComponent(own) == null) c.go.AddComponent(own);
+                if (c.go.GetComponent(own) == null) Blank(c.go, own);
             foreach (var m in gameTypes.SelectMany(t => t.GetMethods(Declared)).Where(m => m.Name.EndsWith("_OnClick") && m.Name.Length > 8))
             {
                 var element = m.Name.Substring(0, m.Name.Length - 8);

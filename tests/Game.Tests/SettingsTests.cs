@@ -53,9 +53,7 @@ public class SettingsTests : MenuPlayer
     {
         SignIn(NewUser("Ada"));
         SettingsViewController settings = OpenSettings();
-        // The beat the calibration screen plays comes with its prefab; here a clip long enough for the taps.
         AudioSource beat = settings.calibrationViewController.GetComponent<AudioSource>();
-        beat.clip = new AudioClip { length = 60f };
 
         Assert.True(Engine.Tap("btn_calibration"));
         Assert.True(Engine.RunUntil(() => GameObject.Find("btn_popup_ok") != null));
