@@ -17,7 +17,11 @@ namespace UnityEngine
         public static AsyncOperation LoadLevelAsync(string name) => Engine.RequestLoad(name, false);
         public static AsyncOperation LoadLevelAdditiveAsync(string name) => Engine.RequestLoad(name, true);
 
-        public static void OpenURL(string url) => OpenedURLs.Add(url);
+        public static void OpenURL(string url)
+        {
+            OpenedURLs.Add(url);
+            Engine.Show("open url: " + url);
+        }
         public static void CaptureScreenshot(string filename, int superSize) { }
     }
 }
