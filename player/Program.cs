@@ -18,8 +18,13 @@ public static class Program
         ("DanceSceneLoadingScene", "DanceLoadingScene"), ("DanceScene", "DanceScene"),
         ("BattleSceneLoadingScene", "BattleSceneLoadingScene"), ("BattleScene", "BattleScene"),
     };
-    // The views the menu scene shows beside its panels from the start: the robot and the store's filter bar.
-    static readonly string[] ShownFromStart = { "SwitchRobotViewController", "StoreFiltersViewController" };
+    // The views a scene shows beside its panels from the start: the robot and the store's filter bar in the menu, the end
+    // panel and the skip-tutorial screen in the dance scene.
+    static readonly (string scene, string type)[] ShownFromStart =
+    {
+        ("MainMenu", "SwitchRobotViewController"), ("MainMenu", "StoreFiltersViewController"),
+        ("DanceScene", "EndResultViewController"), ("DanceScene", "SkipTutorialViewController"),
+    };
 
     // The scenes as the game has them, for the player and the tests: the table, the tap target and the views shown from the start.
     public static void SetUpScenes()
@@ -30,7 +35,8 @@ public static class Program
             if (game.GetType(type) is Type root) Engine.Scenes[scene] = root;
         Engine.ElementType = game.GetType("FENRIREX.InteractableElement");
         Engine.ShownFromStart.Clear();
-        Engine.ShownFromStart.UnionWith(ShownFromStart);
+        foreach (var (scene, type) in ShownFromStart)
+            if (game.GetType(type) is Type view) Engine.ShownFromStart.Add((scene, view));
     }
 
     static void Main()

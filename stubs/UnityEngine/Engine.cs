@@ -19,8 +19,9 @@ namespace UnityEngine
         public static Action<string> Log;
         public static readonly List<string> Errors = new List<string>();
         public static Type ElementType;
-        // The views a scene shows from the start (a robot view beside every menu panel): made blank, they start active.
-        public static readonly HashSet<string> ShownFromStart = new HashSet<string>();
+        // The views a scene shows from the start (a robot view beside every menu panel): made blank, they start active,
+        // and the scene makes those that no field of its own refers to.
+        public static readonly List<(string scene, Type view)> ShownFromStart = new List<(string, Type)>();
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<(Object obj, float time)> destroyQueue = new List<(Object, float)>();
@@ -127,6 +128,8 @@ namespace UnityEngine
             Application.loadedLevelName = name;
             Show("scene: " + name);
             if (Scenes.TryGetValue(name, out var root)) CreateBlank(root, true);
+            foreach (var (scene, view) in ShownFromStart)
+                if (scene == name && !FindAll(view, true).Any()) CreateBlank(view, true);
         }
 
         // Lifecycle calls and messages, found by name as Unity does; exceptions are logged and the frame goes on.
@@ -465,7 +468,7 @@ namespace UnityEngine
                 if (f.FieldType == typeof(GameObject)) f.SetValue(c, Child(c.go, f.Name, null).gameObject);
                 else if (typeof(Component).IsAssignableFrom(f.FieldType))
                     f.SetValue(c, IsGame(f.FieldType)
-                        ? FindAll(f.FieldType, true).FirstOrDefault() ?? CreateBlank(f.FieldType, ShownFromStart.Contains(f.FieldType.Name))
+                        ? FindAll(f.FieldType, true).FirstOrDefault() ?? CreateBlank(f.FieldType, ShownFromStart.Exists(v => v.view == f.FieldType))
                         : Child(c.go, f.Name, f.FieldType));
                 else if (Serializable(f.FieldType) && !f.IsDefined(typeof(NonSerializedAttribute))) f.SetValue(c, Empty(f.FieldType));
             }

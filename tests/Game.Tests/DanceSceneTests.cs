@@ -1,5 +1,5 @@
 // J7/J8/J15: a dance in the dance scene, tapped through the device stand-in, scored, recorded,
-// submitted, shown on the results and replayed to share; J9: a tutorial dance.
+// submitted, shown on the results and replayed to share; J9: a tutorial dance, finished or skipped.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -52,8 +52,6 @@ public class DanceSceneTests : IDisposable
         Engine.Frame();
         DanceScene scene = Object.FindObjectOfType<DanceScene>();
         camera = DanceContent.BuildStage(scene.inputRecognizer);
-        // The end panel, on from the start as its Start hides its children.
-        scene.robotPartEvolutionViewController.endResultViewController.gameObject.SetActive(true);
 
         // The bundle's prefab goes once the scene has its copy of the dance.
         Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<Dance>().Length == 2));
@@ -123,6 +121,34 @@ public class DanceSceneTests : IDisposable
         user.SelectedDance = GameParameters.Instance.GameInfo.Dances.Find(d => d.StartsTutorial == danceInfo.ID);
         LoadDanceScene(out _);
 
+        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "DanceSceneLoadingScene"));
+        Assert.Contains(danceInfo.ID, server.State.Users[user.ID].CompletedTutorialDances);
+        Assert.Equal(danceInfo.ContinuesDance, user.SelectedDance.ID);
+    }
+
+    [Fact]
+    public void SkippingATutorialDancePausesItNoResumesAndYesStoresItAndLoadsTheNext()
+    {
+        User user = SignInWithDance("FirstSteps");
+        DanceScene scene = LoadDanceScene(out _);
+        // The scene's circuit board, which the skip pauses: its card with the trace points of the robot's board.
+        CircuitBoardPhase board = scene.circuitBoardPhase;
+        var card = new GameObject("Card").AddComponent<CiruitBoardCard>();
+        card.transform.parent = board.transform;
+        card.vectorBackLineMaterial = new Material((Shader)null);
+        foreach (int point in GameParameters.Instance.GameInfo.CircuitBoards.Find(b => b.ID == user.GetRobotConfiguration().CircuitBoardID).LinePoints)
+            new GameObject(point.ToString()).transform.parent = card.transform;
+        board.gameObject.SetActive(true);
+        Assert.True(Engine.RunUntil(() => Dance.ActiveDance.audio.isPlaying));
+
+        Assert.True(Engine.Tap("btn_skip"));
+        Assert.True(Dance.ActiveDance.IsPaused);
+        Assert.True(Engine.Tap("btn_no"));
+        Assert.False(Dance.ActiveDance.IsPaused);
+
+        // Paused by the skip, the dance doesn't end on its own: yes stores it as done.
+        Assert.True(Engine.Tap("btn_skip"));
+        Assert.True(Engine.Tap("btn_yes"));
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "DanceSceneLoadingScene"));
         Assert.Contains(danceInfo.ID, server.State.Users[user.ID].CompletedTutorialDances);
         Assert.Equal(danceInfo.ContinuesDance, user.SelectedDance.ID);
