@@ -12,21 +12,23 @@ public class RateAppTests : MenuPlayer
         player.AmountMilestoneLogins = 3;
         SignIn(player);
         User user = GameParameters.Instance.User;
-        // As the results of a three-star dance leave them.
         user.SelectedDance = GameParameters.Instance.GameInfo.Dances[0];
-        user.LatestPerformanceStars = 3;
+        // The results of a three-star dance.
+        var scores = new GameObject("DanceScores").AddComponent<DanceScores>();
+        Engine.Frame();
+        var results = (GameResultsViewController)Engine.CreateBlank(typeof(GameResultsViewController), false);
+        results.ShowResults(user.SelectedDance, Dance.Difficulty.Easy, 60f, scores, new DanceResultReturnDTO { Stars = 3 });
 
-        var popup = (RateAppPopupViewController)Engine.CreateBlank(typeof(RateAppPopupViewController), false);
-        Assert.True(popup.IsRateAppPopupAvailable);
-        popup.Show();
+        RateAppPopupViewController popup = SongSelectionTests.OpenSongSelection().rateAppPopupViewController;
+        Assert.True(popup.gameObject.activeSelf);
         Assert.True(Engine.Tap("btn_later"));
         Assert.Equal(3, PlayerPrefs.GetInt("RateRemindLaterLogins"));
         Assert.True(Engine.RunUntil(() => !popup.gameObject.activeSelf));
-        Assert.False(popup.IsRateAppPopupAvailable);
+        Assert.False(SongSelectionTests.OpenSongSelection().rateAppPopupViewController.gameObject.activeSelf);
 
         user.AmountMilestoneLogins = 6;
-        Assert.True(popup.IsRateAppPopupAvailable);
-        popup.Show();
+        popup = SongSelectionTests.OpenSongSelection().rateAppPopupViewController;
+        Assert.True(popup.gameObject.activeSelf);
         FlurryAndroid.Calls.Clear();
         Assert.True(Engine.Tap("btn_rate_it"));
         Assert.Equal(new[] { "market://details?id=YOUR_ANDROID_PACKAGE_ID" }, Application.OpenedURLs);

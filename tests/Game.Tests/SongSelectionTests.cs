@@ -42,7 +42,7 @@ public class SongSelectionTests : MenuPlayer
     // blank scene: the difficulty buttons' sprites, 300-wide cells in a list whose first cell sits
     // where the selection is read (260, 603 on screen), the widgets it finds by names it builds or
     // passes to its helpers, and the robot's highlight curve.
-    static SongSelectionViewController OpenSongSelection()
+    internal static SongSelectionViewController OpenSongSelection()
     {
         SongSelectionViewController songs = OpenMainMenu(MenuPanelController.MenuPanel.Main).songSelectionViewController;
         songs.cellPrefab.width = songs.cellPrefab.height = 300f;
@@ -57,12 +57,6 @@ public class SongSelectionTests : MenuPlayer
         foreach (string name in new[] { "easy", "medium", "hard", "img_battery_cost_icon", "lbl_battery_cost", "btn_unlock", "lbl_level_to_unlock_label",
             "lbl_level_to_unlock", "img_easy_selection_border", "img_medium_selection_border", "img_hrad_selection_border" })
             Child(songs.transform, name, null);
-        for (int i = 0; i < 3; i++)
-        {
-            Transform widget = Child(songs.transform, "playername_" + i, typeof(UIWidget));
-            foreach (string label in new[] { "name", "rank", "score" })
-                Child(widget, "lbl_playername_" + label + "_" + i, typeof(UILabel));
-        }
         songs.switchRobotViewController.highlightCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
 
         Assert.True(Engine.Tap("btn_solo"));
