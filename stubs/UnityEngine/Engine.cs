@@ -19,8 +19,9 @@ namespace UnityEngine
         public static Action<string> Log;
         public static readonly List<string> Errors = new List<string>();
         public static Type ElementType;
-        // The views a scene shows from the start (a robot view beside every menu panel): made blank, they start active.
-        public static readonly HashSet<string> ShownFromStart = new HashSet<string>();
+        // The views a scene shows from the start (a robot view beside every menu panel): made blank, they start active,
+        // and the scene makes those that no field of its own refers to.
+        public static readonly List<(string scene, Type view)> ShownFromStart = new List<(string, Type)>();
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<(Object obj, float time)> destroyQueue = new List<(Object, float)>();
@@ -127,6 +128,8 @@ namespace UnityEngine
             Application.loadedLevelName = name;
             Show("scene: " + name);
             if (Scenes.TryGetValue(name, out var root)) CreateBlank(root, true);
+            foreach (var (scene, view) in ShownFromStart)
+                if (scene == name && !FindAll(view, true).Any()) CreateBlank(view, true);
         }
 
         // Lifecycle calls and messages, found by name as Unity does; exceptions are logged and the frame goes on.
@@ -442,6 +445,8 @@ namespace UnityEngine
             for (var t = type; t != null; t = t.BaseType)
                 if (t.FullName == "FENRIREX.ViewController" && panel != null) go.AddComponent(panel);
             var c = go.AddComponent(type);
+            // Missing sound is a silent clip, an hour long, so a beat played on it keeps looping.
+            if (c is AudioSource source) source.clip = new AudioClip { length = 3600f };
             if (!IsGame(type) || !building.Add(type)) return c;
             try
             {
@@ -463,8 +468,9 @@ namespace UnityEngine
                 if (f.FieldType == typeof(GameObject)) f.SetValue(c, Child(c.go, f.Name, null).gameObject);
                 else if (typeof(Component).IsAssignableFrom(f.FieldType))
                     f.SetValue(c, IsGame(f.FieldType)
-                        ? FindAll(f.FieldType, true).FirstOrDefault() ?? CreateBlank(f.FieldType, ShownFromStart.Contains(f.FieldType.Name))
+                        ? FindAll(f.FieldType, true).FirstOrDefault() ?? CreateBlank(f.FieldType, ShownFromStart.Exists(v => v.view == f.FieldType))
                         : Child(c.go, f.Name, f.FieldType));
+                else if (Serializable(f.FieldType) && !f.IsDefined(typeof(NonSerializedAttribute))) f.SetValue(c, Empty(f.FieldType));
             }
             var gameTypes = new List<Type>();
             for (var t = type; t != null && IsGame(t); t = t.BaseType) gameTypes.Add(t);
@@ -476,7 +482,7 @@ namespace UnityEngine
                 if (childType != null && parent.GetComponent(childType) == null) Blank(parent.gameObject, childType);
             }
             foreach (var own in gameTypes.SelectMany(OwnComponents).Distinct().ToList())
-                if (c.go.GetComponent(own) == null) c.go.AddComponent(own);
+                if (c.go.GetComponent(own) == null) Blank(c.go, own);
             foreach (var m in gameTypes.SelectMany(t => t.GetMethods(Declared)).Where(m => m.Name.EndsWith("_OnClick") && m.Name.Length > 8))
             {
                 var element = m.Name.Substring(0, m.Name.Length - 8);
@@ -485,6 +491,11 @@ namespace UnityEngine
                 else if (ElementType != null && found.GetComponent(ElementType) == null) Blank(found.gameObject, ElementType);
             }
         }
+
+        // What Unity's serializer makes of a field the scene left empty: an array or list empty, a curve empty, a string "".
+        static object Empty(Type t) =>
+            t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : t == typeof(string) ? "" : t == typeof(AnimationCurve) ? new AnimationCurve()
+            : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(t) : null;
 
         static Component Child(GameObject parent, string name, Type type)
         {
@@ -523,7 +534,8 @@ namespace UnityEngine
         }
 
         // The names a type's own code looks children up by: ldstr "x" followed at once by a call to
-        // FindChildWithName / FindChildWithName<T> / FindChild.
+        // FindChildWithName / FindChildWithName<T> / FindChild, or by an index ("img_frame_" + i: ldloca.s or ldarga.s,
+        // int.ToString, string.Concat) first, which names the children x0 to x15 (a spinner's 13 frames, the garage's 3 slots).
         static IEnumerable<(string, Type)> LookedUpChildren(Type type)
         {
             var found = new List<(string, Type)>();
@@ -534,17 +546,20 @@ namespace UnityEngine
                 {
                     var il = m.GetMethodBody()?.GetILAsByteArray();
                     if (il == null) continue;
+                    MethodBase CallAt(int at) => il[at] != 0x28 && il[at] != 0x6F ? null : t.Module.ResolveMethod(BitConverter.ToInt32(il, at + 1),
+                        t.IsGenericType ? t.GetGenericArguments() : null, m.IsGenericMethod ? m.GetGenericArguments() : null);
                     for (int i = 0; i + 10 <= il.Length; i++)
                     {
-                        if (il[i] != 0x72 || il[i + 4] != 0x70 || (il[i + 5] != 0x28 && il[i + 5] != 0x6F)) continue;
+                        if (il[i] != 0x72 || il[i + 4] != 0x70) continue;
                         try
                         {
-                            var callee = t.Module.ResolveMethod(BitConverter.ToInt32(il, i + 6),
-                                t.IsGenericType ? t.GetGenericArguments() : null, m.IsGenericMethod ? m.GetGenericArguments() : null);
-                            if (callee.Name != "FindChildWithName" && callee.Name != "FindChild") continue;
+                            bool indexed = (il[i + 5] == 0x12 || il[i + 5] == 0x0F) && CallAt(i + 7)?.Name == "ToString" && CallAt(i + 12)?.Name == "Concat";
+                            var callee = CallAt(indexed ? i + 17 : i + 5);
+                            if (callee?.Name != "FindChildWithName" && callee?.Name != "FindChild") continue;
                             var childType = callee.IsGenericMethod ? callee.GetGenericArguments()[0] : null;
                             if (childType != null && (childType.IsGenericParameter || childType.IsAbstract)) childType = null;
-                            found.Add((t.Module.ResolveString(BitConverter.ToInt32(il, i + 1)), childType));
+                            string name = t.Module.ResolveString(BitConverter.ToInt32(il, i + 1));
+                            for (int n = 0; n < (indexed ? 16 : 1); n++) found.Add((indexed ? name + n : name, childType));
                         }
                         catch (Exception) { }
                     }
