@@ -17,13 +17,15 @@ public static class Program
         ("MainMenuLoadingScene", "MainMenuLoadingScene"), ("MainMenu", "MainMenuViewController"),
         ("DanceSceneLoadingScene", "DanceLoadingScene"), ("DanceScene", "DanceScene"),
         ("BattleSceneLoadingScene", "BattleSceneLoadingScene"), ("BattleScene", "BattleScene"),
+        ("RobotPartsTutorial", "AssemblyTutorialViewController"),
     };
     // The views a scene shows beside its panels from the start: the robot and the store's filter bar in the menu, the end
-    // panel and the skip-tutorial screen in the dance scene.
+    // panel and the skip-tutorial screen in the dance scene, the welcome popup in the robot parts tutorial.
     static readonly (string scene, string type)[] ShownFromStart =
     {
         ("MainMenu", "SwitchRobotViewController"), ("MainMenu", "StoreFiltersViewController"),
         ("DanceScene", "EndResultViewController"), ("DanceScene", "SkipTutorialViewController"),
+        ("RobotPartsTutorial", "RobotAssemblyWelcomePopupViewController"),
     };
 
     // The scenes as the game has them, for the player and the tests: the table, the tap target and the views shown from the start.

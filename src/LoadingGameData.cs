@@ -45,10 +45,19 @@ public class LoadingGameData : MonoBehaviour
 
 	public void StartDownload()
 	{
-		StartCoroutine(LoadGameDataRoutine());
+		StartCoroutine(LoadGameDataRoutine(true));
 	}
 
-	IEnumerator LoadGameDataRoutine()
+	/// <summary>
+	/// The game information and the bundle list alone, as the first run's tutorial needs them; its
+	/// bundles are checked and downloaded by the splash screen after the tutorial.
+	/// </summary>
+	public void LoadGameInformation()
+	{
+		StartCoroutine(LoadGameDataRoutine(false));
+	}
+
+	IEnumerator LoadGameDataRoutine(bool checkBundles)
 	{
 		Singleton<FlurryController>.Instance.LoadGameStart();
 
@@ -109,6 +118,25 @@ public class LoadingGameData : MonoBehaviour
 		Singleton<GameParameters>.Instance.AssetBundlesList = assetBundlesList;
 		Singleton<FlurryController>.Instance.AssetBundleInfoEnd();
 
+		if(checkBundles)
+		{
+			yield return StartCoroutine(CheckAssetBundles(assetBundlesList));
+			if(downloadError != null)
+			{
+				yield break;
+			}
+		}
+
+		ReportProgress(1.0f);
+
+		if(OnDownloadCompleteEvent != null)
+		{
+			OnDownloadCompleteEvent();
+		}
+	}
+
+	IEnumerator CheckAssetBundles(List<AssetBundleDTO> assetBundlesList)
+	{
 		// Local bundles: a valid file is loaded, which registers its assets; a missing or damaged
 		// one is downloaded when the game information marks it for the first download.
 		ChangeState(LoadingGameDataSate.CheckingAssetBundleData);
@@ -149,13 +177,6 @@ public class LoadingGameData : MonoBehaviour
 			}
 
 			Singleton<FlurryController>.Instance.BundleDownloaderEnd();
-		}
-
-		ReportProgress(1.0f);
-
-		if(OnDownloadCompleteEvent != null)
-		{
-			OnDownloadCompleteEvent();
 		}
 	}
 

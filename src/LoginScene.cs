@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Root of the login scene. Logs the player in through Ixdalor, keeps the login token and the user
-/// id, fetches the user and loads the splash screen. When opened by OpenLoginAndShowMessage it
+/// id, fetches the user and loads the splash screen, or the first run's tutorial. When opened by OpenLoginAndShowMessage it
 /// first shows why the player was sent back here.
 /// </summary>
 public class LoginScene : MonoBehaviour
@@ -103,10 +103,24 @@ public class LoginScene : MonoBehaviour
 		gameParameters.User.UpdateUserData(true, true);
 	}
 
+	/// <summary>
+	/// A player without a robot begins the first run: the robot parts tutorial, once the game
+	/// information and the bundle list it needs are loaded. Any other player goes to the splash.
+	/// </summary>
 	private void OnUserUpdated()
 	{
 		StopListening();
-		Application.LoadLevel("SplashScreen");
+		User user = Singleton<GameParameters>.Instance.User;
+		if (user.RobotConfigurations.Count > 0)
+		{
+			Application.LoadLevel("SplashScreen");
+			return;
+		}
+
+		user.IsFirstTimeTutorial = true;
+		LoadingGameData loader = gameObject.AddComponent<LoadingGameData>();
+		loader.OnDownloadCompleteEvent += delegate { Application.LoadLevel("RobotPartsTutorial"); };
+		loader.LoadGameInformation();
 	}
 
 	private void OnUserUpdateFailed()

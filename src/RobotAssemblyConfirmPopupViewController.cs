@@ -16,7 +16,10 @@ public class RobotAssemblyConfirmPopupViewController : ViewController
 	/// The screen that showed the popup; it makes the transition to nextViewController.
 	/// </summary>
 	public ViewController transitioningViewController;
-	public ViewController nextViewController;
+	/// <summary>
+	/// The tutorial goes on to calibrate the audio before its first dance.
+	/// </summary>
+	public CalibrationViewController nextViewController;
 
 	private List<string> partDataKeys;
 	private bool noPressedBefore;

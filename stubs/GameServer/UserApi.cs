@@ -82,6 +82,8 @@ namespace GameServer
             if (infos.Count != 5 || bySlot.Contains(null))
                 throw new Refusal("invalid_parts", 400);
             string[] guids = bySlot.Select(i => c.State.AddPart(c.User, (string)i["DataKey"]).GUID).ToArray();
+            if (c.User.RobotConfigurations.Count == 0)
+                c.User.RobotConfigurations.Add(new RobotConfig { CircuitBoardID = (string)c.State.Catalogue.Root["Starter"]["CircuitBoard"] });
             RobotConfig config = c.User.RobotConfigurations[0];
             config.LegsGUID = guids[0];
             config.TorsoGUID = guids[1];
@@ -100,10 +102,11 @@ namespace GameServer
             return Me(c);
         }
 
-        // Back to the starter robot, with the tutorials to do again.
+        // No robot parts and no robot, with the tutorials to do again: the next login begins the first run.
         public static object ResetRobotPartsAndConfigs(Call c)
         {
-            c.State.StartRobot(c.User);
+            c.User.RobotParts.Clear();
+            c.User.RobotConfigurations.Clear();
             c.User.CompletedTutorialDances.Clear();
             c.User.AwardedTutorialDances.Clear();
             c.User.Tags.Remove(State.TutorialAwardTag);

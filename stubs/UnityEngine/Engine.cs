@@ -464,7 +464,8 @@ namespace UnityEngine
             var type = c.GetType();
             foreach (var f in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (f.IsInitOnly || f.GetValue(c) != null || f.FieldType.IsAbstract || MadeByOwnCode(f.DeclaringType).Contains(f)) continue;
+                // A field of any screen's type (a back or next screen) names no one object: the game sets it as it shows a screen.
+                if (f.IsInitOnly || f.GetValue(c) != null || f.FieldType.IsAbstract || f.FieldType.FullName == "FENRIREX.ViewController" || MadeByOwnCode(f.DeclaringType).Contains(f)) continue;
                 if (f.FieldType == typeof(GameObject)) f.SetValue(c, Child(c.go, f.Name, null).gameObject);
                 else if (typeof(Component).IsAssignableFrom(f.FieldType))
                     f.SetValue(c, IsGame(f.FieldType)

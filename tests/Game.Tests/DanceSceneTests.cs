@@ -145,6 +145,26 @@ public class DanceSceneTests : IDisposable
         Assert.Equal(danceInfo.ContinuesDance, user.SelectedDance.ID);
     }
 
+    // J9's end: the first run (the login set its flag) ends with the dance that follows the tutorial dances; on
+    // from the parts' evolution to the splash, which takes the tutorial's messages for its download and clears the flag.
+    [Fact]
+    public void TheFirstRunsLastDanceGoesOnToTheSplashWithTheTutorialMessages()
+    {
+        RobotPartEvolutionViewController evolution = DancedToTheEvolution();
+        User user = GameParameters.Instance.User;
+        user.IsFirstTimeTutorial = true;
+        Assert.True(Engine.RunUntil(() => evolution.gameObject.activeSelf));
+        Engine.Run(0.5f);
+
+        Assert.True(Engine.Tap("btn_continue"));
+        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "SplashScreen"));
+        Engine.Frame();
+        SplashScreenViewController splash = Object.FindObjectOfType<SplashScreenViewController>();
+        Assert.Same(GameConstants.AssetBundleDownloadTutorialMessages, typeof(SplashScreenViewController)
+            .GetField("loadingBarMessages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(splash));
+        Assert.False(user.IsFirstTimeTutorial);
+    }
+
     [Fact]
     public void APartThatReachesTheTopLevelTurnsIntoItsMK2AndTheEvolutionScreenShowsItWithTheTip()
     {
