@@ -40,11 +40,17 @@ public static class Program
         Engine.ScreenOn = true;
         Engine.Reset(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "RobotDanceGame"));
 
-        // The game's URLs stay as written; the proxy setting points them at the server stand-in on this machine.
-        var server = GameServer.Server.Start();
-        System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:" + server.Port);
-        // A friend who has the app is another user of the server stand-in.
-        lock (server.State) server.State.CreateUser("Robo Friend", "friend-device");
+        // The game's URLs stay as written; the proxy setting points them at the server stand-in on this machine:
+        // the one running on its own that GAME_SERVER names (the players of other devices are the friends), or one of its own.
+        string address = Environment.GetEnvironmentVariable("GAME_SERVER");
+        if (string.IsNullOrEmpty(address))
+        {
+            var server = GameServer.Server.Start();
+            address = "http://127.0.0.1:" + server.Port;
+            // A friend who has the app is another user of the server stand-in.
+            lock (server.State) server.State.CreateUser("Robo Friend", "friend-device");
+        }
+        System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy(address);
 
         var commands = new BlockingCollection<string>();
         new Thread(() =>

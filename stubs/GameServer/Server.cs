@@ -1,6 +1,7 @@
 // Stand-in for the game's own server (live.example) and asset server (asset.example): Kestrel on
-// 127.0.0.1 at a free port; the client reaches it through the HTTP proxy setting, so requests are
-// routed by path alone. Every answer is status 200 with the client's Result envelope.
+// 127.0.0.1 at the port given, or a free one; the client reaches it through the HTTP proxy
+// setting, so requests are routed by path alone. Every answer is status 200 with the client's
+// Result envelope.
 using System;
 using System.IO;
 using System.Linq;
@@ -27,13 +28,13 @@ namespace GameServer
         public int Port { get; private set; }
         public State State { get; private set; }
 
-        public static Server Start()
+        public static Server Start(int port = 0)
         {
             var server = new Server { State = new State() };
             server.host = new HostBuilder()
                 .ConfigureServices(s => s.AddSingleton<IHostLifetime, QuietLifetime>())
                 .ConfigureWebHost(web => web
-                    .UseKestrel(k => k.Listen(IPAddress.Loopback, 0))
+                    .UseKestrel(k => k.Listen(IPAddress.Loopback, port))
                     .Configure(app => app.Run(server.Handle)))
                 .Build();
             server.host.Start();
