@@ -1,7 +1,9 @@
 // Stand-in for the Ixdalor SDK's Auth and People: sign-in answers at once for this device's one user (the verifier
-// names that user, so the same device logs in as the same player); the account upgrade answers as cancelled.
+// names that user, so the same device logs in as the same player, and another device, that is another data folder,
+// as another player); the account upgrade answers as cancelled.
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace Ixdalor
 {
@@ -24,7 +26,17 @@ namespace Ixdalor
 
     public static class People
     {
-        public const string DeviceUserId = "100001";
+        // Made at the device's first sign-in and kept in its data folder, as PlayerPrefs are.
+        public static string DeviceUserId
+        {
+            get
+            {
+                string file = Path.Combine(UnityEngine.Application.persistentDataPath, "IxdalorDeviceUser.txt");
+                if (!File.Exists(file))
+                    File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+                return File.ReadAllText(file);
+            }
+        }
 
         public static void getCurrentUser(Action<SimpleAPIStatus, Error, User> callback)
         {

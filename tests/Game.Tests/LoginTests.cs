@@ -15,9 +15,9 @@ public class LoginTests : System.IDisposable
 
     public void Dispose() => server.Dispose();
 
-    static string LogIn()
+    static string LogIn(string device)
     {
-        TestEngine.Start();
+        TestEngine.Start(device);
         Engine.LoadFirstScene("LoginScene");
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "SplashScreen"));
         Assert.False(string.IsNullOrEmpty(GameParameters.Instance.loginToken));
@@ -25,12 +25,15 @@ public class LoginTests : System.IDisposable
     }
 
     [Fact]
-    public void LoginCreatesTheUserAndTheNextLoginFindsItAgain()
+    public void LoginCreatesTheUserAndTheNextLoginOnTheSameDeviceFindsItAgain()
     {
-        string userId = LogIn();
+        string device = TestEngine.NewDataFolder();
+        string userId = LogIn(device);
 
         Assert.Equal(userId, PlayerPrefs.GetString("userid"));
         Assert.True(server.State.Users.ContainsKey(userId));
-        Assert.Equal(userId, LogIn());
+        Assert.Equal(userId, LogIn(device));
+        // Another device, with a data folder of its own, is another user of the same server.
+        Assert.NotEqual(userId, LogIn(TestEngine.NewDataFolder()));
     }
 }
