@@ -518,7 +518,7 @@ public class BattleOpponentsViewController : HorizontalListViewController<Oppone
         }
     }
     
-    private void OnGetFriends(Result result)
+    internal void OnGetFriends(Result result)
     {
         this.HideSpinner();
         if (result.Success)

@@ -168,27 +168,15 @@ public class BattleViewController : FENRIREX.ViewController
 		TransitionToViewController(backViewController, true);
 	}
 
+	/// <summary>
+	/// Opens the opponents screen, which lists the friends when they arrive and opens the invite popup.
+	/// </summary>
 	void btn_new_battle_OnClick()
 	{
 		AudioController.Play("Btn_Forward");
-		ShowSpinner("LOADING");
-		UserDAL.GetUserFriends(OnGetFriends);
-	}
-
-	void OnGetFriends(Result result)
-	{
-		HideSpinner();
-
-		if (result.Success)
-		{
-			battleOpponentsViewController.LoadFriends(result.GetData<UserFriendsDTO>());
-			battleOpponentsViewController.backViewController = this;
-			TransitionToViewController(battleOpponentsViewController, true);
-		}
-		else
-		{
-			ShowAlert("ERROR-6", "FRIENDS UNAVAILABLE", "ERROR", "Something went wrong retrieving your friends:\n" + result.ErrorInfo.Message);
-		}
+		battleOpponentsViewController.backViewController = this;
+		TransitionToViewController(battleOpponentsViewController, true);
+		UserDAL.GetUserFriends(battleOpponentsViewController.OnGetFriends);
 	}
 
 	void btn_random_match_OnClick()

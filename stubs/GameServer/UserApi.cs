@@ -227,13 +227,14 @@ namespace GameServer
             return Me(c);
         }
 
-        // Every other player of this server counts as a friend who has the app.
+        // Every other player of this server counts as a friend who has the app. Friends come from
+        // Facebook, each with an id of its own: a player with no Facebook link has their user id there.
         public static object GetFriends(Call c)
         {
             var friends = c.State.Users.Values.Where(u => u != c.User).Select(u => new JObject
             {
                 ["rdpId"] = u.ID,
-                ["facebookId"] = u.FacebookId ?? "",
+                ["facebookId"] = u.FacebookId ?? u.ID,
                 ["name"] = u.Name,
                 ["iconURL"] = u.FacebookId == null ? "" : "https://graph.facebook.com/" + u.FacebookId + "/picture?width=200&height=200",
                 ["hasApp"] = true,

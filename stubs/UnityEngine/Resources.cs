@@ -1,8 +1,9 @@
 // Stand-in for Unity's Resources: nothing is in the Resources folders here. A component type gives a blank
-// prefab carrying it; a texture, font, audio clip or text asset a blank one; a particle effect (missing art) a blank
-// effect; anything else null.
+// prefab carrying it (which an untyped load of that path then finds too); a texture, font, audio clip or text asset
+// a blank one; a particle effect (missing art) a blank effect; anything else null.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -16,6 +17,9 @@ namespace UnityEngine
         {
             string key = systemTypeInstance.FullName + ":" + path;
             if (prefabs.TryGetValue(key, out var found) && found != null) return found;
+            // The prefab made at this path for a component type is the asset there: an untyped load gives its object.
+            if (systemTypeInstance == typeof(Object) && prefabs.FirstOrDefault(p => p.Key.EndsWith(":" + path) && p.Value is Component).Value is Component prefab)
+                return prefab.gameObject;
             Object made = null;
             if (typeof(Component).IsAssignableFrom(systemTypeInstance))
                 made = Engine.MakePrefab(systemTypeInstance);

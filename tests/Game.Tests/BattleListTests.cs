@@ -80,6 +80,35 @@ public class BattleListTests : MenuPlayer
         Assert.Equal(GameParameters.Instance.User.SelectedDance.ID.ToString(), battle.DanceID);
     }
 
+    static string[] Labels(string name) => Object.FindObjectsOfType<UILabel>().Where(l => l.name == name).Select(l => l.text).ToArray();
+
+    [Fact]
+    public void TheOpponentsScreenAndTheInvitePopupListEveryFriend()
+    {
+        GameServer.UserRecord player = NewUser("Ada");
+        NewUser("Bob");
+        NewUser("Cy");
+        SignIn(player);
+        FriendsInvitePopupViewController popup = OpenMainMenu(MenuPanelController.MenuPanel.Battle).battleViewController.battleOpponentsViewController.battleInvitePopup;
+        // The popup's cell: a prefab at the path that the scene file gives it.
+        popup.personCellPrefabPath = "Prefabs/PersonCell";
+        Resources.Load<PersonListViewCell>(popup.personCellPrefabPath);
+
+        // Each friend has a cell of their own on the opponents screen and in the invite popup over it.
+        Assert.True(Engine.Tap("btn_new_battle"));
+        Assert.True(Engine.RunUntil(() => Labels("lbl_cell_person_name").Length == 2));
+        Assert.Equal(new[] { "Bob", "Cy" }, Labels("lbl_cell_opponent_name"));
+        Assert.Equal("INVITE AND CHALLENGE", Label("lbl_list_popup_title"));
+        Assert.Equal(new[] { "Bob", "Cy" }, Labels("lbl_cell_person_name"));
+        // Friends who have the app are challenged, not invited.
+        Assert.All(Object.FindObjectsOfType<PersonListViewCell>(), cell => Assert.True(
+            cell.FindChildWithName<FENRIREX.InteractableElement>("btn_cell_challenge").gameObject.activeSelf
+            && !cell.FindChildWithName<FENRIREX.InteractableElement>("btn_cell_invite").gameObject.activeSelf));
+
+        Assert.True(Engine.Tap("btn_cell_challenge"));
+        Assert.True(Engine.RunUntil(() => MainMenuViewController.currentActivePanel is SongSelectionViewController && GameObject.Find("button_challenge") != null));
+    }
+
     [Fact]
     public void AfterABattleTheNextBattleOnThePlayersTurnOpens()
     {
