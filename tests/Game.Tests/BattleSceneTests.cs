@@ -22,18 +22,21 @@ public class BattleSceneTests : MenuPlayer
         base.Dispose();
     }
 
-    // The battle's song downloaded, then the battle opened from the list into the battle scene with
-    // what its scene file holds: the stage, the spawn points and the HUD, interlude and results on.
+    // The battle's song downloaded (once), then the battle opened from the list into the battle scene
+    // with what its scene file holds: the stage, the spawn points and the HUD, interlude and results on.
     (BattleScene scene, Camera camera, Dance dance) OpenBattle()
     {
-        content.Info = GameParameters.Instance.GameInfo.Dances.Find(d => d.AssetIdentifier == "ClubNight");
-        Result bundles = null;
-        GameInfoDAL.GetAssetBundleInfo(r => bundles = r);
-        Assert.True(Engine.RunUntil(() => bundles != null));
-        GameParameters.Instance.AssetBundlesList = bundles.GetData<List<AssetBundleDTO>>();
-        string downloadError = "pending";
-        Singleton<AssetBundles>.Instance.DownloadAssetBundle(GameParameters.Instance.AssetBundlesList.Find(b => b.Name == content.Info.AssetBundle), (info, error) => downloadError = error);
-        Assert.True(Engine.RunUntil(() => downloadError != "pending") && downloadError == null);
+        if (content.Info == null)
+        {
+            content.Info = GameParameters.Instance.GameInfo.Dances.Find(d => d.AssetIdentifier == "ClubNight");
+            Result bundles = null;
+            GameInfoDAL.GetAssetBundleInfo(r => bundles = r);
+            Assert.True(Engine.RunUntil(() => bundles != null));
+            GameParameters.Instance.AssetBundlesList = bundles.GetData<List<AssetBundleDTO>>();
+            string downloadError = "pending";
+            Singleton<AssetBundles>.Instance.DownloadAssetBundle(GameParameters.Instance.AssetBundlesList.Find(b => b.Name == content.Info.AssetBundle), (info, error) => downloadError = error);
+            Assert.True(Engine.RunUntil(() => downloadError != "pending") && downloadError == null);
+        }
 
         OpenMainMenu(MenuPanelController.MenuPanel.Battle);
         Assert.True(Engine.RunUntil(() => GameObject.Find("btn_play") != null));
@@ -87,45 +90,59 @@ public class BattleSceneTests : MenuPlayer
         Assert.Equal("dance_torso", (string)Server.State.Replays[battle.Player(player.ID).ReplayID]["MovePlayList"][0]["Name"]);
     }
 
-    // Zero scores for each of the player's sections, sent as the battle scene sends a turn.
-    void SubmitTurn(GameServer.UserRecord user, string battleId, int sections)
+    // A score for each of the player's sections, sent as the battle scene sends a turn.
+    void SubmitTurn(GameServer.UserRecord user, string battleId, int sections, int score = 0)
     {
         SignIn(user);
-        var scores = Enumerable.Range(0, sections).Select(i => new BattleTurnScoresDTO()).ToList();
+        var scores = Enumerable.Range(0, sections).Select(i => new BattleTurnScoresDTO { TurnScore = score }).ToList();
         Result submitted = null;
         BattleDAL.SubmitTurn(battleId, scores, null, r => submitted = r);
         Assert.True(Engine.RunUntil(() => submitted != null) && submitted.Success);
     }
 
-    [Fact]
-    public void TheLastTurnGivesAWinnerAPrizeAndTheWinsAndLosses()
+    // The roulette spins until tapped, then the battle's end screen opens.
+    void SpinTheRoulette(BattleScene scene)
     {
-        GameServer.UserRecord player = NewUser("Ada"), friend = NewUser("Bob");
-        string battleId = Accepted(friend, player);
-        GameServer.BattleRecord battle = Server.State.Battles[battleId];
-        // The player danced the first section, the friend both; the player's last turn is the
-        // second section, from its interlude on.
-        SubmitTurn(player, battleId, 1);
-        SubmitTurn(friend, battleId, 2);
-        SignIn(player);
-        var (scene, camera, dance) = OpenBattle();
-
-        DanceContent.Tap(camera, dance, dance.GetComponentsInChildren<Button>(true)[2], 0f, 0);
-        Assert.True(Engine.RunUntil(() => GameObject.Find("btn_tap_to_continue") != null) && Engine.Tap("btn_tap_to_continue"));
-        // The result sent, the player's record against the friend counts the win.
-        Assert.True(Engine.RunUntil(() => GameParameters.Instance.User.OpponentScores.Any(o => o.OpponentUserId == friend.ID)));
-        Assert.Equal(1, GameParameters.Instance.User.OpponentScores.Single(o => o.OpponentUserId == friend.ID).Wins);
-        Assert.Equal("Finished", battle.State);
-        GameServer.BattlePlayer winner = battle.Player(player.ID);
-        Assert.True(winner.IsWinner);
-        Assert.Single(winner.BattlePrizesIds);
-        Assert.True(winner.PrizedAwarded);
-        Assert.Equal(1, friend.OpponentScores.Single(o => o.OpponentUserId == player.ID).Losses);
-
-        // The won prize spins on the roulette until tapped, then the battle's end screen opens.
         Engine.Run(1f);
         Assert.True(Engine.Tap("btn_tap"));
         Assert.True(Engine.RunUntil(() => GameObject.Find("btn_continue") != null) && Engine.Tap("btn_continue"));
         Assert.True(scene.battleFinishedViewController.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TheHigherScoreWinsAndTheWinnerGetsThePrizeWhenOpeningTheFinishedBattle()
+    {
+        GameServer.UserRecord player = NewUser("Ada"), friend = NewUser("Bob");
+        string battleId = Accepted(friend, player);
+        GameServer.BattleRecord battle = Server.State.Battles[battleId];
+        // The player danced the first section, the friend both, scoring more than a dance can; the
+        // player's last turn is the second section, from its interlude on.
+        SubmitTurn(player, battleId, 1);
+        SubmitTurn(friend, battleId, 2, 1000000);
+        SignIn(player);
+        int nutsAndBolts = player.currencyNutsAndBolts;
+        var (scene, camera, dance) = OpenBattle();
+
+        DanceContent.Tap(camera, dance, dance.GetComponentsInChildren<Button>(true)[2], 0f, 0);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("btn_tap_to_continue") != null) && Engine.Tap("btn_tap_to_continue"));
+        // The result sent, the player's record against the friend counts the loss, and the loser gets nuts and bolts.
+        Assert.True(Engine.RunUntil(() => GameParameters.Instance.User.OpponentScores.Any(o => o.OpponentUserId == friend.ID)));
+        Assert.Equal(1, GameParameters.Instance.User.OpponentScores.Single(o => o.OpponentUserId == friend.ID).Losses);
+        Assert.Equal("Finished", battle.State);
+        Assert.False(battle.Player(player.ID).IsWinner);
+        Assert.Equal(nutsAndBolts + GameParameters.Instance.GameInfo.BattleLoseSoftCurrency, player.currencyNutsAndBolts);
+        Assert.Equal(1, friend.OpponentScores.Single(o => o.OpponentUserId == player.ID).Wins);
+        SpinTheRoulette(scene);
+
+        // The winner's prize waits until the friend opens the finished battle and goes on from its results.
+        GameServer.BattlePlayer winner = battle.Player(friend.ID);
+        Assert.True(winner.IsWinner);
+        Assert.Single(winner.BattlePrizesIds);
+        Assert.False(winner.PrizedAwarded);
+        SignIn(friend);
+        scene = OpenBattle().scene;
+        Assert.True(Engine.RunUntil(() => GameObject.Find("btn_tap_to_continue") != null) && Engine.Tap("btn_tap_to_continue"));
+        Assert.True(Engine.RunUntil(() => winner.PrizedAwarded));
+        SpinTheRoulette(scene);
     }
 }
