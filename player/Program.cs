@@ -38,7 +38,7 @@ public static class Program
         SetUpScenes();
         Engine.Log = line => Console.Error.WriteLine(line);
         Engine.ScreenOn = true;
-        Engine.Reset(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "RobotDanceGame"));
+        Engine.Reset(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "RobotDanceGame"));
 
         // The game's URLs stay as written; the proxy setting points them at the server stand-in on this machine:
         // the one running on its own that GAME_SERVER names (the players of other devices are the friends), or one of its own.
