@@ -20,6 +20,7 @@ public class DanceSceneTests : IDisposable
     {
         HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + server.Port);
         content = new DanceContent(server.State);
+        TestEngine.Start();
     }
 
     public void Dispose()
@@ -32,7 +33,6 @@ public class DanceSceneTests : IDisposable
     // a song's one-time download.
     User SignInWithDance(string assetIdentifier)
     {
-        TestEngine.Start();
         Engine.LoadFirstScene("LoginScene");
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MainMenu"));
         danceInfo = content.Info = GameParameters.Instance.GameInfo.Dances.Find(d => d.AssetIdentifier == assetIdentifier);
