@@ -143,13 +143,10 @@ namespace GameServer
             return user;
         }
 
-        // Replaces the user's parts, robots and boards with the starter robot.
-        public void StartRobot(UserRecord user)
+        // Gives a new user the starter robot: its parts, its board and the robot made of them.
+        private void StartRobot(UserRecord user)
         {
             JObject starter = (JObject)Catalogue.Root["Starter"];
-            user.RobotParts.Clear();
-            user.RobotConfigurations.Clear();
-            user.CircuitBoardIDList.Clear();
             user.CircuitBoardIDList.Add((string)starter["CircuitBoard"]);
             string[] guids = starter["Parts"].Select(key => AddPart(user, (string)key).GUID).ToArray();
             user.RobotConfigurations.Add(new RobotConfig
