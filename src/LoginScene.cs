@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Root of the login scene. Logs the player in through Ixdalor, keeps the login token and the user
-/// id, fetches the user and loads the splash screen, or the first run's tutorial. When opened by OpenLoginAndShowMessage it
-/// first shows why the player was sent back here.
+/// id, fetches the user and loads the splash screen, or the first run's tutorial. When opened by
+/// OpenLoginAndShowMessage it first shows why the player was sent back here.
 /// </summary>
 public class LoginScene : MonoBehaviour
 {
