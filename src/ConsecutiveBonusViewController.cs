@@ -18,6 +18,7 @@ public class ConsecutiveBonusViewController : HorizontalListViewController<Conse
 	
 	private int consecutiveLogins;
 	private PrizeItemInfoDTO awaredPriceItemInfo;
+	private Texture receivedPartIcon;
 	private AssetReferenceCounterUtil assetReferenceCounter = new AssetReferenceCounterUtil();
 
 	private ConsecutiveBonusListViewCell currentCell;
@@ -186,7 +187,8 @@ public class ConsecutiveBonusViewController : HorizontalListViewController<Conse
 
 	/// <summary>
 	/// Loads every pool icon before cycling, shows the received part's icon in the meantime, then
-	/// ping-pongs through the pool icons every 0.25 s until the coroutine is stopped.
+	/// ping-pongs through the pool icons every 0.25 s until the coroutine is stopped; with no pool
+	/// icon loaded it ends on the received part's icon.
 	/// </summary>
 	private IEnumerator RotateTextures(ConsecutiveBonusListViewCell poolCell)
 	{		
@@ -209,11 +211,11 @@ public class ConsecutiveBonusViewController : HorizontalListViewController<Conse
 			{
 				assetReferenceCounter.IncreaseReference(partInfo.AssetIdentifier + "_" + partInfo.Type + "_icon", 1);
 				Texture icon = asset as Texture;
-				poolCell.IconTexture = icon;
+				poolCell.IconTexture = receivedPartIcon = icon;
 			});
 		}
 		
-		while(true)
+		while(icons.Count > 0)
 		{
 			foreach (var invType in icons)
 			{
@@ -277,11 +279,14 @@ public class ConsecutiveBonusViewController : HorizontalListViewController<Conse
 		if(nextCell != null) nextCell.NextEnabled = true;
 
 		// Reward without nuts and bolts is a prize pool, so its icons are cycled for 3 s before
-		// the snap effect.
+		// the snap effect; started by name so the cycling can be stopped, leaving the received
+		// part shown.
 		if(!newCell.NutsAndBoltsEnabled)
 		{
-			StartCoroutine(RotateTextures(newCell));
+			StartCoroutine("RotateTextures", newCell);
 			yield return new WaitForSeconds(3f);
+			StopCoroutine("RotateTextures");
+			newCell.IconTexture = receivedPartIcon;
 		}      
 
 		newCell.PlayBorderPartical();

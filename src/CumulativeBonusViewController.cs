@@ -25,6 +25,7 @@ public class CumulativeBonusViewController : HorizontalListViewController<Cumula
 	private CumulativeBonusListViewCell newCell;
 	private CumulativeBonusListViewCell nextCell;
 	private LoginMilestoneInfoDTO priceItem;
+	private Texture receivedIcon;
 
 	public override void Start()
 	{
@@ -265,7 +266,8 @@ public class CumulativeBonusViewController : HorizontalListViewController<Cumula
 
 	/// <summary>
 	/// Collects part icons and circuit board icons for the same date keys, shows the actual
-	/// received item while loading, then cycles.
+	/// received item while loading, then cycles until the coroutine is stopped; with no icon
+	/// collected it ends on the received item.
 	/// </summary>
 	private IEnumerator RotateTextures(CumulativeBonusListViewCell poolCell)
 	{		
@@ -308,7 +310,7 @@ public class CumulativeBonusViewController : HorizontalListViewController<Cumula
 				{
 					this.assetReferenceCounter.IncreaseReference(robortPartInfoDTO.AssetIdentifier + "_" + robortPartInfoDTO.Type + "_icon", 1);
 					Texture icon = asset as Texture;
-					poolCell.IconTexture = icon;
+					poolCell.IconTexture = receivedIcon = icon;
 				});
 			}
 		}
@@ -323,12 +325,12 @@ public class CumulativeBonusViewController : HorizontalListViewController<Cumula
 				{
 					this.assetReferenceCounter.IncreaseReference(receivedBoardInfo.AssetIdentifier + "_icon", 1);
 					Texture icon = asset as Texture;
-					poolCell.IconTexture = icon;
+					poolCell.IconTexture = receivedIcon = icon;
 				});
 			}
 		}
 		
-		while(true)
+		while(icons.Count > 0)
 		{
 			foreach (var invType in icons)
 			{
@@ -391,8 +393,11 @@ public class CumulativeBonusViewController : HorizontalListViewController<Cumula
 			GachaPoolInfoDTO gachaPoolInfo = gachaPools.Find(p => p.PoolIdentifier == priceItem.ItemID);
 			if (gachaPoolInfo != null)
 			{
-				StartCoroutine(RotateTextures(newCell));
+				// Started by name so the cycling can be stopped, leaving the received item shown.
+				StartCoroutine("RotateTextures", newCell);
 				yield return new WaitForSeconds(3f);
+				StopCoroutine("RotateTextures");
+				newCell.IconTexture = receivedIcon;
 			}
 		}
 		else if(priceItem.ItemType == "gears")
