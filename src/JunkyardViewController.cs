@@ -72,6 +72,7 @@ public class JunkyardViewController : ViewController
     private void SetupPartsList()
     {
         ownedPartsViewController.cellType = PartElement.CellType.NutsAndBolts;
+        ownedPartsViewController.OmSelectionUpdate -= this.CaculateTotalPrice;
         ownedPartsViewController.OmSelectionUpdate += this.CaculateTotalPrice;
         ownedPartsViewController.ReloadList();
 
@@ -158,8 +159,7 @@ public class JunkyardViewController : ViewController
             GameParameters.Instance.User.OnUserUpdateFialed += this.UserUpdated;
             GameParameters.Instance.User.UpdateUserData(true, false);
 
-            // Re-adds the CaculateTotalPrice handler, so a later transition out only removes one
-            // of the added copies.
+            // Keeps the one CaculateTotalPrice handler, which a later transition out removes.
             SetupPartsList();
         }
         else
@@ -194,6 +194,9 @@ public class JunkyardViewController : ViewController
 
     private void UserUpdated()
     {
+        GameParameters.Instance.User.OnUserUpdate -= this.UserUpdated;
+        GameParameters.Instance.User.OnUserUpdateFialed -= this.UserUpdated;
+
         // Reload only when nothing is selected; a reload would otherwise discard a selection made
         // during the refresh.
         if (ownedPartsViewController.SelectedParts.Count == 0)

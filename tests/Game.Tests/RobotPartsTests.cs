@@ -27,6 +27,46 @@ public class RobotPartsTests : MenuPlayer
         Assert.Empty(Object.FindObjectsOfType<PartElement>());
     }
 
+    // Left after a sale, the junkyard reloads its list on no later refresh of the user, and adds up no part put
+    // on in the robot assembly, whose list of parts is the same.
+    [Fact]
+    public void TheJunkyardLeftAfterASaleLeavesTheListAndItsTotalAlone()
+    {
+        GameServer.UserRecord player = NewUser("Ada");
+        Server.State.AddPart(player, "GOLD_HEAD");
+        Server.State.AddPart(player, "CONSTRUCTION_LEGS");
+        SignIn(player);
+        User user = GameParameters.Instance.User;
+
+        OpenMainMenu(MenuPanelController.MenuPanel.Junkyard);
+        Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<PartElement>().Length == 2));
+        OwnedPartsViewController list = Object.FindObjectOfType<OwnedPartsViewController>();
+        Object.FindObjectsOfType<PartElement>().Single(p => p.PartTitle != "GOLD BOT").SendMessage("OnClick");
+        Assert.True(Engine.Tap("btn_sell"));
+        Assert.True(Engine.RunUntil(() => user.RobotParts.Count == 6 && Object.FindObjectsOfType<PartElement>().Length == 1));
+        Assert.True(Engine.Tap("btn_back"));
+        Engine.Run(1f);
+
+        bool updated = false;
+        System.Action done = () => updated = true;
+        user.OnUserUpdate += done;
+        user.UpdateUserData();
+        Assert.True(Engine.RunUntil(() => updated));
+        Engine.Run(0.1f);
+        Assert.Empty(list.GetComponentsInChildren<PartElement>(true));
+
+        Assert.True(Engine.Tap("btn_robot"));
+        Engine.Run(0.1f);
+        Object.FindObjectsOfType<PartElement>().Single(p => p.PartTitle == "GOLD BOT").SendMessage("OnClick");
+        Assert.True(Engine.Tap("btn_back"));
+        Engine.Run(3f);
+        Assert.True(Engine.Tap("btn_store"));
+        Engine.Run(1f);
+        Assert.True(Engine.Tap("btn_junkyard"));
+        Engine.Run(1f);
+        Assert.Equal("0", Label("lbl_total_sell_value"));
+    }
+
     [Fact]
     public void APartPutOnInTheAssemblyIsKeptByTheServer()
     {
