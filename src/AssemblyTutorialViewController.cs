@@ -58,8 +58,10 @@ public class AssemblyTutorialViewController : ViewController
 		// Throws if no tutorial head parts were loaded, since the dictionary has no Head key.
 		DisplayParts(availableParts[currentPart]);
 		
-		// The handler is added here and again in WillTransitionIn, so a No press can run it more
-		// than once.
+		// The handler is added here for the view shown from the start and in WillTransitionIn for
+		// one shown by a transition; each first removes a copy the other added, so a No press runs
+		// it once.
+		confirmPopup.OnNoPressed -= HandleOnNoPressed;
 		confirmPopup.OnNoPressed += HandleOnNoPressed;
 	}
 
@@ -68,6 +70,7 @@ public class AssemblyTutorialViewController : ViewController
 		base.WillTransitionIn ();
 		Debug.Log ("WillTransitionIn");
 		
+		confirmPopup.OnNoPressed -= HandleOnNoPressed;
 		confirmPopup.OnNoPressed += HandleOnNoPressed;
 	}
 	
@@ -242,9 +245,8 @@ public class AssemblyTutorialViewController : ViewController
 
 	public void btn_continue_OnClick()
 	{
-        // An indexer lookup, so a currentPart of None, reached after Legs, throws on a later
-        // press.
-        if (assetIdentifiers[currentPart] == "RobotNekd")
+        // A currentPart of None, reached after Legs, has no slot to continue from.
+        if (!assetIdentifiers.ContainsKey(currentPart) || assetIdentifiers[currentPart] == "RobotNekd")
         {
             AudioController.Play("Failed");
             return;
