@@ -457,6 +457,12 @@ public class PartElement : MonoBehaviour
         {
             // Counts one reference for each completed load, including reloads of the same icon.
             assetReferenceCounter.IncreaseReference(icon, 1);
+            // A load that LoadIcon has since replaced neither shows its icon nor drops the newer
+            // request.
+            if (icon != iconToLoad)
+            {
+                return;
+            }
             Icon = asset as Texture;
             iconToLoad = String.Empty;
         });
