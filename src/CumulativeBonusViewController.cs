@@ -144,17 +144,23 @@ public class CumulativeBonusViewController : HorizontalListViewController<Cumula
 		cell.name = index.ToString();
 
 		cell.LoginAmount = item.NumberOfLogins + " LOGINS";
+		// Cells are dequeued and reused, so the fields a row may leave unset are reset first.
+		cell.RarityEnabled = false;
+		cell.RarityValue = 0;
+		cell.GenericAmount = 0;
+		cell.NextEnabled = false;
 		// Strictly less: the milestone reached today is drawn inactive and is lit later by the
 		// animation.
 		cell.IsActive = item.NumberOfLogins < cumulativeLogins;
 
 		// Icon loads asynchronously; a reused cell can still be given this texture by a load
-		// started for an earlier row.
+		// started for an earlier row. A collected part's icon, loaded below, is not replaced by it.
+		bool showsPartIcon = false;
 		Singleton<AssetBundles>.Instance.LoadAsset(item.IconAssetIdentifier, "Icons/", true, (asset) => 
 		{
 			this.assetReferenceCounter.IncreaseReference(item.IconAssetIdentifier, 1);
 			Texture itemIt = asset as Texture;
-			cell.IconTexture = itemIt;
+			if (!showsPartIcon) cell.IconTexture = itemIt;
 		});
 
 		if (item.ItemType == "part") 
@@ -167,6 +173,7 @@ public class CumulativeBonusViewController : HorizontalListViewController<Cumula
 				// Only collected part milestones show the actual part icon over the generic one.
 				if (cell.IsActive)
 				{
+					showsPartIcon = true;
 					Singleton<AssetBundles>.Instance.LoadAsset(partInfo.AssetIdentifier + "_" + partInfo.Type + "_icon", "Icons/", true, (asset) => 
 					{
 						this.assetReferenceCounter.IncreaseReference(partInfo.AssetIdentifier + "_" + partInfo.Type + "_icon", 1);
