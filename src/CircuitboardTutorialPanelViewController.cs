@@ -71,13 +71,13 @@ public class CircuitboardTutorialPanelViewController : ViewController
         specialPanel.alpha = 0.0f;
         float startTime = Time.timeSinceLevelLoad;
         // The special panel fade lasts as long as the curve's last key, and the curve is evaluated
-        // on 0 to 1 of that span.
+        // at the time since the fade began.
         float totalTime = fadeCurve.keys[fadeCurve.keys.Length-1].time;
         currentTime = Time.timeSinceLevelLoad - startTime;
         while (currentTime < totalTime)
         {
             currentTime = Time.timeSinceLevelLoad - startTime;
-            specialPanel.alpha = fadeCurve.Evaluate(currentTime / totalTime);
+            specialPanel.alpha = fadeCurve.Evaluate(currentTime);
             yield return null;
         }
     }

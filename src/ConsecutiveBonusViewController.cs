@@ -50,8 +50,8 @@ public class ConsecutiveBonusViewController : HorizontalListViewController<Conse
 		this.consecutiveIcons.AddRange(consecutiveIcons);
 		this.awaredPriceItemInfo = awaredPriceItemInfo;
 		
-		// A prize item takes precedence; otherwise every entry whose login count equals today's
-		// count is logged as nuts and bolts.
+		// A prize item takes precedence; otherwise today's entry, or past the last entry the last
+		// one, is logged as nuts and bolts.
 		if (awaredPriceItemInfo != null)
 		{
 			Singleton<FlurryController>.Instance.ConsecutiveLoginPrize(awaredPriceItemInfo, consecutiveLogins);
@@ -60,7 +60,7 @@ public class ConsecutiveBonusViewController : HorizontalListViewController<Conse
 		{	
 			foreach(LoginConsecutiveInfoDTO dto in consecutiveData)
 			{
-				if (dto.NumberOfLogins == consecutiveLogins)
+				if (dto == GetCurrentReward())
 				{
 					Singleton<FlurryController>.Instance.ConsecutiveLoginNutsAndBolts(dto.NutsBoltsAmounts, consecutiveLogins);
 				}

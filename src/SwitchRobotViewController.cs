@@ -95,7 +95,7 @@ public class SwitchRobotViewController : ViewController
 		}
 		// Square texture to match the camera aspect of 1.0; 1024 becomes 512 on screens under 768
 		// pixels tall.
-		RenderTexture renderTexture = new RenderTexture(renderTextureSideSize, renderTextureSideSize, 16, RenderTextureFormat.ARGB32);
+		renderTexture = new RenderTexture(renderTextureSideSize, renderTextureSideSize, 16, RenderTextureFormat.ARGB32);
 		cameraObject = new GameObject("RobotCamera");
 		Camera robotCamera = cameraObject.AddComponent<Camera>();
 			// Placed facing the robot, which SwitchRobot puts at y = -10, so only the robot lands
@@ -164,6 +164,8 @@ public class SwitchRobotViewController : ViewController
 	public override void OnDestroy() {
 		base.OnDestroy();
 		NotificationCenter.RemoveObserver(this);
+		Destroy(renderTexture);
+		Destroy(cameraObject);
 	}
 		
 	public void LoadRobot(string switchPartType = null)
