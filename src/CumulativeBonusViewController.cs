@@ -25,6 +25,7 @@ public class CumulativeBonusViewController : HorizontalListViewController<Cumula
 	private CumulativeBonusListViewCell newCell;
 	private CumulativeBonusListViewCell nextCell;
 	private LoginMilestoneInfoDTO priceItem;
+	private Texture receivedIcon;
 
 	public override void Start()
 	{
@@ -143,17 +144,23 @@ public class CumulativeBonusViewController : HorizontalListViewController<Cumula
 		cell.name = index.ToString();
 
 		cell.LoginAmount = item.NumberOfLogins + " LOGINS";
+		// Cells are dequeued and reused, so the fields a row may leave unset are reset first.
+		cell.RarityEnabled = false;
+		cell.RarityValue = 0;
+		cell.GenericAmount = 0;
+		cell.NextEnabled = false;
 		// Strictly less: the milestone reached today is drawn inactive and is lit later by the
 		// animation.
 		cell.IsActive = item.NumberOfLogins < cumulativeLogins;
 
 		// Icon loads asynchronously; a reused cell can still be given this texture by a load
-		// started for an earlier row.
+		// started for an earlier row. A collected part's icon, loaded below, is not replaced by it.
+		bool showsPartIcon = false;
 		Singleton<AssetBundles>.Instance.LoadAsset(item.IconAssetIdentifier, "Icons/", true, (asset) => 
 		{
 			this.assetReferenceCounter.IncreaseReference(item.IconAssetIdentifier, 1);
 			Texture itemIt = asset as Texture;
-			cell.IconTexture = itemIt;
+			if (!showsPartIcon) cell.IconTexture = itemIt;
 		});
 
 		if (item.ItemType == "part") 
@@ -166,6 +173,7 @@ public class CumulativeBonusViewController : HorizontalListViewController<Cumula
 				// Only collected part milestones show the actual part icon over the generic one.
 				if (cell.IsActive)
 				{
+					showsPartIcon = true;
 					Singleton<AssetBundles>.Instance.LoadAsset(partInfo.AssetIdentifier + "_" + partInfo.Type + "_icon", "Icons/", true, (asset) => 
 					{
 						this.assetReferenceCounter.IncreaseReference(partInfo.AssetIdentifier + "_" + partInfo.Type + "_icon", 1);
@@ -265,7 +273,8 @@ public class CumulativeBonusViewController : HorizontalListViewController<Cumula
 
 	/// <summary>
 	/// Collects part icons and circuit board icons for the same date keys, shows the actual
-	/// received item while loading, then cycles.
+	/// received item while loading, then cycles until the coroutine is stopped; with no icon
+	/// collected it ends on the received item.
 	/// </summary>
 	private IEnumerator RotateTextures(CumulativeBonusListViewCell poolCell)
 	{		
@@ -308,7 +317,7 @@ public class CumulativeBonusViewController : HorizontalListViewController<Cumula
 				{
 					this.assetReferenceCounter.IncreaseReference(robortPartInfoDTO.AssetIdentifier + "_" + robortPartInfoDTO.Type + "_icon", 1);
 					Texture icon = asset as Texture;
-					poolCell.IconTexture = icon;
+					poolCell.IconTexture = receivedIcon = icon;
 				});
 			}
 		}
@@ -323,12 +332,12 @@ public class CumulativeBonusViewController : HorizontalListViewController<Cumula
 				{
 					this.assetReferenceCounter.IncreaseReference(receivedBoardInfo.AssetIdentifier + "_icon", 1);
 					Texture icon = asset as Texture;
-					poolCell.IconTexture = icon;
+					poolCell.IconTexture = receivedIcon = icon;
 				});
 			}
 		}
 		
-		while(true)
+		while(icons.Count > 0)
 		{
 			foreach (var invType in icons)
 			{
@@ -391,8 +400,11 @@ public class CumulativeBonusViewController : HorizontalListViewController<Cumula
 			GachaPoolInfoDTO gachaPoolInfo = gachaPools.Find(p => p.PoolIdentifier == priceItem.ItemID);
 			if (gachaPoolInfo != null)
 			{
-				StartCoroutine(RotateTextures(newCell));
+				// Started by name so the cycling can be stopped, leaving the received item shown.
+				StartCoroutine("RotateTextures", newCell);
 				yield return new WaitForSeconds(3f);
+				StopCoroutine("RotateTextures");
+				newCell.IconTexture = receivedIcon;
 			}
 		}
 		else if(priceItem.ItemType == "gears")
