@@ -305,13 +305,14 @@ public class AssetBundles : Singleton<AssetBundles>
 				}
 			}
 			// A written file whose hash differs from the expected one is deleted and the bundle is
-			// not registered; the callback still runs with the download error, which may be null.
+			// unloaded, not registered; the callback runs with an md5_mismatch error.
 			if(checkMD5Hash != assetBundleInfo.MD5Hash)
 			{
 				File.Delete(storagePath);
+				assetBundle.Unload(true);
 				if(downloadAssetBundleCallback != null)
 				{
-					downloadAssetBundleCallback(assetBundleInfo, error);
+					downloadAssetBundleCallback(assetBundleInfo, "md5_mismatch: " + assetBundleInfo.Name);
 				}
 				return;
 			}
@@ -323,9 +324,10 @@ public class AssetBundles : Singleton<AssetBundles>
 				downloadAssetBundleCallback(assetBundleInfo, error);
 			}
 		}
-		else if(error != null && downloadAssetBundleCallback != null)
+		else if(downloadAssetBundleCallback != null)
 		{
-			downloadAssetBundleCallback(assetBundleInfo, error);
+			// Bytes that make no bundle fail as well, without a download error.
+			downloadAssetBundleCallback(assetBundleInfo, error ?? "invalid_asset_bundle");
 		}
 	}
 

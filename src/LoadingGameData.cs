@@ -211,7 +211,7 @@ public class LoadingGameData : MonoBehaviour
 				}
 			}
 
-			// A downloader whose bytes were no asset bundle is destroyed without calling back.
+			// A downloader destroyed without calling back counts as a failed try.
 			foreach(AssetBundleDownloader finished in activeDownloads.FindAll(d => d == null))
 			{
 				OnAssetBundleDownloaded(finished.AssetBundleDTO, "invalid_asset_bundle");
