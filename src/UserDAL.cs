@@ -269,12 +269,18 @@ public class UserDAL
     }
 
     /// <summary>
-    /// Expects id, birthday, first_name and last_name in the /me response. A missing key throws
-    /// before Ixdalor is called.
+    /// Expects id, birthday, first_name and last_name in the /me response. A failed request or a
+    /// missing key calls back null before Ixdalor is called.
     /// </summary>
     private static void UpgradeUserWithFB(FBResult result)
     {
         var dict = Json.Deserialize(result.Text) as Dictionary<string, object>;
+        if (result.Error != null || dict == null || !dict.ContainsKey("id") || !dict.ContainsKey("birthday") || !dict.ContainsKey("first_name") || !dict.ContainsKey("last_name"))
+        {
+            upgradeCallback(null);
+            upgradeCallback = null;
+            return;
+        }
 
         var dictData = new Dictionary<string, string>();
         dictData.Add("UPGRADE_TYPE", "facebook");
