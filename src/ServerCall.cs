@@ -263,8 +263,8 @@ public class ServerCall : MonoBehaviour
 
     /// <summary>
     /// Restarts the stored request with internetRequired forced on, so it keeps offering retries
-    /// until it succeeds. A missing postData entry becomes an empty string, which still takes the
-    /// POST path.
+    /// until it succeeds. A missing postData entry stays null, so a bodiless request is sent again
+    /// without a body.
     /// </summary>
     private static void OnRetryAlertClosed(AlertPopupViewController alert)
     {
@@ -273,7 +273,7 @@ public class ServerCall : MonoBehaviour
         var url = string.Empty;
         if (customData.ContainsKey("url"))
             url = customData["url"] as string;
-        var postData = string.Empty;
+        string postData = null;
         if (customData.ContainsKey("postData"))
             postData = customData["postData"] as string;
         GameObject callObject = null;

@@ -69,13 +69,28 @@ public class ServerCallTests
         Assert.Equal(proxy.Bodies[0], proxy.Bodies[1]);
     }
 
+    [Fact]
+    public void OkOnTheOfflineRetryPopupSendsABodilessCallAgainWithoutABody()
+    {
+        using var proxy = new ScriptedProxy((502, "Could not resolve host: asset.example", ""),
+                                            (200, "OK", "{\"Success\":true,\"ErrorInfo\":null,\"JSONData\":\"[]\"}"));
+        Result answer = null;
+
+        GameInfoDAL.GetAssetBundleInfo(result => answer = result);
+
+        Assert.True(Engine.RunUntil(() => Engine.Tap("btn_popup_ok"), 10));
+        Assert.True(Engine.RunUntil(() => answer != null, 10));
+        Assert.Equal(new[] { "GET", "GET" }, proxy.Methods);
+    }
+
     // An HTTP proxy for the game's calls that answers each request with the next scripted reply (the
-    // last one again once they run out) and keeps the paths and bodies it received.
+    // last one again once they run out) and keeps the paths, bodies and methods it received.
     sealed class ScriptedProxy : IDisposable
     {
         readonly HttpListener listener = new HttpListener();
         public readonly List<string> Paths = new List<string>();
         public readonly List<string> Bodies = new List<string>();
+        public readonly List<string> Methods = new List<string>();
 
         public ScriptedProxy(params (int status, string reason, string body)[] replies)
         {
@@ -96,6 +111,7 @@ public class ServerCallTests
                     lock (Bodies)
                     {
                         Paths.Add(context.Request.Url.AbsolutePath);
+                        Methods.Add(context.Request.HttpMethod);
                         Bodies.Add(new StreamReader(context.Request.InputStream).ReadToEnd());
                     }
                     context.Response.StatusCode = reply.status;
