@@ -43,8 +43,8 @@ public class FlurryController : Singleton<FlurryController>
 
 		parameters.Add ("Instance", this.danceInstanceId);
 
-		// The continue counter is reset here and reported as "Jumper cables" on finish. Nothing
-		// shown in this class increments it, so it is only reset.
+		// The continue counter is reset here, counted by DanceContinue and reported as "Jumper
+		// cables" on finish.
 		this.danceContinues = 0;
 
 		// The song ID is part of the event name, so each song shows up as its own event rather
@@ -131,6 +131,7 @@ public class FlurryController : Singleton<FlurryController>
 		parameters.Add ("Parts with magnetism", GetNumberOfAffinityParts (user));
 		parameters.Add ("Phase", user.SelectedDance.ID.ToString () + " " + danceScores.InterludeCounter.ToString ());
 		parameters.Add ("Instance", this.danceInstanceId);
+		this.danceContinues++;
 		LogEvent ("Use Continue", parameters);
 	}
  
