@@ -865,8 +865,7 @@ public class FlurryController : Singleton<FlurryController>
 			parameters.Add ("Method ", "scrap metal");
 		}
 		
-		// Both "Repair value" and "Cost Nuts and bolts" are filled from nutAndBolts.
-		parameters.Add ("Repair value", nutAndBolts.ToString()); 
+		parameters.Add ("Repair value", repairValue.ToString()); 
 		parameters.Add ("Cost Nuts and bolts", nutAndBolts.ToString ());
 		parameters.Add ("Cost Gears", gears.ToString ());
 		parameters.Add ("Scrap parts used", numbDuplicates.ToString ());
