@@ -285,10 +285,7 @@ public class GameConstants : Singleton<MonoBehaviour> {
 		public const string TenBustedParts = "CgkI7qbqyJ8eEAIQEA";
 		public const string FiftyBustedParts = "CgkI7qbqyJ8eEAIQEQ";
 		public const string TenSongs = "CgkI7qbqyJ8eEAIQEg";
-		/// <summary>
-		/// Same ID as TenSongs, so reporting either one reports the same achievement.
-		/// </summary>
-		public const string FiftySongs = "CgkI7qbqyJ8eEAIQEg";
+		public const string FiftySongs = "CgkI7qbqyJ8eEAIQEw";
 		public const string HundredSongs = "CgkI7qbqyJ8eEAIQFA";
 		public const string FiveHundredSongs = "CgkI7qbqyJ8eEAIQFQ";
 		public const string LostByHundredPoints = "CgkI7qbqyJ8eEAIQFg";
