@@ -264,7 +264,7 @@ public class BattleDTO : IComparable<BattleDTO>
 
     /// <summary>
     /// Battles with the same state and turn flag sort by most recent move first; the others sort by
-    /// BattleStateOrder. Two equal items never give 0.
+    /// BattleStateOrder. Two battles of the same state, turn flag and move time give 0.
     /// </summary>
     public int CompareTo(BattleDTO other)
     {
@@ -278,10 +278,11 @@ public class BattleDTO : IComparable<BattleDTO>
             {
                 return -1;
             }
-            else
+            else if (this.LastMoveTime < other.LastMoveTime)
             {
                 return 1;
             }
+            return 0;
         }
         
         else if (this.BattleStateOrder() < other.BattleStateOrder())

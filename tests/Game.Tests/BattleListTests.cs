@@ -80,6 +80,14 @@ public class BattleListTests : MenuPlayer
         Assert.Equal(GameParameters.Instance.User.SelectedDance.ID.ToString(), battle.DanceID);
     }
 
+    // The list's order: battles of the same state, turn and move time are equal.
+    [Fact]
+    public void BattlesOfTheSameStateTurnAndMoveTimeSortAsEqual()
+    {
+        var battle = new BattleDTO { State = BattleStateDTO.Started, LastMoveTime = new System.DateTime(2014, 1, 1) };
+        Assert.Equal(0, battle.CompareTo(new BattleDTO { State = BattleStateDTO.Started, LastMoveTime = battle.LastMoveTime }));
+    }
+
     static string[] Labels(string name) => Object.FindObjectsOfType<UILabel>().Where(l => l.name == name).Select(l => l.text).ToArray();
 
     [Fact]
