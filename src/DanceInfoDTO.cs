@@ -115,8 +115,8 @@ public class DanceInfoDTO {
 
     /// <summary>
     /// The rhythm and star threshold arrays are copied, so editing them on the clone leaves the
-    /// original unchanged; RobotPartXP and UserXP are shared references. Fields not listed keep
-    /// their defaults, and a null threshold array throws here.
+    /// original unchanged; the other arrays are shared references. A null threshold array throws
+    /// here.
     /// </summary>
     public DanceInfoDTO Clone() {
         DanceInfoDTO clone = new DanceInfoDTO {
@@ -133,6 +133,8 @@ public class DanceInfoDTO {
             ExperienceRequirement = ExperienceRequirement,
             IsVisibleInMenu = IsVisibleInMenu,
             IsAllowedInBattle = IsAllowedInBattle,
+            PreviewStart = PreviewStart,
+            PreviewEnd = PreviewEnd,
 
             RhythmPassScoreEasy = RhythmPassScoreEasy.Clone() as int[],
             RhythmPassScoreMedium = RhythmPassScoreMedium.Clone() as int[],
@@ -146,7 +148,14 @@ public class DanceInfoDTO {
             WearAndTear = WearAndTear,
             RobotPartXP = RobotPartXP,
             UserXP = UserXP,
-            BatteryCost = BatteryCost
+            SoftCurrencyGift = SoftCurrencyGift,
+            PartPrizes = PartPrizes,
+            BatteryCost = BatteryCost,
+            ComboThresholds = ComboThresholds,
+            ComboScores = ComboScores,
+            StartsTutorial = StartsTutorial,
+            ContinuesDance = ContinuesDance,
+            ClipAssetIdentifier = ClipAssetIdentifier
         };
 
         return clone;
