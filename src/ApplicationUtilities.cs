@@ -3,17 +3,23 @@ using UnityEngine;
 public class ApplicationUtilities : MonoBehaviour {
 
     /// <summary>
-    /// Always goes through the Android Java plugin, whatever the platform.
+    /// Goes through the Android Java plugin on Android. Elsewhere Unity opens the URL, and
+    /// CanOpenURL answers false, so callers fall back to their web address.
     /// </summary>
     public static bool OpenURL(string url)
     {
+			if (Application.platform != RuntimePlatform.Android)
+			{
+				Application.OpenURL(url);
+				return true;
+			}
 			return OpenURL_Android(url);
     }
 
 
     public static bool CanOpenURL(string url)
     {
-			return CanOpenURL_Android(url);
+			return Application.platform == RuntimePlatform.Android && CanOpenURL_Android(url);
     }
 
     ////////////////
