@@ -45,12 +45,12 @@ namespace Ixdalor {
 		
 			List<string> items = new List<string>(length);
 			
-			// Slots are read as 32-bit pointers, so element 3 is at byte offset 12. This assumes
-			// 4-byte native pointers.
-			UInt32 sizeOfString = 4;
+			// Slots are read as native pointers, so element 3 is at byte offset 12 on a 32-bit
+			// device and 24 on a 64-bit one.
+			UInt32 sizeOfString = (UInt32)IntPtr.Size;
 			for(int i = 0; i < length; i++) {
 				UInt32 index = (UInt32)i * sizeOfString;
-				IntPtr subPointer = new IntPtr(Marshal.ReadInt32(elements, (int)index));
+				IntPtr subPointer = Marshal.ReadIntPtr(elements, (int)index);
 				// Null strings are skipped, so the list can be shorter than length.
 				string item = StringFactory(subPointer);
 				if (item != null)
