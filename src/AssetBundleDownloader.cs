@@ -47,7 +47,7 @@ public class AssetBundleDownloader : MonoBehaviour {
 	}
 	void DownloadAssetBundle(){
 		
-		// Survives scene loads until the finished download destroys it.
+		// Survives scene loads until the finished or cancelled download destroys it.
 		DontDestroyOnLoad(gameObject);
 		StartCoroutine(DownloadAssetBundleRoutine());
 	}
@@ -73,7 +73,10 @@ public class AssetBundleDownloader : MonoBehaviour {
 		
 		// Just return if WWW request was cancelled.
 		if (WWWDisposed)
+		{
+			Destroy(gameObject);
 			yield break;
+		}
 		
 		// Upon completion tell the AssetBundles about failure/success
 		if(www.error == null){
