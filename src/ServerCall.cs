@@ -258,6 +258,7 @@ public class ServerCall : MonoBehaviour
         }
 
         // Runs on every path, including the one that shows the retry popup.
+        www.Dispose();
         Destroy(callObject);
     }
 
