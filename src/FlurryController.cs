@@ -43,8 +43,8 @@ public class FlurryController : Singleton<FlurryController>
 
 		parameters.Add ("Instance", this.danceInstanceId);
 
-		// The continue counter is reset here and reported as "Jumper cables" on finish. Nothing
-		// shown in this class increments it, so it is only reset.
+		// The continue counter is reset here, counted by DanceContinue and reported as "Jumper
+		// cables" on finish.
 		this.danceContinues = 0;
 
 		// The song ID is part of the event name, so each song shows up as its own event rather
@@ -131,6 +131,7 @@ public class FlurryController : Singleton<FlurryController>
 		parameters.Add ("Parts with magnetism", GetNumberOfAffinityParts (user));
 		parameters.Add ("Phase", user.SelectedDance.ID.ToString () + " " + danceScores.InterludeCounter.ToString ());
 		parameters.Add ("Instance", this.danceInstanceId);
+		this.danceContinues++;
 		LogEvent ("Use Continue", parameters);
 	}
  
@@ -864,8 +865,7 @@ public class FlurryController : Singleton<FlurryController>
 			parameters.Add ("Method ", "scrap metal");
 		}
 		
-		// Both "Repair value" and "Cost Nuts and bolts" are filled from nutAndBolts.
-		parameters.Add ("Repair value", nutAndBolts.ToString()); 
+		parameters.Add ("Repair value", repairValue.ToString()); 
 		parameters.Add ("Cost Nuts and bolts", nutAndBolts.ToString ());
 		parameters.Add ("Cost Gears", gears.ToString ());
 		parameters.Add ("Scrap parts used", numbDuplicates.ToString ());
