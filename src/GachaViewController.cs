@@ -453,7 +453,12 @@ public class GachaViewController : HorizontalListViewController<GachaListViewCel
 
 	protected override void OnCellSelected(ListView listView, ListViewCell cell)
 	{
-		int index = int.Parse(cell.gameObject.name);
+		// As in Update, the padding cell's name is no index, so a tap on it selects nothing.
+		int index = -1;
+		if ( !int.TryParse(cell.gameObject.name, out index) )
+		{
+			return;
+		}
 		ScrollToIndex(index, true);
 	}
 

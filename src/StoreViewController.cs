@@ -556,8 +556,10 @@ public class StoreViewController : HorizontalListViewController<StoreListViewCel
     
     protected override void OnCellSelected(FENRIREX.ListView listView, FENRIREX.ListViewCell cell)
     {
-        // Only item cells carry numeric names. The padding cell's name would make int.Parse throw.
-        int index = int.Parse(cell.gameObject.name);
+        // Only item cells carry numeric names. A tap on the padding cell selects nothing.
+        int index = -1;
+        if (!int.TryParse(cell.gameObject.name, out index))
+            return;
         this.ScrollToIndex(index, true);
     }
 #endregion // List

@@ -79,6 +79,10 @@ public class StoreTests : MenuPlayer
         GameParameters.Instance.User.CircuitBoardIDList.Add("2");
         Assert.True(Engine.Tap("btn_filter_currency"));
         Assert.Empty(Offered());
+
+        // The padding after the last item only fills space: a tap on it selects nothing.
+        Assert.True(Engine.Tap("Padding cell"));
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -122,6 +126,9 @@ public class StoreTests : MenuPlayer
         SignIn(player);
         GachaViewController gacha = OpenGacha();
         Assert.Equal("ROBOT SHIPMENT", Label("lbl_gacha_title"));
+        // The padding after the last pool only fills space: a tap on it selects nothing.
+        Assert.True(Engine.Tap("Padding cell"));
+        Assert.Empty(Engine.Errors);
 
         Assert.True(Engine.Tap("btn_buy_gacha"));
         Engine.Run(0.4f);
