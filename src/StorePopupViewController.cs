@@ -235,6 +235,9 @@ public class StorePopupViewController : FENRIREX.ViewController
             openPopups.Add(popup);
             
             popup.ShowWithMessages("MESSE-10", "PURCHASE COMPLETE", "SUCCESS", "Enjoy your {0} {1}", OnAlertCallback, shopItemInfo.Category, shopItemInfo.Name);
+
+            if (this.completeCallback != null)
+                this.completeCallback();
         }
         else
         {

@@ -46,6 +46,20 @@ public class StoreTests : MenuPlayer
     }
 
     [Fact]
+    public void ABoardBoughtWithNutsAndBoltsLeavesTheStore()
+    {
+        SignIn(NewUser("Ada"));
+        OpenItems();
+        Assert.True(Engine.Tap("btn_filter_circuit_boards"));
+        Engine.Frame();
+        Assert.True(Engine.Tap("btn_buy"));
+        Engine.Run(0.5f);
+        AlertAfter("btn_buy_cpu");
+        // Told of the purchase, the store reloads its list once the user data is fresh.
+        Assert.True(Engine.RunUntil(() => Offered().Length == 0, 5));
+    }
+
+    [Fact]
     public void AnItemTheUserCannotAffordIsRefused()
     {
         GameServer.UserRecord player = NewUser("Ada");
