@@ -417,12 +417,13 @@ public class GachaRewardViewController : ViewController
 				currentTime += Time.deltaTime;
 				
 				// currentTime is static and reset here, so the next part's animation starts from
-				// zero.
+				// zero; this one ends after its single pulse.
 				if (currentTime >= totalTime)
 				{
 					newIcon.transform.localScale = originalScale;
 					newIcon.transform.localPosition = originalPosition;
 					currentTime = 0.0f;
+					yield break;
 				}
 				yield return 0f;
 	    	}

@@ -153,6 +153,12 @@ public class StoreTests : MenuPlayer
         Assert.Equal(700, player.currencyNutsAndBolts);
         GameServer.RobotPart drawn = player.RobotParts.Last();
         Assert.Equal((string)Server.State.Catalogue.PartById(drawn.RobotPartInfoID)["Name"], Label("lbl_part_title"));
+        // A part the player had none of is marked NEW, with one pulse of the mark that then rests.
+        Transform newMark = GameObject.Find("img_new_gacha_part").transform;
+        Engine.Run(1.5f);
+        Vector3 rest = newMark.localScale;
+        Engine.Run(0.5f);
+        Assert.Equal(rest, newMark.localScale);
 
         Assert.True(Engine.Tap("btn_skip"));
         Engine.Run(0.5f);
