@@ -38,7 +38,9 @@ public class BatteryPopupViewController : ViewController
 		}
 
 		UIPanel panel = this.GetComponent<UIPanel>();
-		// Fades from the current alpha, so reopening during a fade-out reverses it smoothly.
+		// A fade-out still running is stopped (it would hide the popup at its end), and the fade
+		// starts from the current alpha, so reopening during a fade-out reverses it smoothly.
+		StopAllCoroutines();
 		StartCoroutine(FadeRoutine(panel.alpha, 1.0f));
 	}
 	

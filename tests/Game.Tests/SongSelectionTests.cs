@@ -130,6 +130,11 @@ public class SongSelectionTests : MenuPlayer
         Assert.True(Engine.RunUntil(() => songs.batteryPopupViewController.gameObject.activeSelf));
         lock (Server.State)
             Assert.Equal(1, record.BatteryCharge);
+        // Cancelled, and at once offered again while it still fades out, it stays.
+        Assert.True(Engine.Tap("btn_cancel"));
+        Assert.True(Engine.Tap("btn_play"));
+        Engine.Run(0.6f);
+        Assert.True(songs.batteryPopupViewController.gameObject.activeSelf);
         Assert.True(Engine.Tap("btn_use"));
         Assert.Equal("BATTERIES", songs.storeViewController.scrollToCategory);
         Engine.Run(1f);
