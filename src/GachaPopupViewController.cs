@@ -43,6 +43,8 @@ public class GachaPopupViewController : ViewController
 		UpdateLabels();
 		
 		UIPanel panel = GetComponent<UIPanel>();
+		// A fade-out still running is stopped, else it would hide the popup just opened again.
+		StopAllCoroutines();
 		StartCoroutine(FadeRoutine(panel.alpha, 1.0f));
 		
 		UISprite btnIncrease = FindChildWithName<UISprite>("btn_increase");

@@ -146,6 +146,10 @@ public class StoreTests : MenuPlayer
 
         Assert.True(Engine.Tap("btn_buy_gacha"));
         Engine.Run(0.4f);
+        // Cancelled, and at once opened again while it still fades out, the popup stays.
+        Assert.True(Engine.Tap("btn_popup_cancel"));
+        Assert.True(Engine.Tap("btn_buy_gacha"));
+        Engine.Run(0.4f);
         Assert.True(Engine.Tap("btn_popup_accept"));
         GachaRewardViewController reward = gacha.gachaPopup.GachaReward;
         Assert.True(Engine.RunUntil(() => reward.gameObject.activeSelf && !gacha.gameObject.activeSelf));
