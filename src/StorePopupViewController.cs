@@ -116,8 +116,10 @@ public class StorePopupViewController : FENRIREX.ViewController
         // Play a sound
         AudioController.Play("Popup");
 
-        // Update the visiblity
+        // Update the visiblity; a fade-out still running is stopped, else it would hide the popup
+        // again.
         this.gameObject.SetActive(true);
+        StopAllCoroutines();
         StartCoroutine(FadeRoutine(0.0f, 1.0f));
     }
 
