@@ -9,6 +9,7 @@ public class SpinnerPopupViewController : ViewController
     /// where the last one stopped.
     /// </summary>
     private static int animationFrame = 0;
+    private int fadeCount = 0;
     private UILabel messageLabel;
     private UISprite[] animationSprites;
     private string message = "WORKING...";
@@ -109,6 +110,9 @@ public class SpinnerPopupViewController : ViewController
 
     IEnumerator FadeRoutine(float from, float to)
     {
+        // A later Show or Hide starts a newer fade, which takes over the panel: this one then
+        // ends where it is, so a Hide's fade cannot destroy a spinner shown again.
+        int fade = ++fadeCount;
         float fadeTime = 0.0f;
         float duration = 0.3f;
 
@@ -125,6 +129,10 @@ public class SpinnerPopupViewController : ViewController
 
             panel.alpha = Mathf.Lerp(from, to, progress);
             yield return 0;
+            if (fade != fadeCount)
+            {
+                yield break;
+            }
         }
 
         panel.alpha = to;

@@ -1,4 +1,4 @@
-// The UI framework (FENRIREX.ViewController, InteractableElement, ListView, HorizontalListViewController) and the alert popup.
+// The UI framework (FENRIREX.ViewController, InteractableElement, ListView, HorizontalListViewController) and the popups.
 using System.Collections.Generic;
 using FENRIREX;
 using UnityEngine;
@@ -199,5 +199,20 @@ public class UiFrameworkTests
         Assert.True(Engine.Tap("btn_popup_cancel"));
         Assert.Equal(1, cancels);
         Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ASpinnerShownAgainWhileItFadesOutStays()
+    {
+        TestEngine.Start();
+        SpinnerPopupViewController spinner = SpinnerPopupViewController.CreateSpinner();
+        spinner.Show("LOADING");
+        Engine.Run(0.5f);
+        spinner.Hide();
+        Engine.Frame();
+        spinner.Show("SAVING");
+        Engine.Run(0.5f);
+        Assert.True(spinner != null);
+        Assert.Equal(1f, spinner.GetComponent<UIPanel>().alpha);
     }
 }
