@@ -40,13 +40,15 @@ public class ScreenFade : Singleton<ScreenFade>
 	public Coroutine StartFadeout(float duration, Color color)
 	{
 		fadeColor = color;
-		// Starts from the current alpha, so a fade begun mid-way continues from where the screen
-		// is instead of jumping.
+		// Stops a fade still running, and starts from the current alpha, so a fade begun mid-way
+		// continues from where the screen is instead of jumping or fighting the other.
+		StopAllCoroutines();
 		return StartCoroutine(PerformFadeRoutine(currentAlpha, 1.0f, duration));
 	}
 
 	public Coroutine StartFadein(float duration)
 	{
+		StopAllCoroutines();
 		return StartCoroutine(PerformFadeRoutine(currentAlpha, 0.0f, duration));
 	}
 

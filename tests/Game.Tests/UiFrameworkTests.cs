@@ -1,4 +1,4 @@
-// The UI framework (FENRIREX.ViewController, InteractableElement, ListView, HorizontalListViewController) and the popups.
+// The UI framework (FENRIREX.ViewController, InteractableElement, ListView, HorizontalListViewController), the popups and the screen fade.
 using System.Collections.Generic;
 using FENRIREX;
 using UnityEngine;
@@ -214,5 +214,19 @@ public class UiFrameworkTests
         Engine.Run(0.5f);
         Assert.True(spinner != null);
         Assert.Equal(1f, spinner.GetComponent<UIPanel>().alpha);
+    }
+
+    [Fact]
+    public void AScreenFadeOutStartedDuringAFadeInEndsCovered()
+    {
+        TestEngine.Start();
+        ScreenFade.Set(1f, Color.black);
+        ScreenFade.Fadein(1f);
+        Engine.Run(0.2f);
+        ScreenFade.Fadeout(0.3f, Color.black);
+        Engine.Run(1f);
+        GUI.color = Color.clear;
+        ScreenFade.Instance.SendMessage("OnGUI");
+        Assert.Equal(1f, GUI.color.a);
     }
 }
