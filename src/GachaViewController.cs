@@ -600,9 +600,10 @@ public class GachaViewController : HorizontalListViewController<GachaListViewCel
 
 		oldShowingParts.Clear();
 		int randomIndex = UnityEngine.Random.Range(0, itemsCopy.Count);
-		// Find returns null when no part has a matching DataKey, and that null is then added to
-		// the list.
-		oldShowingParts.Add(Singleton<GameParameters>.Instance.GameInfo.RobotParts.Find(p => p.DataKey == itemsCopy[randomIndex].ItemID));
+		// A key with no matching part is skipped, as in GetRandomSet, and the list stays empty.
+		RobotPartInfoDTO findPart = Singleton<GameParameters>.Instance.GameInfo.RobotParts.Find(p => p.DataKey == itemsCopy[randomIndex].ItemID);
+		if(findPart != null)
+			oldShowingParts.Add(findPart);
 
 		return oldShowingParts;
 	}
