@@ -85,8 +85,9 @@ public class GachaRewardViewController : ViewController
 		if (receivedParts.Count == 0)
 			currentItem = -1;
 	
-		// Handlers are added on every call without removal, so repeated purchases attach them
-		// again.
+		// Handlers are removed before they are added, so repeated purchases attach them once.
+		warehousBox.BoxDroppend -= ShowUnfollButtonPanel;
+		warehousBox.BoxUnfolded -= ShowRewardPanel;
 		warehousBox.BoxDroppend += ShowUnfollButtonPanel;
 		warehousBox.BoxUnfolded += ShowRewardPanel;
 	}
