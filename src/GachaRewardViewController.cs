@@ -42,8 +42,8 @@ public class GachaRewardViewController : ViewController
 	{
 		receivedParts = parts;
 		User user = Singleton<GameParameters>.Instance.User;
-		// Parts are added to the user before the NEW check, so a count of exactly one later means
-		// first copy.
+		// Parts are added to the user before the NEW check, so owning no more copies than were
+		// received later means first copy.
 		user.RobotParts.AddRange(parts);
 		
 		// Clear
@@ -383,8 +383,8 @@ public class GachaRewardViewController : ViewController
 		newIcon = FindChildWithName<UISprite>("img_new_gacha_part");
 		if(newIcon != null)
 		{
-			// Exactly one owned copy, the one just added, means the part is new.
-			bool NewPart = rp.Length == 1;
+			// Owning only the copies just received, one or more, means the part is new.
+			bool NewPart = rp.Length == receivedParts.Count(p => p.RobotPartInfoID == robotPartInfo.ID);
 			if(NewPart)
 			{
 				StartCoroutine("AnimateNewLabel");
