@@ -236,7 +236,7 @@ public class StorePopupViewController : FENRIREX.ViewController
             AlertPopupViewController popup = AlertPopupViewController.CreatePopup();
             openPopups.Add(popup);
             
-            popup.ShowWithMessages("MESSE-10", "PURCHASE COMPLETE", "SUCCESS", "Enjoy your {0} {1}", OnAlertCallback, shopItemInfo.Category, shopItemInfo.Name);
+            popup.ShowWithMessages("MESSE-10", "PURCHASE COMPLETE", "SUCCESS", "Enjoy your {0} {1}", OnAlertCallback, this.GetCategoryName(shopItemInfo.Category), shopItemInfo.Name);
 
             if (this.completeCallback != null)
                 this.completeCallback();
