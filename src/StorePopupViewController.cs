@@ -74,6 +74,8 @@ public class StorePopupViewController : FENRIREX.ViewController
                     itemIcon.mainTexture = texture;
                 });
             }
+            else if (itemIcon != null)
+                itemIcon.mainTexture = null;
             
             // The soft-currency buy button only appears when the item has a soft price.
             GameObject utilButton = FindChildWithName("button_buy_cpu");
