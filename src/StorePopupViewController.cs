@@ -65,13 +65,15 @@ public class StorePopupViewController : FENRIREX.ViewController
             if (softCostLabel != null) softCostLabel.text = shopItemInfo.SoftCost.ToString();
             if (gearsCostLabel != null) gearsCostLabel.text = shopItemInfo.PremiumCost.ToString();
             
-            // The icon loads asynchronously, so the texture is set whenever the callback runs,
-            // which may be after the popup has been reused for another item.
+            // The icon loads asynchronously, so the callback may run after the popup has been
+            // reused for another item; the texture is then left to that item.
             if (shopItemInfo.IconAssetIdentifier != null && itemIcon != null) {
+                ShopItemInfoDTO iconItem = shopItemInfo;
                 Singleton<AssetBundles>.Instance.LoadAsset(shopItemInfo.IconAssetIdentifier, "Icons/", true, delegate(UnityEngine.Object asset) {
                     UnityEngine.Texture texture = asset as UnityEngine.Texture;
                     
-                    itemIcon.mainTexture = texture;
+                    if (shopItemInfo == iconItem)
+                        itemIcon.mainTexture = texture;
                 });
             }
             else if (itemIcon != null)

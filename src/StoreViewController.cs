@@ -286,13 +286,14 @@ public class StoreViewController : HorizontalListViewController<StoreListViewCel
         UITexture textureIcon = this.FindChildWithName<UITexture>("tex_part_icon");
         if (textureIcon != null)
         {
-            // The icon loads even if the selection moves on. A late callback can then overwrite
-            // the icon with an older item's texture.
+            // The icon loads even if the selection moves on. A late callback then only counts the
+            // load, and leaves the icon of the item selected now.
             Singleton<AssetBundles>.Instance.LoadAsset(shopItem.IconAssetIdentifier, "Icons/", true, delegate(UnityEngine.Object asset) {
                 loadedIcons.Add(shopItem.IconAssetIdentifier);
                 
                 UnityEngine.Texture texture = asset as UnityEngine.Texture;
-                textureIcon.mainTexture = texture;
+                if (selectedItem == shopItem)
+                    textureIcon.mainTexture = texture;
             });
         }
 
