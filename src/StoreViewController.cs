@@ -544,12 +544,14 @@ public class StoreViewController : HorizontalListViewController<StoreListViewCel
         cell.Type = GetCategoryName(shopItem.Category);
         cell.IsSale = shopItem.IsSale;
         
-        // Each load adds another entry to loadedIcons, which DidTransitionOut releases.
+        // Each load adds another entry to loadedIcons, which DidTransitionOut releases. A cell
+        // reused for another item before its icon arrives keeps that item's icon.
         Singleton<AssetBundles>.Instance.LoadAsset(shopItem.IconAssetIdentifier, "Icons/", true, delegate(UnityEngine.Object asset) {
             loadedIcons.Add(shopItem.IconAssetIdentifier);
             
             UnityEngine.Texture texture = asset as UnityEngine.Texture;
-            cell.Icon = texture;
+            if (cell.name == index.ToString() && index < storeItems.Count && storeItems[index] == shopItem)
+                cell.Icon = texture;
         });
 
         return cell;
