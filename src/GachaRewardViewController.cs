@@ -42,8 +42,8 @@ public class GachaRewardViewController : ViewController
 	{
 		receivedParts = parts;
 		User user = Singleton<GameParameters>.Instance.User;
-		// Parts are added to the user before the NEW check, so a count of exactly one later means
-		// first copy.
+		// Parts are added to the user before the NEW check, so owning no more copies than were
+		// received later means first copy.
 		user.RobotParts.AddRange(parts);
 		
 		// Clear
@@ -85,8 +85,9 @@ public class GachaRewardViewController : ViewController
 		if (receivedParts.Count == 0)
 			currentItem = -1;
 	
-		// Handlers are added on every call without removal, so repeated purchases attach them
-		// again.
+		// Handlers are removed before they are added, so repeated purchases attach them once.
+		warehousBox.BoxDroppend -= ShowUnfollButtonPanel;
+		warehousBox.BoxUnfolded -= ShowRewardPanel;
 		warehousBox.BoxDroppend += ShowUnfollButtonPanel;
 		warehousBox.BoxUnfolded += ShowRewardPanel;
 	}
@@ -382,8 +383,8 @@ public class GachaRewardViewController : ViewController
 		newIcon = FindChildWithName<UISprite>("img_new_gacha_part");
 		if(newIcon != null)
 		{
-			// Exactly one owned copy, the one just added, means the part is new.
-			bool NewPart = rp.Length == 1;
+			// Owning only the copies just received, one or more, means the part is new.
+			bool NewPart = rp.Length == receivedParts.Count(p => p.RobotPartInfoID == robotPartInfo.ID);
 			if(NewPart)
 			{
 				StartCoroutine("AnimateNewLabel");
@@ -417,12 +418,13 @@ public class GachaRewardViewController : ViewController
 				currentTime += Time.deltaTime;
 				
 				// currentTime is static and reset here, so the next part's animation starts from
-				// zero.
+				// zero; this one ends after its single pulse.
 				if (currentTime >= totalTime)
 				{
 					newIcon.transform.localScale = originalScale;
 					newIcon.transform.localPosition = originalPosition;
 					currentTime = 0.0f;
+					yield break;
 				}
 				yield return 0f;
 	    	}

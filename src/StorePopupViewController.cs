@@ -65,15 +65,19 @@ public class StorePopupViewController : FENRIREX.ViewController
             if (softCostLabel != null) softCostLabel.text = shopItemInfo.SoftCost.ToString();
             if (gearsCostLabel != null) gearsCostLabel.text = shopItemInfo.PremiumCost.ToString();
             
-            // The icon loads asynchronously, so the texture is set whenever the callback runs,
-            // which may be after the popup has been reused for another item.
+            // The icon loads asynchronously, so the callback may run after the popup has been
+            // reused for another item; the texture is then left to that item.
             if (shopItemInfo.IconAssetIdentifier != null && itemIcon != null) {
+                ShopItemInfoDTO iconItem = shopItemInfo;
                 Singleton<AssetBundles>.Instance.LoadAsset(shopItemInfo.IconAssetIdentifier, "Icons/", true, delegate(UnityEngine.Object asset) {
                     UnityEngine.Texture texture = asset as UnityEngine.Texture;
                     
-                    itemIcon.mainTexture = texture;
+                    if (shopItemInfo == iconItem)
+                        itemIcon.mainTexture = texture;
                 });
             }
+            else if (itemIcon != null)
+                itemIcon.mainTexture = null;
             
             // The soft-currency buy button only appears when the item has a soft price.
             GameObject utilButton = FindChildWithName("button_buy_cpu");
@@ -116,8 +120,10 @@ public class StorePopupViewController : FENRIREX.ViewController
         // Play a sound
         AudioController.Play("Popup");
 
-        // Update the visiblity
+        // Update the visiblity; a fade-out still running is stopped, else it would hide the popup
+        // again.
         this.gameObject.SetActive(true);
+        StopAllCoroutines();
         StartCoroutine(FadeRoutine(0.0f, 1.0f));
     }
 
@@ -234,7 +240,10 @@ public class StorePopupViewController : FENRIREX.ViewController
             AlertPopupViewController popup = AlertPopupViewController.CreatePopup();
             openPopups.Add(popup);
             
-            popup.ShowWithMessages("MESSE-10", "PURCHASE COMPLETE", "SUCCESS", "Enjoy your {0} {1}", OnAlertCallback, shopItemInfo.Category, shopItemInfo.Name);
+            popup.ShowWithMessages("MESSE-10", "PURCHASE COMPLETE", "SUCCESS", "Enjoy your {0} {1}", OnAlertCallback, this.GetCategoryName(shopItemInfo.Category), shopItemInfo.Name);
+
+            if (this.completeCallback != null)
+                this.completeCallback();
         }
         else
         {

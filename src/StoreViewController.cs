@@ -286,13 +286,14 @@ public class StoreViewController : HorizontalListViewController<StoreListViewCel
         UITexture textureIcon = this.FindChildWithName<UITexture>("tex_part_icon");
         if (textureIcon != null)
         {
-            // The icon loads even if the selection moves on. A late callback can then overwrite
-            // the icon with an older item's texture.
+            // The icon loads even if the selection moves on. A late callback then only counts the
+            // load, and leaves the icon of the item selected now.
             Singleton<AssetBundles>.Instance.LoadAsset(shopItem.IconAssetIdentifier, "Icons/", true, delegate(UnityEngine.Object asset) {
                 loadedIcons.Add(shopItem.IconAssetIdentifier);
                 
                 UnityEngine.Texture texture = asset as UnityEngine.Texture;
-                textureIcon.mainTexture = texture;
+                if (selectedItem == shopItem)
+                    textureIcon.mainTexture = texture;
             });
         }
 
@@ -543,12 +544,14 @@ public class StoreViewController : HorizontalListViewController<StoreListViewCel
         cell.Type = GetCategoryName(shopItem.Category);
         cell.IsSale = shopItem.IsSale;
         
-        // Each load adds another entry to loadedIcons, which DidTransitionOut releases.
+        // Each load adds another entry to loadedIcons, which DidTransitionOut releases. A cell
+        // reused for another item before its icon arrives keeps that item's icon.
         Singleton<AssetBundles>.Instance.LoadAsset(shopItem.IconAssetIdentifier, "Icons/", true, delegate(UnityEngine.Object asset) {
             loadedIcons.Add(shopItem.IconAssetIdentifier);
             
             UnityEngine.Texture texture = asset as UnityEngine.Texture;
-            cell.Icon = texture;
+            if (cell.name == index.ToString() && index < storeItems.Count && storeItems[index] == shopItem)
+                cell.Icon = texture;
         });
 
         return cell;
@@ -556,8 +559,10 @@ public class StoreViewController : HorizontalListViewController<StoreListViewCel
     
     protected override void OnCellSelected(FENRIREX.ListView listView, FENRIREX.ListViewCell cell)
     {
-        // Only item cells carry numeric names. The padding cell's name would make int.Parse throw.
-        int index = int.Parse(cell.gameObject.name);
+        // Only item cells carry numeric names. A tap on the padding cell selects nothing.
+        int index = -1;
+        if (!int.TryParse(cell.gameObject.name, out index))
+            return;
         this.ScrollToIndex(index, true);
     }
 #endregion // List

@@ -46,6 +46,20 @@ public class StoreTests : MenuPlayer
     }
 
     [Fact]
+    public void ABoardBoughtWithNutsAndBoltsLeavesTheStore()
+    {
+        SignIn(NewUser("Ada"));
+        OpenItems();
+        Assert.True(Engine.Tap("btn_filter_circuit_boards"));
+        Engine.Frame();
+        Assert.True(Engine.Tap("btn_buy"));
+        Engine.Run(0.5f);
+        AlertAfter("btn_buy_cpu");
+        // Told of the purchase, the store reloads its list once the user data is fresh.
+        Assert.True(Engine.RunUntil(() => Offered().Length == 0, 5));
+    }
+
+    [Fact]
     public void AnItemTheUserCannotAffordIsRefused()
     {
         GameServer.UserRecord player = NewUser("Ada");
@@ -79,6 +93,10 @@ public class StoreTests : MenuPlayer
         GameParameters.Instance.User.CircuitBoardIDList.Add("2");
         Assert.True(Engine.Tap("btn_filter_currency"));
         Assert.Empty(Offered());
+
+        // The padding after the last item only fills space: a tap on it selects nothing.
+        Assert.True(Engine.Tap("Padding cell"));
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -122,7 +140,14 @@ public class StoreTests : MenuPlayer
         SignIn(player);
         GachaViewController gacha = OpenGacha();
         Assert.Equal("ROBOT SHIPMENT", Label("lbl_gacha_title"));
+        // The padding after the last pool only fills space: a tap on it selects nothing.
+        Assert.True(Engine.Tap("Padding cell"));
+        Assert.Empty(Engine.Errors);
 
+        Assert.True(Engine.Tap("btn_buy_gacha"));
+        Engine.Run(0.4f);
+        // Cancelled, and at once opened again while it still fades out, the popup stays.
+        Assert.True(Engine.Tap("btn_popup_cancel"));
         Assert.True(Engine.Tap("btn_buy_gacha"));
         Engine.Run(0.4f);
         Assert.True(Engine.Tap("btn_popup_accept"));
@@ -132,6 +157,12 @@ public class StoreTests : MenuPlayer
         Assert.Equal(700, player.currencyNutsAndBolts);
         GameServer.RobotPart drawn = player.RobotParts.Last();
         Assert.Equal((string)Server.State.Catalogue.PartById(drawn.RobotPartInfoID)["Name"], Label("lbl_part_title"));
+        // A part the player had none of is marked NEW, with one pulse of the mark that then rests.
+        Transform newMark = GameObject.Find("img_new_gacha_part").transform;
+        Engine.Run(1.5f);
+        Vector3 rest = newMark.localScale;
+        Engine.Run(0.5f);
+        Assert.Equal(rest, newMark.localScale);
 
         Assert.True(Engine.Tap("btn_skip"));
         Engine.Run(0.5f);

@@ -1,4 +1,4 @@
-// The UI framework (FENRIREX.ViewController, InteractableElement, ListView, HorizontalListViewController) and the alert popup.
+// The UI framework (FENRIREX.ViewController, InteractableElement, ListView, HorizontalListViewController), the popups and the screen fade.
 using System.Collections.Generic;
 using FENRIREX;
 using UnityEngine;
@@ -199,5 +199,34 @@ public class UiFrameworkTests
         Assert.True(Engine.Tap("btn_popup_cancel"));
         Assert.Equal(1, cancels);
         Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ASpinnerShownAgainWhileItFadesOutStays()
+    {
+        TestEngine.Start();
+        SpinnerPopupViewController spinner = SpinnerPopupViewController.CreateSpinner();
+        spinner.Show("LOADING");
+        Engine.Run(0.5f);
+        spinner.Hide();
+        Engine.Frame();
+        spinner.Show("SAVING");
+        Engine.Run(0.5f);
+        Assert.True(spinner != null);
+        Assert.Equal(1f, spinner.GetComponent<UIPanel>().alpha);
+    }
+
+    [Fact]
+    public void AScreenFadeOutStartedDuringAFadeInEndsCovered()
+    {
+        TestEngine.Start();
+        ScreenFade.Set(1f, Color.black);
+        ScreenFade.Fadein(1f);
+        Engine.Run(0.2f);
+        ScreenFade.Fadeout(0.3f, Color.black);
+        Engine.Run(1f);
+        GUI.color = Color.clear;
+        ScreenFade.Instance.SendMessage("OnGUI");
+        Assert.Equal(1f, GUI.color.a);
     }
 }
