@@ -175,7 +175,7 @@ public class BattleFinishedViewController : FENRIREX.ViewController
 		if (danceFromNextBattleDTO == null)
 		{
 			Debug.LogError(string.Format("No dance found with battle danceID {0}", battleDTO.DanceID));
-			// The panels stay hidden on this path because SetPanelsActive(true) is not called.
+			SetPanelsActive(true);
 			return;
 		}
 

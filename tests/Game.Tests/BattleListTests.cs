@@ -109,22 +109,41 @@ public class BattleListTests : MenuPlayer
         Assert.True(Engine.RunUntil(() => MainMenuViewController.currentActivePanel is SongSelectionViewController && GameObject.Find("button_challenge") != null));
     }
 
-    [Fact]
-    public void AfterABattleTheNextBattleOnThePlayersTurnOpens()
+    // The battle's end screen after the played battle, once it has found the next battle on the player's turn.
+    static BattleFinishedViewController Finished(string played)
     {
-        GameServer.UserRecord player = NewUser("Ada");
-        string played = Accepted(NewUser("Bob"), player), next = Accepted(NewUser("Cy"), player);
-
         var finished = (BattleFinishedViewController)Engine.CreateBlank(typeof(BattleFinishedViewController), false);
         // The next-battle button as the scene file holds it: a sprite with a collider.
         finished.FindChildWithName("btn_next_battle").AddComponent<BoxCollider>();
         finished.Show(new Battle(new BattleDTO { Id = played }));
         Assert.True(Engine.RunUntil(() => finished.FindChildWithName<UISprite>("btn_next_battle").collider.enabled));
+        return finished;
+    }
+
+    [Fact]
+    public void AfterABattleTheNextBattleOnThePlayersTurnOpens()
+    {
+        GameServer.UserRecord player = NewUser("Ada");
+        string played = Accepted(NewUser("Bob"), player), next = Accepted(NewUser("Cy"), player);
+        Finished(played);
 
         Assert.True(Engine.Tap("btn_next_battle"));
         Assert.True(Engine.RunUntil(() => Engine.Tap("btn_yes")));
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "BattleSceneLoadingScene"));
         Assert.Equal(next, GameParameters.Instance.CurrentBattle.BattleID);
+    }
+
+    [Fact]
+    public void ANextBattleOnASongNotInTheGameInfoLeavesTheEndScreenShown()
+    {
+        GameServer.UserRecord player = NewUser("Ada");
+        string played = Accepted(NewUser("Bob"), player), next = Accepted(NewUser("Cy"), player);
+        lock (Server.State)
+            Server.State.Battles[next].DanceID = "999";
+        BattleFinishedViewController finished = Finished(played);
+
+        Assert.True(Engine.Tap("btn_next_battle"));
+        Assert.True(finished.FindChildWithName("btn_next_battle").activeSelf);
     }
 
     [Fact]
