@@ -100,8 +100,8 @@ public class BattleOpponentsViewController : HorizontalListViewController<Oppone
     {
         if (this.listView != null)
         {
-            // Textures and cell mappings are cleared before rebuilding, since CellForRowAtIndex
-            // adds to cells with Add and would throw on a key already present.
+            // Textures and cell mappings are cleared before rebuilding, so only the cells now
+            // listed get pictures.
             this.textures.Clear();
             this.cells.Clear();
             this.listView.UpdateList();
@@ -287,9 +287,9 @@ public class BattleOpponentsViewController : HorizontalListViewController<Oppone
             friend.facebookId = string.Empty;
         }
         
-        // Keyed by picture id, so two friends with the same id, such as two with an empty id, make
-        // Add throw.
-        this.cells.Add(friend.facebookId, cell2);
+        // Keyed by picture id; of two friends with the same id, such as two with an empty id, the
+        // later cell is kept.
+        this.cells[friend.facebookId] = cell2;
         
         // The image is requested on every cell creation; OnImageRequestFinished matches the result
         // back by the same id string.

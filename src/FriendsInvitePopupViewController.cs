@@ -76,7 +76,7 @@ public class FriendsInvitePopupViewController : ViewController
     {
         this.showChallangeButton = showChallangeButton;
         // cells maps Facebook ids to visible cells for icon delivery. It is cleared before each
-        // rebuild, because Add throws if an id is already present.
+        // rebuild, so only the cells now listed get icons.
         cells.Clear();
 
         this.friends = friends;
@@ -148,8 +148,8 @@ public class FriendsInvitePopupViewController : ViewController
 
         cell.SetData(index, person, showChallangeButton);
 
-        // A duplicate facebookId in the list throws here.
-        cells.Add(person.facebookId, cell);
+        // Of two friends with the same facebookId, the later cell gets the icon.
+        cells[person.facebookId] = cell;
         ImageCache.Instance.RequestImage(person.facebookId, person.iconURL, false);
 
         return cell;

@@ -86,8 +86,9 @@ public class BattleListTests : MenuPlayer
     public void TheOpponentsScreenAndTheInvitePopupListEveryFriend()
     {
         GameServer.UserRecord player = NewUser("Ada");
-        NewUser("Bob");
-        NewUser("Cy");
+        // Neither friend has a picture id.
+        NewUser("Bob").FacebookId = "";
+        NewUser("Cy").FacebookId = "";
         SignIn(player);
         FriendsInvitePopupViewController popup = OpenMainMenu(MenuPanelController.MenuPanel.Battle).battleViewController.battleOpponentsViewController.battleInvitePopup;
         // The popup's cell: a prefab at the path that the scene file gives it.
