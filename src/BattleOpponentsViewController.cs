@@ -498,6 +498,7 @@ public class BattleOpponentsViewController : HorizontalListViewController<Oppone
         {
             // After a successful upgrade the account type is set locally before refreshing user
             // data and sending the invite.
+            this.HideSpinner();
             Singleton<GameParameters>.Instance.User.accountType = "facebook";
             Singleton<GameParameters>.Instance.User.UpdateUserData(true, false);
             ExternalBackGroundPopup.FaceBookAppRequest("Come play this great game!", null);
