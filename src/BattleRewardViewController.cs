@@ -71,6 +71,12 @@ public class BattleRewardViewController : FENRIREX.ViewController
 	
 	IEnumerator StartRewardRoulette_Coroutine(List<RewardDescription> rewards, bool battleWon)
 	{
+		// Shown while inactive, the view runs Start only now: wait for its parts and first icon.
+		while(flashIconTextures.Count == 0)
+		{
+			yield return null;
+		}
+		
 		// When the battle was lost, each reward is shown straight away without spinning.
 		foreach(RewardDescription reward in rewards)
 		{

@@ -110,6 +110,21 @@ public class BattleSceneTests : MenuPlayer
     }
 
     [Fact]
+    public void TheRewardWheelShownBeforeItsStartSpinsUntilTappedThenOffersContinue()
+    {
+        var wheel = (BattleRewardViewController)Engine.CreateBlank(typeof(BattleRewardViewController), false);
+        // Its parts, which it finds by name.
+        foreach (var (name, part) in new[] { ("Continue_Btn", typeof(UISprite)), ("ShowContents_Label", typeof(UILabel)), ("TapToStop_Label", typeof(UILabel)),
+            ("RewardName_Label", typeof(UILabel)), ("RewardType_Label", typeof(UILabel)), ("Reward_Texture", typeof(UITexture)), ("Button", typeof(UISprite)) })
+            new GameObject(name).AddComponent(part).transform.parent = wheel.transform;
+
+        wheel.ShowRewardRoulette(new List<BattleRewardViewController.RewardDescription> { new BattleRewardViewController.RewardDescription { name = "Prize" } }, true);
+        Engine.Run(0.5f);
+        Assert.True(Engine.Tap("Button"));
+        Assert.True(Engine.RunUntil(() => wheel.gameObject.GetChild("Continue_Btn").activeSelf));
+    }
+
+    [Fact]
     public void TheHigherScoreWinsAndTheWinnerGetsThePrizeWhenOpeningTheFinishedBattle()
     {
         GameServer.UserRecord player = NewUser("Ada"), friend = NewUser("Bob");
