@@ -293,13 +293,13 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 				yield return StartCoroutine(UnlockSongAnimation(dance));
 			}
 		}
-		// If the selection ends up on a locked song, it falls back to the first dance. newSongs is
-		// cleared only after all animations, because IsDanceLocked reads it while they play.
-		if (IsDanceLocked(selectedDance))
+		// newSongs is cleared only after all animations, because IsDanceLocked reads it while they
+		// play. If the selection then ends up on a locked song, it falls back to the first dance.
+		user.newSongs.Clear();
+		if (selectedDance != null && IsDanceLocked(selectedDance))
 		{
 			SelectDance(danceList[0]);
 		}
-		user.newSongs.Clear();
 	}
 
 	/// <summary>

@@ -148,6 +148,19 @@ public class SongSelectionTests : MenuPlayer
     }
 
     [Fact]
+    public void NewlyUnlockedSongsAreShownUnlockingAndTheLastStaysSelected()
+    {
+        // Club Night new, and level 3 reached, which unlocks Street Beat.
+        record.newSongs.Add(2);
+        record.XP = 250;
+        SignIn("ClubNight");
+        OpenSongSelection();
+
+        Assert.True(Engine.RunUntil(() => user.newSongs.Count == 0));
+        Assert.Equal(3, user.SelectedDance.ID);
+    }
+
+    [Fact]
     public void FriendsScoresOnTheSongShowBestFirst()
     {
         GameServer.UserRecord friend = NewUser("Friend");
