@@ -67,6 +67,7 @@ public class RateAppPopupViewController : ViewController {
 	
 	public void btn_rate_it_OnClick() {
 		AudioController.Play("Btn_Back");
+		PlayerPrefs.SetString("RateAppGameVersion", "1.0.7");
 		switch (Application.platform) {
 		    case RuntimePlatform.Android:
 		        Application.OpenURL("market://details?id=YOUR_ANDROID_PACKAGE_ID");

@@ -5,7 +5,7 @@ using Xunit;
 public class RateAppTests : MenuPlayer
 {
     [Fact]
-    public void LaterAsksAgainThreeLoginDaysOnRateItOpensTheStoreAndNoThanksEndsIt()
+    public void LaterAsksAgainThreeLoginDaysAndRateItOpeningTheStoreOrNoThanksEndsIt()
     {
         GameServer.UserRecord player = NewUser("Ada");
         player.XP = 250;
@@ -33,7 +33,9 @@ public class RateAppTests : MenuPlayer
         Assert.True(Engine.Tap("btn_rate_it"));
         Assert.Equal(new[] { "market://details?id=YOUR_ANDROID_PACKAGE_ID" }, Application.OpenedURLs);
         Assert.Equal(new[] { "logEvent Rate App Alert" }, FlurryAndroid.Calls);
+        Assert.False(popup.IsRateAppPopupAvailable);
 
+        PlayerPrefs.DeleteKey("RateAppGameVersion");
         Assert.True(Engine.Tap("btn_no_thanks"));
         user.AmountMilestoneLogins = 20;
         Assert.False(popup.IsRateAppPopupAvailable);
