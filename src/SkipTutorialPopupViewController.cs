@@ -70,15 +70,16 @@ public class SkipTutorialPopupViewController : FENRIREX.ViewController
     {
         AudioController.Play("Btn_Back");
         Hide();
-        danceScene.ResumeSkip();
+        if (danceScene != null)
+            danceScene.ResumeSkip();
     }
 
     public void btn_yes_OnClick()
     {
         AudioController.Play("Btn_Back");
         Hide();
-        // Only tutorial dances record completion. The skip event is reported only when a
-        // DanceScene is found.
+        // Only tutorial dances record completion. The skip event is reported, and the scene goes
+        // on once it is stored, only when a DanceScene is found.
         if (Dance.ActiveDance.isTutorial)
         {
             var scene = FindObjectOfType<DanceScene>();
@@ -86,7 +87,7 @@ public class SkipTutorialPopupViewController : FENRIREX.ViewController
             {
                 Singleton<FlurryController>.Instance.TutorialSkipped(Dance.ActiveDance.danceInfoDTO, scene.DanceScores.InterludeCounter);
             }
-            Singleton<GameParameters>.Instance.User.StoreCompletedTutorialDance(Dance.ActiveDance.danceInfoDTO.ID, scene.OnTutorialStored);
+            Singleton<GameParameters>.Instance.User.StoreCompletedTutorialDance(Dance.ActiveDance.danceInfoDTO.ID, scene != null ? scene.OnTutorialStored : (ServerCall.CompleteCallback)null);
         }
     }
     #endregion
