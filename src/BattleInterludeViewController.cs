@@ -34,6 +34,11 @@ public class BattleInterludeViewController : FENRIREX.ViewController
 	/// </summary>
 	private bool inInterludeState = false;
 
+	/// <summary>
+	/// Whether the interlude was given an opponent score, so a resume shows the opponent panel only then.
+	/// </summary>
+	private bool hasOpponentScore = false;
+
 	public event System.Action OnSubmitButtonPressed;
 
 	private void Start()
@@ -68,6 +73,7 @@ public class BattleInterludeViewController : FENRIREX.ViewController
 	public void ShowInterlude(BattleTurnScoresDTO currentPlayerScore, bool showSubmitButton, BattleTurnScoresDTO oppentPlayerScore = null)
 	{
 		inInterludeState = true;
+		hasOpponentScore = oppentPlayerScore != null;
 
 		playerLabels.perfect.text = currentPlayerScore.PerfectCount.ToString();
 		playerLabels.good.text = currentPlayerScore.GoodCount.ToString();
@@ -121,8 +127,7 @@ public class BattleInterludeViewController : FENRIREX.ViewController
 		if (inInterludeState)
 		{
 			currentPlayerPanel.gameObject.SetActive(true);
-			// Shows the opponent panel on resume even if no opponent score was given.
-			opponentPlayerPanel.gameObject.SetActive(true);
+			opponentPlayerPanel.gameObject.SetActive(hasOpponentScore);
 		}
 	}
 

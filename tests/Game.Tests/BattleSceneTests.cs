@@ -75,12 +75,18 @@ public class BattleSceneTests : MenuPlayer
         GameServer.UserRecord player = NewUser("Ada"), friend = NewUser("Bob");
         GameServer.BattleRecord battle = Server.State.Battles[Accepted(friend, player)];
         var (scene, camera, dance) = OpenBattle();
+        DanceContent.BuildCircuitBoard(scene.circuitBoardPhase);
         Assert.Equal("PlayerRobot", scene.playerRobotController.name);
         Assert.Equal("OpponentRobot", scene.opponentRobotController.name);
 
         // The first turn is the first section; its interlude offers the submit button.
         DanceContent.Tap(camera, dance, dance.GetComponentsInChildren<Button>(true)[0], 0f, 0);
-        Assert.True(Engine.RunUntil(() => GameObject.Find("btn_submit_turn") != null) && Engine.Tap("btn_submit_turn"));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("btn_submit_turn") != null));
+        // The friend has no score yet, so no opponent panel shows, nor after the app is paused and continued.
+        scene.SendMessage("OnApplicationPause", true, SendMessageOptions.RequireReceiver);
+        Assert.True(Engine.Tap("btn_continue"));
+        Assert.False(scene.battleInterludeViewController.FindChildWithName("opponent").activeSelf);
+        Assert.True(Engine.Tap("btn_submit_turn"));
         // Sent, the turn is the friend's, and the battle's end screen opens.
         Assert.True(Engine.RunUntil(() => scene.battleFinishedViewController.gameObject.activeSelf));
         Assert.Equal(friend.ID, battle.CurrentPlayerID);

@@ -92,6 +92,17 @@ public sealed class DanceContent : IDisposable
         return camera;
     }
 
+    // The scene's circuit board, which a pause pauses: its card with the trace points of the robot's board.
+    public static void BuildCircuitBoard(CircuitBoardPhase board)
+    {
+        var card = new GameObject("Card").AddComponent<CiruitBoardCard>();
+        card.transform.parent = board.transform;
+        card.vectorBackLineMaterial = new Material((Shader)null);
+        foreach (int point in GameParameters.Instance.GameInfo.CircuitBoards.Find(b => b.ID == GameParameters.Instance.User.GetRobotConfiguration().CircuitBoardID).LinePoints)
+            new GameObject(point.ToString()).transform.parent = card.transform;
+        board.gameObject.SetActive(true);
+    }
+
     // A tap on the dance's button when the song reaches its time plus lateBy seconds.
     public static void Tap(Camera camera, Dance dance, Button button, float lateBy, int finger)
     {

@@ -262,14 +262,7 @@ public class DanceSceneTests : IDisposable
     {
         User user = SignInWithDance("FirstSteps");
         DanceScene scene = LoadDanceScene(out _);
-        // The scene's circuit board, which the skip pauses: its card with the trace points of the robot's board.
-        CircuitBoardPhase board = scene.circuitBoardPhase;
-        var card = new GameObject("Card").AddComponent<CiruitBoardCard>();
-        card.transform.parent = board.transform;
-        card.vectorBackLineMaterial = new Material((Shader)null);
-        foreach (int point in GameParameters.Instance.GameInfo.CircuitBoards.Find(b => b.ID == user.GetRobotConfiguration().CircuitBoardID).LinePoints)
-            new GameObject(point.ToString()).transform.parent = card.transform;
-        board.gameObject.SetActive(true);
+        DanceContent.BuildCircuitBoard(scene.circuitBoardPhase);
         Assert.True(Engine.RunUntil(() => Dance.ActiveDance.audio.isPlaying));
 
         Assert.True(Engine.Tap("btn_skip"));
