@@ -157,7 +157,7 @@ public class DanceLoadScreenViewController : ViewController
         }
     }
 
-    private void OnApplicationExit()
+    private void OnApplicationQuit()
     {
         if(assetBundleDownloader != null)
             assetBundleDownloader.Cancel();
