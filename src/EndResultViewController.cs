@@ -63,9 +63,7 @@ public class EndResultViewController : FENRIREX.ViewController
             this.backGroundSong = backGroundSong;
         }
         
-        // This stops the parameter, not the field, so a null argument stops nothing even if a song
-        // was stored earlier.
-        AudioController.Stop(backGroundSong);
+        AudioController.Stop(this.backGroundSong);
 
         SetPanelsActive(true);
         danceScene.PlayDanceReplay();
