@@ -52,7 +52,7 @@ public class SkipTutorialViewController : FENRIREX.ViewController
 		if (this.skipButton != null)
 		{
 			this.skipButton.SetActive(Singleton<GameParameters>.Instance.User.SelectedDance.Genre == "TUTORIAL");
-			this.displayButton = true;
+			this.displayButton = this.skipButton.activeSelf;
 		}
 
 		danceScene = GameObject.FindObjectOfType<DanceScene>();
