@@ -1158,12 +1158,13 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 			}
 			if (Application.internetReachability == NetworkReachability.NotReachable)
 			{
+				DanceInfoDTO downloadedDance = clickedDance;
 				clickedDance = null;
 				AlertPopupViewController alertPopup = AlertPopupViewController.CreatePopup();
 				openPopups.Add(alertPopup);
 				alertPopup.ShowWithMessages("ERROR-34", "NO CONNECTION", "ERROR", "Network connection was lost.", delegate
 				{
-					Singleton<FlurryController>.Instance.SongDownloadEnd(clickedDance, "ERROR-34");
+					Singleton<FlurryController>.Instance.SongDownloadEnd(downloadedDance, "ERROR-34");
 					alertPopup.Hide();
 					if (openPopups.Contains(alertPopup))
 					{
