@@ -172,6 +172,8 @@ public class EndResultViewController : FENRIREX.ViewController
         // battery check.
         if (GameParameters.Instance.User.HasBoxSpace)
         {
+            // The popup's cancel calls nothing back, so the panels stay shown behind it.
+            SetPanelsActive(true);
             garageSpacePopupViewController.Show(new GarageSpacePopupViewController.GarageSpacePopupClick(ClickedMoreParts), new GarageSpacePopupViewController.GarageSpacePopupClick(ClickedSellParts));
         }
         else if (nextDance.BatteryCost > GameParameters.Instance.User.BatteryCharge)

@@ -130,6 +130,12 @@ public class DanceSceneTests : IDisposable
         Kamcord.Calls.Clear();
         Assert.True(Engine.Tap("btn_share"));
         Assert.Equal(new[] { "ShowView" }, Kamcord.Calls);
+
+        // With more parts than the garage holds, the next song offers box space; cancelled, the end panel is back.
+        user.BoxSpaceSize = user.RobotParts.Count - 1;
+        Assert.True(Engine.Tap("btn_next_song"));
+        Assert.True(Engine.Tap("btn_cancel"));
+        Assert.True(GameObject.Find("btn_next_song") != null);
     }
 
     [Fact]
