@@ -303,8 +303,12 @@ public class BattleOpponentsViewController : HorizontalListViewController<Oppone
     protected override void OnCellSelected(FENRIREX.ListView listView, FENRIREX.ListViewCell cell)
     {
         // Cell names are row indexes set in CellForRowAtIndex; the padding cell's name does not
-        // parse as one and would throw here.
-        int index = int.Parse(cell.gameObject.name);
+        // parse as one, so a tap on it selects nothing.
+        int index = -1;
+        if (!int.TryParse(cell.gameObject.name, out index))
+        {
+            return;
+        }
         ScrollToIndex(index, true, false);
     }
     

@@ -563,7 +563,12 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 
 	protected override void OnCellSelected(ListView listView, ListViewCell cell)
 	{
-		int scrollToIndex = int.Parse(cell.gameObject.name);
+		// As in Update, the padding cell's name is no index, so a tap on it selects nothing.
+		int scrollToIndex = -1;
+		if (!int.TryParse(cell.gameObject.name, out scrollToIndex))
+		{
+			return;
+		}
 		ScrollToIndex(scrollToIndex, true, false);
 	}
 

@@ -101,6 +101,9 @@ public class BattleListTests : MenuPlayer
         Assert.Equal(new[] { "Bob", "Cy" }, Labels("lbl_cell_opponent_name"));
         Assert.Equal("INVITE AND CHALLENGE", Label("lbl_list_popup_title"));
         Assert.Equal(new[] { "Bob", "Cy" }, Labels("lbl_cell_person_name"));
+        // The padding after the last opponent only fills space: a tap on it selects nothing.
+        Assert.True(Engine.Tap("Padding cell"));
+        Assert.DoesNotContain(Engine.Errors, error => error.Contains("OnCellSelected"));
         // Friends who have the app are challenged, not invited.
         Assert.All(Object.FindObjectsOfType<PersonListViewCell>(), cell => Assert.True(
             cell.FindChildWithName<FENRIREX.InteractableElement>("btn_cell_challenge").gameObject.activeSelf

@@ -82,6 +82,9 @@ public class SongSelectionTests : MenuPlayer
         int battery = user.BatteryCharge;
         OpenSongSelection();
 
+        // The padding after the last song only fills space: a tap on it selects nothing.
+        Assert.True(Engine.Tap("Padding cell"));
+        Assert.DoesNotContain(Engine.Errors, error => error.Contains("OnCellSelected"));
         Assert.True(Engine.Tap("btn_easy"));
         Assert.True(Engine.Tap("btn_play"));
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "DanceSceneLoadingScene"));
