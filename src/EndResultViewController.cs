@@ -63,9 +63,7 @@ public class EndResultViewController : FENRIREX.ViewController
             this.backGroundSong = backGroundSong;
         }
         
-        // This stops the parameter, not the field, so a null argument stops nothing even if a song
-        // was stored earlier.
-        AudioController.Stop(backGroundSong);
+        AudioController.Stop(this.backGroundSong);
 
         SetPanelsActive(true);
         danceScene.PlayDanceReplay();
@@ -174,6 +172,8 @@ public class EndResultViewController : FENRIREX.ViewController
         // battery check.
         if (GameParameters.Instance.User.HasBoxSpace)
         {
+            // The popup's cancel calls nothing back, so the panels stay shown behind it.
+            SetPanelsActive(true);
             garageSpacePopupViewController.Show(new GarageSpacePopupViewController.GarageSpacePopupClick(ClickedMoreParts), new GarageSpacePopupViewController.GarageSpacePopupClick(ClickedSellParts));
         }
         else if (nextDance.BatteryCost > GameParameters.Instance.User.BatteryCharge)

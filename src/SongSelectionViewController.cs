@@ -293,13 +293,13 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 				yield return StartCoroutine(UnlockSongAnimation(dance));
 			}
 		}
-		// If the selection ends up on a locked song, it falls back to the first dance. newSongs is
-		// cleared only after all animations, because IsDanceLocked reads it while they play.
-		if (IsDanceLocked(selectedDance))
+		// newSongs is cleared only after all animations, because IsDanceLocked reads it while they
+		// play. If the selection then ends up on a locked song, it falls back to the first dance.
+		user.newSongs.Clear();
+		if (selectedDance != null && IsDanceLocked(selectedDance))
 		{
 			SelectDance(danceList[0]);
 		}
-		user.newSongs.Clear();
 	}
 
 	/// <summary>
@@ -563,7 +563,12 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 
 	protected override void OnCellSelected(ListView listView, ListViewCell cell)
 	{
-		int scrollToIndex = int.Parse(cell.gameObject.name);
+		// As in Update, the padding cell's name is no index, so a tap on it selects nothing.
+		int scrollToIndex = -1;
+		if (!int.TryParse(cell.gameObject.name, out scrollToIndex))
+		{
+			return;
+		}
 		ScrollToIndex(scrollToIndex, true, false);
 	}
 
@@ -1158,12 +1163,13 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 			}
 			if (Application.internetReachability == NetworkReachability.NotReachable)
 			{
+				DanceInfoDTO downloadedDance = clickedDance;
 				clickedDance = null;
 				AlertPopupViewController alertPopup = AlertPopupViewController.CreatePopup();
 				openPopups.Add(alertPopup);
 				alertPopup.ShowWithMessages("ERROR-34", "NO CONNECTION", "ERROR", "Network connection was lost.", delegate
 				{
-					Singleton<FlurryController>.Instance.SongDownloadEnd(clickedDance, "ERROR-34");
+					Singleton<FlurryController>.Instance.SongDownloadEnd(downloadedDance, "ERROR-34");
 					alertPopup.Hide();
 					if (openPopups.Contains(alertPopup))
 					{

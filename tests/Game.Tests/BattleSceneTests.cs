@@ -75,12 +75,18 @@ public class BattleSceneTests : MenuPlayer
         GameServer.UserRecord player = NewUser("Ada"), friend = NewUser("Bob");
         GameServer.BattleRecord battle = Server.State.Battles[Accepted(friend, player)];
         var (scene, camera, dance) = OpenBattle();
+        DanceContent.BuildCircuitBoard(scene.circuitBoardPhase);
         Assert.Equal("PlayerRobot", scene.playerRobotController.name);
         Assert.Equal("OpponentRobot", scene.opponentRobotController.name);
 
         // The first turn is the first section; its interlude offers the submit button.
         DanceContent.Tap(camera, dance, dance.GetComponentsInChildren<Button>(true)[0], 0f, 0);
-        Assert.True(Engine.RunUntil(() => GameObject.Find("btn_submit_turn") != null) && Engine.Tap("btn_submit_turn"));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("btn_submit_turn") != null));
+        // The friend has no score yet, so no opponent panel shows, nor after the app is paused and continued.
+        scene.SendMessage("OnApplicationPause", true, SendMessageOptions.RequireReceiver);
+        Assert.True(Engine.Tap("btn_continue"));
+        Assert.False(scene.battleInterludeViewController.FindChildWithName("opponent").activeSelf);
+        Assert.True(Engine.Tap("btn_submit_turn"));
         // Sent, the turn is the friend's, and the battle's end screen opens.
         Assert.True(Engine.RunUntil(() => scene.battleFinishedViewController.gameObject.activeSelf));
         Assert.Equal(friend.ID, battle.CurrentPlayerID);
@@ -107,6 +113,21 @@ public class BattleSceneTests : MenuPlayer
         Assert.True(Engine.Tap("btn_tap"));
         Assert.True(Engine.RunUntil(() => GameObject.Find("btn_continue") != null) && Engine.Tap("btn_continue"));
         Assert.True(scene.battleFinishedViewController.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TheRewardWheelShownBeforeItsStartSpinsUntilTappedThenOffersContinue()
+    {
+        var wheel = (BattleRewardViewController)Engine.CreateBlank(typeof(BattleRewardViewController), false);
+        // Its parts, which it finds by name.
+        foreach (var (name, part) in new[] { ("Continue_Btn", typeof(UISprite)), ("ShowContents_Label", typeof(UILabel)), ("TapToStop_Label", typeof(UILabel)),
+            ("RewardName_Label", typeof(UILabel)), ("RewardType_Label", typeof(UILabel)), ("Reward_Texture", typeof(UITexture)), ("Button", typeof(UISprite)) })
+            new GameObject(name).AddComponent(part).transform.parent = wheel.transform;
+
+        wheel.ShowRewardRoulette(new List<BattleRewardViewController.RewardDescription> { new BattleRewardViewController.RewardDescription { name = "Prize" } }, true);
+        Engine.Run(0.5f);
+        Assert.True(Engine.Tap("Button"));
+        Assert.True(Engine.RunUntil(() => wheel.gameObject.GetChild("Continue_Btn").activeSelf));
     }
 
     [Fact]

@@ -82,6 +82,9 @@ public class SongSelectionTests : MenuPlayer
         int battery = user.BatteryCharge;
         OpenSongSelection();
 
+        // The padding after the last song only fills space: a tap on it selects nothing.
+        Assert.True(Engine.Tap("Padding cell"));
+        Assert.DoesNotContain(Engine.Errors, error => error.Contains("OnCellSelected"));
         Assert.True(Engine.Tap("btn_easy"));
         Assert.True(Engine.Tap("btn_play"));
         Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "DanceSceneLoadingScene"));
@@ -150,6 +153,19 @@ public class SongSelectionTests : MenuPlayer
         Assert.Equal("BOXSPACE", songs.storeViewController.scrollToCategory);
         Engine.Run(1f);
         Assert.Same(songs.storeViewController, MainMenuViewController.currentActivePanel);
+    }
+
+    [Fact]
+    public void NewlyUnlockedSongsAreShownUnlockingAndTheLastStaysSelected()
+    {
+        // Club Night new, and level 3 reached, which unlocks Street Beat.
+        record.newSongs.Add(2);
+        record.XP = 250;
+        SignIn("ClubNight");
+        OpenSongSelection();
+
+        Assert.True(Engine.RunUntil(() => user.newSongs.Count == 0));
+        Assert.Equal(3, user.SelectedDance.ID);
     }
 
     [Fact]
