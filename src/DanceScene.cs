@@ -49,6 +49,7 @@ public class DanceScene : MonoBehaviour
         if (this.selectedDanceInfo == null)
         {
             this.selectedDanceInfo = Singleton<GameParameters>.Instance.GameInfo.Dances[0];
+            Singleton<GameParameters>.Instance.User.SelectedDance = this.selectedDanceInfo;
         }
         // If the chosen dance opens a tutorial the user has not completed, the tutorial dance
         // replaces it; StartsTutorial of -1 means no tutorial.
@@ -103,8 +104,8 @@ public class DanceScene : MonoBehaviour
 
             inputRecognizer.robotController = robotController;
             DanceScores = gameObject.AddComponent<DanceScores>();
-            // Score settings use the user's SelectedDance, which Start may have replaced with the
-            // tutorial dance, so they match selectedDanceInfo.
+            // Score settings use the user's SelectedDance, which Start sets to the first dance when
+            // none is selected or replaces with the tutorial dance, so they match selectedDanceInfo.
             DanceScores.SetScoreSettings(inputRecognizer.tapRegion, Singleton<GameParameters>.Instance.User.SelectedDance,
                                          difficulty, null);
 

@@ -132,6 +132,21 @@ public class DanceSceneTests : IDisposable
         Assert.Equal(new[] { "ShowView" }, Kamcord.Calls);
     }
 
+    // A player past the first song's tutorial, with no dance selected, dances the first song, scored for it.
+    [Fact]
+    public void WithNoDanceSelectedTheFirstSongIsDancedAndScored()
+    {
+        server.State.AddBundle("Dance_RobotDanceParty", new byte[] { 1 });
+        // First Steps, the first song's tutorial, is done.
+        DevicePlayer().CompletedTutorialDances.Add(101);
+        User user = SignInWithDance("RobotDanceParty");
+        StartDance(user);
+        user.SelectedDance = null;
+
+        DanceScene scene = LoadDanceScene(out _);
+        Assert.True(Engine.RunUntil(() => scene.gameResultsViewController.gameObject.activeSelf, 10));
+    }
+
     [Fact]
     public void AFinishedTutorialDanceIsStoredAndTheNextTutorialLoads()
     {
