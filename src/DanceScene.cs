@@ -435,6 +435,9 @@ public class DanceScene : MonoBehaviour
         else
         {
             Debug.LogError("Could not submit dance result: " + result.ErrorInfo.Message);
+            // With no result to show, the player is told and goes on as after the tutorial reward.
+            alertPopup = AlertPopupViewController.CreatePopup();
+            alertPopup.ShowWithMessages("ERROR-2", "Info", "Error", "The dance result couldn't be submitted.", new AlertPopupViewController.AlertPopupButtonDelegate(AlertTutorialCallback));
         }
     }
 

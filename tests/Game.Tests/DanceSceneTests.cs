@@ -132,6 +132,18 @@ public class DanceSceneTests : IDisposable
         Assert.Equal(new[] { "ShowView" }, Kamcord.Calls);
     }
 
+    // Without the token a dance's start hands out, the server refuses the result: the player is told and
+    // goes back to the menu.
+    [Fact]
+    public void ARefusedResultIsToldAndTheMenuLoads()
+    {
+        SignInWithDance("ClubNight");
+        LoadDanceScene(out _);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("btn_popup_ok") != null, 10));
+        Assert.True(Engine.Tap("btn_popup_ok"));
+        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MainMenuLoadingScene"));
+    }
+
     // A player past the first song's tutorial, with no dance selected, dances the first song, scored for it.
     [Fact]
     public void WithNoDanceSelectedTheFirstSongIsDancedAndScored()
