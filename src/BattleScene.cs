@@ -126,7 +126,7 @@ public class BattleScene : MonoBehaviour
 			
 			inputRecognizer.robotController = playerRobotController;
 
-			yield return StartCoroutine(ConstructRobot("OpponentRobot", "Spawnpoints/OpponentRobotSpawnpoint", battle.opponentReplay, true, delegate(RobotController loadedRobotController) {
+			yield return StartCoroutine(ConstructRobot("OpponentRobot", "Spawnpoints/OpponentRobotSpawnpoint", battle.opponentReplay, false, delegate(RobotController loadedRobotController) {
 				opponentRobotController = loadedRobotController;
 			}));				
 				

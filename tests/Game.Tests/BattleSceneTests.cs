@@ -78,8 +78,12 @@ public class BattleSceneTests : MenuPlayer
         Assert.Equal("PlayerRobot", scene.playerRobotController.name);
         Assert.Equal("OpponentRobot", scene.opponentRobotController.name);
 
-        // The first turn is the first section; its interlude offers the submit button.
+        // The first turn is the first section; its interlude offers the submit button. The player's tap
+        // moves the player's robot alone.
+        var opponentMoves = new List<string>();
+        scene.opponentRobotController.RecordRobotMoveAnimation += opponentMoves.Add;
         DanceContent.Tap(camera, dance, dance.GetComponentsInChildren<Button>(true)[0], 0f, 0);
+        Assert.Empty(opponentMoves);
         Assert.True(Engine.RunUntil(() => GameObject.Find("btn_submit_turn") != null) && Engine.Tap("btn_submit_turn"));
         // Sent, the turn is the friend's, and the battle's end screen opens.
         Assert.True(Engine.RunUntil(() => scene.battleFinishedViewController.gameObject.activeSelf));
