@@ -38,14 +38,16 @@ public class AudioLagCalibration : MonoBehaviour
         if (measurements.Count > 4)
             measurements.RemoveAt(0);
 
-        // Figure out the average lag
+        // Figure out the average lag. Offsets wrap at 0.5 s, so each is taken within a quarter period
+        // of the first: taps just before and just after the beat (0.48 and 0.02) average to the
+        // beat, not to 0.25.
         float averageLagCalc = 0;
         foreach (var amount in measurements)
         {
-            averageLagCalc += amount;
+            averageLagCalc += (amount - measurements[0] + 0.75f) % 0.5f - 0.25f;
         }
 
-        averageLag = averageLagCalc / measurements.Count;
+        averageLag = (measurements[0] + averageLagCalc / measurements.Count + 0.5f) % 0.5f;
     }
 
     private void OnGUI()
