@@ -176,6 +176,7 @@ public class Dance : MonoBehaviour
 				this.isPlaybackPlaying = false;
 				this.isPlaybackPaused = false;
 				this.lastPlayTime = 0.0f;
+				this.audioTime = 0.0f;
 
 				Debug.Log("Dance::Finished");
 
@@ -333,7 +334,8 @@ public class Dance : MonoBehaviour
 			
 			this.estimatedAudioTime = 0.0f;
 			
-			// First resets to beat -1, then seeks to the stored audioTime, which is 0 after Stop.
+			// First resets to beat -1, then seeks to the stored audioTime, which is 0 after Stop and
+			// after the song's end.
 			SetTime(-1.0f, false);
 			SetTime(this.audioTime);
 			this.audio.Play();

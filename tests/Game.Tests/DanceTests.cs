@@ -20,6 +20,33 @@ public class DanceTests
         Assert.Equal(Button.HitState.Miss, button.GetHitState(-0.41f));
     }
 
+    // A 3 s song at 120 bpm with an interlude from beat (sixteenth) 32 to 48, 1 to 1.5 s, playing on easy.
+    static Dance PlayingDance()
+    {
+        TestEngine.Start();
+        var root = new GameObject("Dance");
+        root.AddComponent<AudioSource>().clip = new AudioClip { length = 3f };
+        Dance dance = root.AddComponent<Dance>();
+        TimelineElement.CreateElement(dance.CreateNewTimeline(TimelineBarType.ButtonsEasy), 32, 16, TimelineElementType.PhaseInterlude);
+        dance.Play(Dance.Difficulty.Easy);
+        return dance;
+    }
+
+    // Paused and resumed as the scenes resume it, the song ends; played again, it starts from its beginning.
+    [Fact]
+    public void ASongPlayedAgainAfterItsEndStartsFromItsBeginning()
+    {
+        Dance dance = PlayingDance();
+        Engine.Run(0.5f);
+        dance.Pause();
+        dance.SetTime(dance.AudioTime);
+        dance.Play(dance.SelectedDifficulty);
+        Assert.True(Engine.RunUntil(() => dance.IsFinished));
+
+        dance.Play(Dance.Difficulty.Easy);
+        Assert.True(dance.AudioTime < 0.1f);
+    }
+
     // A good hit of 100 in a region of the robot's body scores its magnetism: the part's affinity
     // bonus (0.1 for every catalogue part) when its set suits the song, plus the set's bonus (0.1
     // for the maid set) when all five parts are of one set.
