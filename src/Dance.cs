@@ -472,8 +472,9 @@ public class Dance : MonoBehaviour
         foreach (TimelineElement element in elementsCopy)
         {
 			element.UpdateSongTime(timeInfo);
-			// Elements are removed only outside the editor, once their end beat has passed. The
-			// loop runs over a copy because the list shrinks during the walk.
+			// Elements are removed only outside the editor, once their end beat has passed;
+			// interludes stay, as the battle sections count them. The loop runs over a copy
+			// because the list shrinks during the walk.
 			CheckRemoveElement(element, beat);
         }
 	}
@@ -485,7 +486,7 @@ public class Dance : MonoBehaviour
 			int elementStart = element.GetStartTime();
 			int elementEnd = elementStart + element.GetDuration();
 
-			if (elementEnd < beat)
+			if (elementEnd < beat && element.elementType != TimelineElementType.PhaseInterlude)
 			{
 				this.elements.Remove(element);
 			}
@@ -597,8 +598,7 @@ public class Dance : MonoBehaviour
 		});
 		
 		// Section k starts at interlude k-1. This relies on ReloadElements having sorted the
-		// elements, and after playback starts, elements whose end has passed are no longer in the
-		// list.
+		// elements; interludes stay in the list after playback has passed them.
 		TimelineElement interlude = interludes[sectionNumber - 1];
 		int result = interlude.GetStartTime();
 

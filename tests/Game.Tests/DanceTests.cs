@@ -47,6 +47,16 @@ public class DanceTests
         Assert.True(dance.AudioTime < 0.1f);
     }
 
+    // The interlude the song has passed still splits it into two battle sections.
+    [Fact]
+    public void APassedInterludeStillSplitsTheSongIntoBattleSections()
+    {
+        Dance dance = PlayingDance();
+        Engine.Run(2f);
+        Assert.Equal(2, dance.GetBattleSectionCount());
+        Assert.Equal(32, dance.GetBattleSectionStartWithInterlude(1));
+    }
+
     // A good hit of 100 in a region of the robot's body scores its magnetism: the part's affinity
     // bonus (0.1 for every catalogue part) when its set suits the song, plus the set's bonus (0.1
     // for the maid set) when all five parts are of one set.
