@@ -147,6 +147,10 @@ public class SwipeButtonInput : ButtonInput
         {
             HandleButtonMiss(timeInfo);
         }
+
+        // The touch is finished with, so later frames neither finish it again (a released mouse
+        // button stays released) nor drag the swiped sprite.
+        touchInformation = null;
     }
 
     public override void OnButtonEntered(TimeInfo timeInfo)
