@@ -330,6 +330,13 @@ public class FreestyleInputController : MonoBehaviour
   /// <param name="releasePosition">The release position.</param>
   private void EndMove(Move move, Vector3 releasePosition)
   {
+    // A touch outside every region started no move (StartMove gave it no dance time), so none is
+    // queued.
+    if (move.timeInfo == null)
+    {
+      return;
+    }
+
     move.moveType = MoveType.Tap;
     move.releaseTime = Time.time;
     move.releasePosition = InputUtils.ScreenToTransformedViewport(Camera.main, releasePosition);

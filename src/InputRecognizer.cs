@@ -43,12 +43,6 @@ public class InputRecognizer : MonoBehaviour
 	{
 		Move move = (Move)notification.Data["move"];
 
-		// A tap outside every body region is queued without its dance time; it is no move.
-		if (move.timeInfo == null)
-		{
-			return;
-		}
-
 		// Distance in sixteenths to the nearest whole beat (0 to 8). On the beat means inside the
 		// hit window around it; good means close enough for the bigger popup.
 		int sixteenth = move.timeInfo.CurrentBeat % 16;

@@ -130,4 +130,29 @@ public class DanceTests
         Assert.Equal(new[] { 2, 3, 1, 4 }, new[] { recognizer.maxDepth, recognizer.tapsOnBeat, recognizer.tapsOffBeat, recognizer.completedMoves });
         Assert.Equal(4, moves.Count(m => m == "dance_head"));
     }
+
+    // In a freestyle phase, a tap beside the robot's body is no move.
+    [Fact]
+    public void AFreestyleTapBesideTheBodyIsNoMove()
+    {
+        TestEngine.Start();
+        new GameObject("MainCamera").AddComponent<Camera>();
+        var freestyle = new GameObject("Freestyle").AddComponent<FreestyleInputController>();
+        freestyle.tapRegion = new GameObject("TapRegion").AddComponent<TapRegion>();
+        freestyle.tapRegion.tapRegionPolygons.Add(new TapRegion.TapRegionPolygon
+        {
+            tapRegionType = RegionType.Torso,
+            vertices = new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) }
+        });
+        Engine.Frame();
+        NotificationCenter.PostNotification(TimelineElement.NotificationPhaseStartedFreestyle, this);
+
+        int moves = 0;
+        NotificationDelegate onMove = n => moves++;
+        NotificationCenter.AddObserver("OnMoveFinished", onMove);
+        Engine.SetTouches(new Touch { fingerId = 0, position = new Vector2(10f, 10f), phase = TouchPhase.Began });
+        Engine.Run(0.5f);
+        NotificationCenter.RemoveObserver("OnMoveFinished", onMove);
+        Assert.Equal(0, moves);
+    }
 }
