@@ -12,7 +12,8 @@ public class RotationScript : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Turns by angle degrees about Y, eased per frame, then snaps to the exact end rotation.
+	/// Turns by angle degrees about Y, eased in and out over 1 / speed seconds, then snaps to the
+	/// exact end rotation.
 	/// </summary>
 	public IEnumerator Rotate()
 	{
@@ -20,14 +21,16 @@ public class RotationScript : MonoBehaviour {
 		
 		float rotAngle = 0;
 		float totalRot = 0;
+		float time = 0;
 		
 		Quaternion startRot = transform.rotation;
 		
 		while (totalRot < 1) 
 		{
-			// Each step is SmoothStep of the frame fraction, and the loop ends once the steps sum
-			// to at least 1.
-			rotAngle = Mathf.SmoothStep(0, 1, speed * Time.deltaTime);
+			// Each step is what SmoothStep of the elapsed fraction of the turn adds, so the steps
+			// sum to 1 once 1 / speed seconds have passed, at any frame rate.
+			time += speed * Time.deltaTime;
+			rotAngle = Mathf.SmoothStep(0, 1, time) - totalRot;
 			
 			totalRot += rotAngle;
 			
@@ -36,7 +39,7 @@ public class RotationScript : MonoBehaviour {
 			yield return 0;
 		}
 		
-		// Removes any overshoot from the last step; only Y changes from the start rotation.
+		// Removes what rounding leaves from the steps; only Y changes from the start rotation.
 		transform.rotation = Quaternion.Euler(new Vector3(startRot.eulerAngles.x, startRot.eulerAngles.y + angle, startRot.eulerAngles.z));
 	}
 }

@@ -1,4 +1,5 @@
-// The dance's rules: the hit windows of a beat button, the affinity bonus and the freestyle move chain.
+// The dance's rules: the song's position and battle sections, the hit windows of a beat button, the
+// affinity bonus and the freestyle move chain; and an object a scene turns.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -55,6 +56,16 @@ public class DanceTests
         Engine.Run(2f);
         Assert.Equal(2, dance.GetBattleSectionCount());
         Assert.Equal(32, dance.GetBattleSectionStartWithInterlude(1));
+    }
+
+    // A turning object turns its quarter turn in 1 / speed seconds (2/3 s at the default 1.5).
+    [Fact]
+    public void ARotationTurnsItsAngleIn1OverSpeedSeconds()
+    {
+        TestEngine.Start();
+        RotationScript rotation = new GameObject("Turning").AddComponent<RotationScript>();
+        Engine.Run(0.75f);
+        Assert.Equal(90f, rotation.transform.rotation.eulerAngles.y, 1);
     }
 
     // A good hit of 100 in a region of the robot's body scores its magnetism: the part's affinity
