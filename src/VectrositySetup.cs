@@ -31,7 +31,7 @@ public class VectrositySetup : MonoBehaviour
 
         VectorLine.SetEndCap(
             "CiruitBoardMirror",
-            EndCap.Both,
+            EndCap.Mirror,
             circuitboardMaterial,
             circuitboardTexture);
     }
