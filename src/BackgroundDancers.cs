@@ -192,8 +192,9 @@ public class BackgroundDancers : MonoBehaviour
 	
 	void OnInterludeStarted(Notification notification)
 	{
-		// Dancers only appear if the last combo-bar update reported a full bar, e.g. 1.0.
-		if(comboProgress >= 1.0f)
+		// Dancers only appear if the last combo-bar update reported a full bar, e.g. 1.0, and once
+		// they have loaded.
+		if(comboProgress >= 1.0f && robot0 != null && robot1 != null)
 		{
 			robot0.gameObject.SetActive(true);
 			robot1.gameObject.SetActive(true);
