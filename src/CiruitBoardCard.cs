@@ -279,6 +279,9 @@ public class CiruitBoardCard : MonoBehaviour
 							ReDrawTraceLine(traceLine,new Vector3[2],EndCap.None);
 							tracing = false;
 							lineIndex = -1;
+
+							followPartical.Stop();
+							AudioController.Stop("CircuitBoardTracing");
 						}
 						// if we need to remain the line after completion
 						else
@@ -307,6 +310,7 @@ public class CiruitBoardCard : MonoBehaviour
 					ReDrawTraceLine(traceLine,new Vector3[2],EndCap.None);
 					lastHitCollider = null;
 					pressed = false;
+					tracing = false;
 					lineIndex = -1;
 
 					followPartical.Stop();
