@@ -31,7 +31,7 @@ public class SwipedButton : MonoBehaviour
 		while(time < duration)
 		{
 			time += Time.deltaTime;
-			float progress = time/duration;
+			float progress = Mathf.Clamp01(time/duration);
 			progress = 1f - progress;
 			progress = progress * progress;
 
@@ -41,7 +41,8 @@ public class SwipedButton : MonoBehaviour
 			yield return 0;
 		}
 		
-		// The last frame can overshoot the duration, so alpha is set to exactly 0 at the end.
+		// The last frame can overshoot the duration; the clamp keeps it at the target, and alpha
+		// is set to exactly 0 at the end.
 		sprite.alpha = 0f;
 	}
 }
