@@ -192,7 +192,7 @@ public class TimelineElement : MonoBehaviour
 	
 	protected virtual void OnElementTimeInside(TimeInfo timeInfo)
 	{
-		if (this.showsTutorialImage)
+		if (this.showsTutorialImage && this.tutorialImage != null)
 		{
 			// This keeps the image active every tick while inside, for example after a hide
 			// coroutine has switched it off.
