@@ -653,7 +653,10 @@ public class BattleScene : MonoBehaviour
 	
 		battleInterludeViewController.OnPauze();
 		battleHUDViewController.GamePaused();
-		Singleton<FlurryController>.Instance.GamePauze(DanceScores.InterludeCounter);
+		// The scores exist only once the battle has loaded.
+		if(DanceScores!=null) {
+			Singleton<FlurryController>.Instance.GamePauze(DanceScores.InterludeCounter);
+		}
 	}
 	
 	public void ResumeDance()
