@@ -67,6 +67,8 @@ public class FollowSpline : MonoBehaviour {
 		// The target is appended only for the duration of this build and then removed, so repeated
 		// moves do not pile up target points.
 		points.Add(targetPos);
+		// The line of an earlier move goes, so repeated moves do not pile up lines either.
+		VectorLine.Destroy(ref vectorLine);
 		vectorLine = new VectorLine("FollowSpline", new Vector3[segments+1], null, 2f);
 		vectorLine.MakeSpline(points.ToArray(), segments);
 		points.RemoveAt(points.Count-1);
