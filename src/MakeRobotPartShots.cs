@@ -88,6 +88,7 @@ public class MakeRobotPartShots : MonoBehaviour
 				// The file name is the model, the part name and "_icon.png", for example
 				// "RobotGold_Prefab_head_icon.png".
 				SaveTextureToFile(image, partInfo.model + "_" + robotPartTypeName[typeIndex] + "_icon.png");
+				Destroy(image);
 				
 				// The part is destroyed before the next spawn, so only one part is in front of the
 				// camera.
@@ -96,6 +97,8 @@ public class MakeRobotPartShots : MonoBehaviour
 		}
 
 		RenderTexture.active = currentRT;
+		Destroy(cameraObject);
+		Destroy(renderTexture);
 	}
 
 	void SaveTextureToFile(Texture2D texture, string fileName)
