@@ -126,7 +126,7 @@ public class BattleScene : MonoBehaviour
 			
 			inputRecognizer.robotController = playerRobotController;
 
-			yield return StartCoroutine(ConstructRobot("OpponentRobot", "Spawnpoints/OpponentRobotSpawnpoint", battle.opponentReplay, true, delegate(RobotController loadedRobotController) {
+			yield return StartCoroutine(ConstructRobot("OpponentRobot", "Spawnpoints/OpponentRobotSpawnpoint", battle.opponentReplay, false, delegate(RobotController loadedRobotController) {
 				opponentRobotController = loadedRobotController;
 			}));				
 				
@@ -653,7 +653,10 @@ public class BattleScene : MonoBehaviour
 	
 		battleInterludeViewController.OnPauze();
 		battleHUDViewController.GamePaused();
-		Singleton<FlurryController>.Instance.GamePauze(DanceScores.InterludeCounter);
+		// The scores exist only once the battle has loaded.
+		if(DanceScores!=null) {
+			Singleton<FlurryController>.Instance.GamePauze(DanceScores.InterludeCounter);
+		}
 	}
 	
 	public void ResumeDance()

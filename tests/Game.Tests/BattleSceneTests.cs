@@ -79,8 +79,12 @@ public class BattleSceneTests : MenuPlayer
         Assert.Equal("PlayerRobot", scene.playerRobotController.name);
         Assert.Equal("OpponentRobot", scene.opponentRobotController.name);
 
-        // The first turn is the first section; its interlude offers the submit button.
+        // The first turn is the first section; its interlude offers the submit button. The player's tap
+        // moves the player's robot alone.
+        var opponentMoves = new List<string>();
+        scene.opponentRobotController.RecordRobotMoveAnimation += opponentMoves.Add;
         DanceContent.Tap(camera, dance, dance.GetComponentsInChildren<Button>(true)[0], 0f, 0);
+        Assert.Empty(opponentMoves);
         Assert.True(Engine.RunUntil(() => GameObject.Find("btn_submit_turn") != null));
         // The friend has no score yet, so no opponent panel shows, nor after the app is paused and continued.
         scene.SendMessage("OnApplicationPause", true, SendMessageOptions.RequireReceiver);

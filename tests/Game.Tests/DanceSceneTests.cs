@@ -138,6 +138,33 @@ public class DanceSceneTests : IDisposable
         Assert.True(GameObject.Find("btn_next_song") != null);
     }
 
+    // Without the token a dance's start hands out, the server refuses the result: the player is told and
+    // goes back to the menu.
+    [Fact]
+    public void ARefusedResultIsToldAndTheMenuLoads()
+    {
+        SignInWithDance("ClubNight");
+        LoadDanceScene(out _);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("btn_popup_ok") != null, 10));
+        Assert.True(Engine.Tap("btn_popup_ok"));
+        Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MainMenuLoadingScene"));
+    }
+
+    // A player past the first song's tutorial, with no dance selected, dances the first song, scored for it.
+    [Fact]
+    public void WithNoDanceSelectedTheFirstSongIsDancedAndScored()
+    {
+        server.State.AddBundle("Dance_RobotDanceParty", new byte[] { 1 });
+        // First Steps, the first song's tutorial, is done.
+        DevicePlayer().CompletedTutorialDances.Add(101);
+        User user = SignInWithDance("RobotDanceParty");
+        StartDance(user);
+        user.SelectedDance = null;
+
+        DanceScene scene = LoadDanceScene(out _);
+        Assert.True(Engine.RunUntil(() => scene.gameResultsViewController.gameObject.activeSelf, 10));
+    }
+
     [Fact]
     public void AFinishedTutorialDanceIsStoredAndTheNextTutorialLoads()
     {

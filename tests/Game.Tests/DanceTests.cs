@@ -1,4 +1,5 @@
-// The dance's rules: the hit windows of a beat button, the affinity bonus and the freestyle move chain.
+// The dance's rules: the song's position and battle sections, the hit windows of a beat button, the
+// affinity bonus and the freestyle move chain; and an object a scene turns.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,6 +19,53 @@ public class DanceTests
         Assert.Equal(Button.HitState.Early, button.GetHitState(-0.3f));
         Assert.Equal(Button.HitState.Late, button.GetHitState(0.4f));
         Assert.Equal(Button.HitState.Miss, button.GetHitState(-0.41f));
+    }
+
+    // A 3 s song at 120 bpm with an interlude from beat (sixteenth) 32 to 48, 1 to 1.5 s, playing on easy.
+    static Dance PlayingDance()
+    {
+        TestEngine.Start();
+        var root = new GameObject("Dance");
+        root.AddComponent<AudioSource>().clip = new AudioClip { length = 3f };
+        Dance dance = root.AddComponent<Dance>();
+        TimelineElement.CreateElement(dance.CreateNewTimeline(TimelineBarType.ButtonsEasy), 32, 16, TimelineElementType.PhaseInterlude);
+        dance.Play(Dance.Difficulty.Easy);
+        return dance;
+    }
+
+    // Paused and resumed as the scenes resume it, the song ends; played again, it starts from its beginning.
+    [Fact]
+    public void ASongPlayedAgainAfterItsEndStartsFromItsBeginning()
+    {
+        Dance dance = PlayingDance();
+        Engine.Run(0.5f);
+        dance.Pause();
+        dance.SetTime(dance.AudioTime);
+        dance.Play(dance.SelectedDifficulty);
+        Assert.True(Engine.RunUntil(() => dance.IsFinished));
+
+        dance.Play(Dance.Difficulty.Easy);
+        Assert.True(dance.AudioTime < 0.1f);
+    }
+
+    // The interlude the song has passed still splits it into two battle sections.
+    [Fact]
+    public void APassedInterludeStillSplitsTheSongIntoBattleSections()
+    {
+        Dance dance = PlayingDance();
+        Engine.Run(2f);
+        Assert.Equal(2, dance.GetBattleSectionCount());
+        Assert.Equal(32, dance.GetBattleSectionStartWithInterlude(1));
+    }
+
+    // A turning object turns its quarter turn in 1 / speed seconds (2/3 s at the default 1.5).
+    [Fact]
+    public void ARotationTurnsItsAngleIn1OverSpeedSeconds()
+    {
+        TestEngine.Start();
+        RotationScript rotation = new GameObject("Turning").AddComponent<RotationScript>();
+        Engine.Run(0.75f);
+        Assert.Equal(90f, rotation.transform.rotation.eulerAngles.y, 1);
     }
 
     // A good hit of 100 in a region of the robot's body scores its magnetism: the part's affinity
@@ -92,5 +140,30 @@ public class DanceTests
         Assert.Equal(new[] { 10, 20, 3, 10 }, scores);
         Assert.Equal(new[] { 2, 3, 1, 4 }, new[] { recognizer.maxDepth, recognizer.tapsOnBeat, recognizer.tapsOffBeat, recognizer.completedMoves });
         Assert.Equal(4, moves.Count(m => m == "dance_head"));
+    }
+
+    // In a freestyle phase, a tap beside the robot's body is no move.
+    [Fact]
+    public void AFreestyleTapBesideTheBodyIsNoMove()
+    {
+        TestEngine.Start();
+        new GameObject("MainCamera").AddComponent<Camera>();
+        var freestyle = new GameObject("Freestyle").AddComponent<FreestyleInputController>();
+        freestyle.tapRegion = new GameObject("TapRegion").AddComponent<TapRegion>();
+        freestyle.tapRegion.tapRegionPolygons.Add(new TapRegion.TapRegionPolygon
+        {
+            tapRegionType = RegionType.Torso,
+            vertices = new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) }
+        });
+        Engine.Frame();
+        NotificationCenter.PostNotification(TimelineElement.NotificationPhaseStartedFreestyle, this);
+
+        int moves = 0;
+        NotificationDelegate onMove = n => moves++;
+        NotificationCenter.AddObserver("OnMoveFinished", onMove);
+        Engine.SetTouches(new Touch { fingerId = 0, position = new Vector2(10f, 10f), phase = TouchPhase.Began });
+        Engine.Run(0.5f);
+        NotificationCenter.RemoveObserver("OnMoveFinished", onMove);
+        Assert.Equal(0, moves);
     }
 }
