@@ -73,13 +73,15 @@ public class CalibrationViewController : ViewController
             measurements.RemoveAt(0);
         }
 
+        // Phases wrap at 0.5 s, so each is taken within a quarter period of the first: taps just
+        // before and just after the beat (0.48 and 0.02) average to the beat, not to 0.25.
         float average = 0.0f;
         foreach (float measurement in measurements)
         {
-            average += measurement;
+            average += (measurement - measurements[0] + 0.75f) % 0.5f - 0.25f;
         }
 
-        averageLag = average / measurements.Count;
+        averageLag = (measurements[0] + average / measurements.Count + 0.5f) % 0.5f;
         numClicks++;
 
         // The eighth tap stores the latency and opens the result popup; further taps return at the

@@ -59,15 +59,16 @@ public class SettingsTests : MenuPlayer
         Assert.True(Engine.RunUntil(() => GameObject.Find("btn_popup_ok") != null));
         Assert.True(Engine.Tap("btn_popup_ok"));
 
-        var phases = new List<float>();
+        // Four taps off the beat, then four just before and just after it, where the phase wraps.
         for (int tap = 0; tap < 8; tap++)
         {
-            Engine.Run(0.5f + 0.05f * tap);
-            phases.Add(beat.time % 0.5f);
+            Engine.Run(0.4f);
+            Assert.True(Engine.RunUntil(() => tap < 4 ? beat.time % 0.5f is > 0.24f and < 0.26f
+                : tap % 2 == 0 ? beat.time % 0.5f is > 0.46f and < 0.48f : beat.time % 0.5f < 0.02f));
             Assert.True(Engine.Tap("btn_tap_to_the_beat"));
         }
-        float lag = (phases[4] + phases[5] + phases[6] + phases[7]) / 4;
-        Assert.Equal(lag, UserStats.AudioDriverLatency, 3);
+        float lag = UserStats.AudioDriverLatency;
+        Assert.True(lag < 0.04f || lag > 0.46f, "lag " + lag);
         Assert.True(Engine.RunUntil(() => Label("lbl_alert_popup_message").Contains(lag.ToString("0.000"))));
 
         FlurryAndroid.Calls.Clear();
