@@ -1,4 +1,4 @@
-// J13: a battle turn in the battle scene, opened from the battle list, on the least dance with an
+// A battle turn in the battle scene, opened from the battle list, on the least dance with an
 // interlude between its two sections (3.5 s), tapped through the device stand-in; the friend's
 // turns go to the server through the DAL.
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
-// J7/J8/J15: a dance in the dance scene, tapped through the device stand-in, scored, recorded,
-// submitted, shown on the results and replayed to share; J9: a tutorial dance, finished or skipped; J21: a part
+// A dance in the dance scene, tapped through the device stand-in, scored, recorded,
+// submitted, shown on the results and replayed to share; a tutorial dance, finished or skipped; a part
 // that evolves in a dance, and one that breaks and is repaired from the evolution screen.
 using System;
 using System.Collections.Generic;
@@ -178,7 +178,7 @@ public class DanceSceneTests : IDisposable
         Assert.Equal(danceInfo.ContinuesDance, user.SelectedDance.ID);
     }
 
-    // J9's end: the first run (the login set its flag) ends with the dance that follows the tutorial dances; on
+    // The tutorial's end: the first run (the login set its flag) ends with the dance that follows the tutorial dances; on
     // from the parts' evolution to the splash, which takes the tutorial's messages for its download and clears the flag.
     [Fact]
     public void TheFirstRunsLastDanceGoesOnToTheSplashWithTheTutorialMessages()
@@ -218,7 +218,7 @@ public class DanceSceneTests : IDisposable
         Assert.Equal(new[] { "ReportProgress CgkI7qbqyJ8eEAIQCA" }, Social.Calls);
     }
 
-    // J21: the device's player, whose head (at the given XP) breaks in the dance and who owns one more part;
+    // The device's player, whose head (at the given XP) breaks in the dance and who owns one more part;
     // past the PART BROKEN tip, the evolution screen's repair popup is opened on the head. Also the player's
     // nuts and bolts then, and the robot on screen.
     (GameServer.UserRecord, string, int, RobotPartEvolutionViewController, GameObject) RepairingAHeadBrokenInADance(int xp, string spareKey)

@@ -1,4 +1,4 @@
-// J19's tutorial, J26's tutorial branch: a player without a robot is taken from the login into the robot
+// The first run's tutorial: a player without a robot is taken from the login into the robot
 // parts tutorial, assembles a robot, calibrates and goes on to the tutorial dance.
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// J5/J6/J12/J23: the main menu's song selection starts a dance, downloads its song first when it
+// The main menu's song selection starts a dance, downloads its song first when it
 // isn't here, offers batteries or box space when they run short, and shows friends' scores.
 using System.Collections.Generic;
 using System.Linq;

@@ -6,7 +6,7 @@ using System.Net.Http;
 using UnityEngine;
 using Xunit;
 
-// The splash loader (J3): game information, splash pictures and bundles, then on to the main menu.
+// The splash loader: game information, splash pictures and bundles, then on to the main menu.
 public class SplashLoadingTests
 {
     public static GameServer.Server StartServer()

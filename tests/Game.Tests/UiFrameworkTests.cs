@@ -8,7 +8,7 @@ public class UiFrameworkTests
 {
     static readonly List<string> log = new List<string>();
 
-    // Only for the order of the transition hooks, which no first-commit screen records.
+    // Only for the order of the transition hooks, which no screen of the game records.
     class RecordingScreen : ViewController
     {
         protected override void WillTransitionIn() { log.Add(name + " WillTransitionIn"); }
