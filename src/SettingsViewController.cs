@@ -73,21 +73,21 @@ public class SettingsViewController : FENRIREX.ViewController
 		
 		// True when the server is not Live, so the three test buttons below are shown only on
 		// non-Live servers.
-		bool isLive = GameConstants.CurrentGameServer != GameConstants.GameServer.Live;
+		bool isTestServer = GameConstants.CurrentGameServer != GameConstants.GameServer.Live;
 		
 		GameObject btn_clear_cache = FindChildWithName("btn_clear_cache");
 		if (btn_clear_cache != null) {
-			btn_clear_cache.SetActive(isLive);
+			btn_clear_cache.SetActive(isTestServer);
 		}
 		
 		GameObject btn_reset_tutorials = FindChildWithName("btn_reset_tutorials");
 		if (btn_reset_tutorials != null) {
-			btn_reset_tutorials.SetActive(isLive);
+			btn_reset_tutorials.SetActive(isTestServer);
 		}
 		
 		GameObject btn_connect_to_facebook = FindChildWithName("btn_connect_to_facebook");
 		if (btn_connect_to_facebook != null) {
-			btn_connect_to_facebook.SetActive(isLive);
+			btn_connect_to_facebook.SetActive(isTestServer);
 		}
 	}
 
@@ -143,10 +143,10 @@ public class SettingsViewController : FENRIREX.ViewController
 			AlertPopupViewController alert = AlertPopupViewController.CreatePopup();
 			openPopups.Add(alert);
 			
-			alert.ShowWithMessages("ERROR-27", "ALREADY UPGRADED", "ERROR", "Your account is already connected to facebook.", delegate(AlertPopupViewController obj) {
-				obj.Hide();
-				if (openPopups.Contains(obj)) {
-					openPopups.Remove(obj);
+			alert.ShowWithMessages("ERROR-27", "ALREADY UPGRADED", "ERROR", "Your account is already connected to facebook.", delegate(AlertPopupViewController popup) {
+				popup.Hide();
+				if (openPopups.Contains(popup)) {
+					openPopups.Remove(popup);
 				}
 			});
 		} else {
@@ -176,10 +176,10 @@ public class SettingsViewController : FENRIREX.ViewController
 			AlertPopupViewController alert = AlertPopupViewController.CreatePopup();
 			openPopups.Add(alert);
 			
-			alert.ShowWithMessages("ERROR-28", "UPGRADE FAILED", "ERROR", "Could not connect your account to facebook.", delegate(AlertPopupViewController obj) {
-				obj.Hide();
-				if (openPopups.Contains(obj)) {
-					openPopups.Remove(obj);
+			alert.ShowWithMessages("ERROR-28", "UPGRADE FAILED", "ERROR", "Could not connect your account to facebook.", delegate(AlertPopupViewController popup) {
+				popup.Hide();
+				if (openPopups.Contains(popup)) {
+					openPopups.Remove(popup);
 				}
 			});
 
@@ -190,20 +190,20 @@ public class SettingsViewController : FENRIREX.ViewController
 			AlertPopupViewController alert = AlertPopupViewController.CreatePopup();
 			openPopups.Add(alert);
 		
-			alert.ShowWithMessages("ERROR-29", "ACCOUNT UPGRADED", "SUCCESS", "Your account has been connected to facebook.", delegate(AlertPopupViewController obj) {
-				obj.Hide();
-				if (openPopups.Contains(obj)) {
-					openPopups.Remove(obj);
+			alert.ShowWithMessages("ERROR-29", "ACCOUNT UPGRADED", "SUCCESS", "Your account has been connected to facebook.", delegate(AlertPopupViewController popup) {
+				popup.Hide();
+				if (openPopups.Contains(popup)) {
+					openPopups.Remove(popup);
 				}
 			});
 		} else {
 			AlertPopupViewController alert = AlertPopupViewController.CreatePopup();
 			openPopups.Add(alert);
 			
-			alert.ShowWithMessages("ERROR-28", "UPGRADE FAILED", "ERROR", "Could not connect your account to facebook.", delegate(AlertPopupViewController obj) {
-				obj.Hide();
-				if (openPopups.Contains(obj)) {
-					openPopups.Remove(obj);
+			alert.ShowWithMessages("ERROR-28", "UPGRADE FAILED", "ERROR", "Could not connect your account to facebook.", delegate(AlertPopupViewController popup) {
+				popup.Hide();
+				if (openPopups.Contains(popup)) {
+					openPopups.Remove(popup);
 				}
 			});
 		}
@@ -279,7 +279,7 @@ public class SettingsViewController : FENRIREX.ViewController
 			}
 		} else {
 			alertPanel = AlertPopupViewController.CreatePopup();
-			alertPanel.ShowWithMessages("ERROR-30", "Info", "Error", "Server connection error: " + result.ErrorInfo.Message, delegate(AlertPopupViewController obj) {
+			alertPanel.ShowWithMessages("ERROR-30", "Info", "Error", "Server connection error: " + result.ErrorInfo.Message, delegate(AlertPopupViewController popup) {
 				alertPanel.Hide();
 				alertPanel = null;
 			});
@@ -334,7 +334,7 @@ public class SettingsViewController : FENRIREX.ViewController
 	
 	public void btn_soundfx_OnClick(FENRIREX.InteractableElement button)
 	{
-		SelectableImageButton btn_soundfx = (SelectableImageButton)button.GetComponent<SelectableImageButton>();
+		SelectableImageButton btn_soundfx = button.GetComponent<SelectableImageButton>();
 		btn_soundfx.IsSelected = !btn_soundfx.IsSelected;
 		// The inverted mapping matches the read in WillTransitionIn.
 		PlayerPrefs.SetInt("settings_soundfx_enabled", (btn_soundfx.IsSelected) ? 0 : 1);
@@ -344,7 +344,7 @@ public class SettingsViewController : FENRIREX.ViewController
 	
 	public void btn_music_OnClick(FENRIREX.InteractableElement button)
 	{
-		SelectableImageButton btn_music = (SelectableImageButton)button.GetComponent<SelectableImageButton>();
+		SelectableImageButton btn_music = button.GetComponent<SelectableImageButton>();
 		btn_music.IsSelected = !btn_music.IsSelected;
 		PlayerPrefs.SetInt("settings_music_enabled", (btn_music.IsSelected) ? 0 : 1);
 		PlayerPrefs.Save();
