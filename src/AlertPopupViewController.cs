@@ -199,8 +199,8 @@ public class AlertPopupViewController : ViewController
 			// top level.
 			parentTransform = uiRoot.transform.GetChild(0);
 		}
-		var obj = Resources.Load<AlertPopupViewController>("Prefabs/AlertPopup");
-		var screen = UnityEngine.Object.Instantiate(obj) as AlertPopupViewController;
+		var prefab = Resources.Load<AlertPopupViewController>("Prefabs/AlertPopup");
+		var screen = UnityEngine.Object.Instantiate(prefab) as AlertPopupViewController;
 		screen.transform.parent = parentTransform;
 		screen.transform.localScale = Vector3.one;
 		return screen;

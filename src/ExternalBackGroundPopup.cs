@@ -24,8 +24,7 @@ public class ExternalBackGroundPopup : ViewController
         facebookCallbackComplete = onFinishCallback;
         externalBackGroundPopup = CreateExternalBackGround(delegate
             {
-                FacebookDelegate gateDelegate = FaceBookCallBack;
-                FB.AppRequest(message, null, string.Empty, null, null, string.Empty, string.Empty, gateDelegate);
+                FB.AppRequest(message, null, string.Empty, null, null, string.Empty, string.Empty, FaceBookCallBack);
             });
     }
 
@@ -80,11 +79,11 @@ public class ExternalBackGroundPopup : ViewController
 
     private static ExternalBackGroundPopup CreateExternalBackGround(System.Action completedCallback)
     {
-        ExternalBackGroundPopup popup = Resources.Load<ExternalBackGroundPopup>("Prefabs/ExternalBackGroundPopup");
-        ExternalBackGroundPopup externalBackGroundPopup = Instantiate(popup) as ExternalBackGroundPopup;
-        externalBackGroundPopup.StartCoroutine(externalBackGroundPopup.ShowPopupRoutine(completedCallback));
+        ExternalBackGroundPopup prefab = Resources.Load<ExternalBackGroundPopup>("Prefabs/ExternalBackGroundPopup");
+        ExternalBackGroundPopup popup = Instantiate(prefab) as ExternalBackGroundPopup;
+        popup.StartCoroutine(popup.ShowPopupRoutine(completedCallback));
 
-        return externalBackGroundPopup;
+        return popup;
     }
 
     /// <summary>

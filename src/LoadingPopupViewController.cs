@@ -155,8 +155,8 @@ public class LoadingPopupViewController : ViewController
 		{
 			parentTransform = uiRoot.transform.GetChild(0);
 		}
-		var obj = Resources.Load<LoadingPopupViewController>("Prefabs/LoadingPopup");
-		var screen = UnityEngine.Object.Instantiate(obj) as LoadingPopupViewController;
+		var prefab = Resources.Load<LoadingPopupViewController>("Prefabs/LoadingPopup");
+		var screen = UnityEngine.Object.Instantiate(prefab) as LoadingPopupViewController;
 		screen.transform.parent = parentTransform;
 		screen.transform.localScale = Vector3.one;
 		return screen;

@@ -44,8 +44,7 @@ public class SpinnerPopupViewController : ViewController
         {
             // Only the current frame is visible; the rest are made fully transparent rather than
             // deactivated.
-            Color animationFrameColor = i == animationFrame ? Color.white : Color.clear;
-            animationSprites[i].color = animationFrameColor;
+            animationSprites[i].color = i == animationFrame ? Color.white : Color.clear;
         }
 
         if (messageLabel != null)
