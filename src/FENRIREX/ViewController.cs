@@ -266,10 +266,10 @@ namespace FENRIREX
                     // Pressing up with nothing focused starts from the last element in tab order,
                     // and pressing down starts from the first. Navigation only moves away from
                     // TabOnly elements, so any other interaction type keeps focus where it is.
-                    InteractableElement firstElement = interactableElements[interactableElements.Count - 1];
-                    if (firstElement.interactionType == InteractableElement.InteractionType.TabOnly)
+                    InteractableElement lastElement = interactableElements[interactableElements.Count - 1];
+                    if (lastElement.interactionType == InteractableElement.InteractionType.TabOnly)
                     {
-                        currentlySelectedElement = firstElement;
+                        currentlySelectedElement = lastElement;
                         currentlySelectedElement.SetFocus();
 
                         if (nextElementClip != null)
@@ -819,14 +819,14 @@ namespace FENRIREX
 
         protected void LogWarning(string message)
         {
-            string originalName = GetType().Name;
-            Debug.LogWarning(originalName + " warning: " + message);
+            string typeName = GetType().Name;
+            Debug.LogWarning(typeName + " warning: " + message);
         }
 
         protected void LogError(string message)
         {
-            string originalName = GetType().Name;
-            Debug.LogError(originalName + " error: " + message);
+            string typeName = GetType().Name;
+            Debug.LogError(typeName + " error: " + message);
         }
 
         #endregion
