@@ -184,14 +184,14 @@ public class SplashScreenViewController : ViewController
     /// </summary>
     IEnumerator RotateText()
     {
-        int count = 0;
+        int messageIndex = 0;
         while (gameObject.activeSelf)
         {
-            currentLoadingBarText = loadingBarMessages[count];
-            count++;
-            if (count >= loadingBarMessages.Length)
+            currentLoadingBarText = loadingBarMessages[messageIndex];
+            messageIndex++;
+            if (messageIndex >= loadingBarMessages.Length)
             {
-                count = 0;
+                messageIndex = 0;
             }
             yield return new WaitForSeconds(5.0f);
             if (isSlowConnection == true)
@@ -203,7 +203,7 @@ public class SplashScreenViewController : ViewController
     }
     IEnumerator RotateSplashScreens()
     {
-        int count = 0;
+        int textureIndex = 0;
 
         UITexture splashTexture1 = this.FindChildWithName<UITexture>("tex_splash1");
         UITexture splashTexture2 = this.FindChildWithName<UITexture>("tex_splash2");
@@ -221,9 +221,9 @@ public class SplashScreenViewController : ViewController
             yield return null;
         }
 
-        splashTexture1.mainTexture = splashScreenTextures[count] as Texture;
+        splashTexture1.mainTexture = splashScreenTextures[textureIndex];
         StartCoroutine(FadeTexture(splashTexture1, true));
-        count++;
+        textureIndex++;
 
         yield return new WaitForSeconds(5f);
         // Needs a second texture before cross-fading between the two UITextures.
@@ -235,27 +235,27 @@ public class SplashScreenViewController : ViewController
         // every 5 seconds.
         while (gameObject.activeSelf)
         {
-            splashTexture2.mainTexture = splashScreenTextures[count] as Texture;
+            splashTexture2.mainTexture = splashScreenTextures[textureIndex];
             StartCoroutine(FadeTexture(splashTexture1, false));
             StartCoroutine(FadeTexture(splashTexture2, true));
 
-            count++;
-            // Count is checked against the current list size, so images that arrive later join the
+            textureIndex++;
+            // Index is checked against the current list size, so images that arrive later join the
             // rotation.
-            if (count >= splashScreenTextures.Count)
+            if (textureIndex >= splashScreenTextures.Count)
             {
-                count = 0;
+                textureIndex = 0;
             }
             yield return new WaitForSeconds(5.0f);
 
-            splashTexture1.mainTexture = splashScreenTextures[count] as Texture;
+            splashTexture1.mainTexture = splashScreenTextures[textureIndex];
             StartCoroutine(FadeTexture(splashTexture2, false));
             StartCoroutine(FadeTexture(splashTexture1, true));
 
-            count++;
-            if (count >= splashScreenTextures.Count)
+            textureIndex++;
+            if (textureIndex >= splashScreenTextures.Count)
             {
-                count = 0;
+                textureIndex = 0;
             }
             yield return new WaitForSeconds(5.0f);            
         }
