@@ -542,17 +542,17 @@ public class BattleScene : MonoBehaviour
 					// Update the stored score against this opponent
 					BattlePlayerDTO opponentPlayer = battle.GetOpponent();
 				
-					UserBattleScoreDTO opponent = Singleton<GameParameters>.Instance.User.OpponentScores.Find(o => o.OpponentUserId == opponentPlayer.PlayerID);
-					if (opponent == null)
+					UserBattleScoreDTO opponentScore = Singleton<GameParameters>.Instance.User.OpponentScores.Find(o => o.OpponentUserId == opponentPlayer.PlayerID);
+					if (opponentScore == null)
 					{
-						opponent = new UserBattleScoreDTO(){OpponentUserId = opponentPlayer.PlayerID};
+						opponentScore = new UserBattleScoreDTO(){OpponentUserId = opponentPlayer.PlayerID};
 						
-						Singleton<GameParameters>.Instance.User.OpponentScores.Add(opponent);
+						Singleton<GameParameters>.Instance.User.OpponentScores.Add(opponentScore);
 					}
 					// Local win and loss record against this opponent is updated so it matches the
 					// server result without reloading.
-					opponent.Wins += battleSumbitResultDTO.BattleWon ? 1 : 0;
-					opponent.Losses += (battleSumbitResultDTO.BattleWon == false) ? 1 : 0;	
+					opponentScore.Wins += battleSumbitResultDTO.BattleWon ? 1 : 0;
+					opponentScore.Losses += (battleSumbitResultDTO.BattleWon == false) ? 1 : 0;	
 					
 					battleResultsViewController.gameObject.SetActive(false);
 					// Without rewards the wheel is skipped and the finished screen shows at once.

@@ -108,9 +108,9 @@ public abstract class ButtonInput : MonoBehaviour
 		// Turning off the collider stops further touches from reaching this button.
 		Button.collider.enabled = false;
 
-		Button.HitState hitSTate = _button.GetHitState(distanceFromPerfectTime);
+		Button.HitState hitState = _button.GetHitState(distanceFromPerfectTime);
 
-		SendTouchNotification(NotificationButtonHit, timeInfo, hitSTate);
+		SendTouchNotification(NotificationButtonHit, timeInfo, hitState);
 	}
 	
 	protected void HandleButtonMiss(TimeInfo timeInfo)

@@ -149,14 +149,14 @@ public class CiruitBoardCard : MonoBehaviour
 			points[i] = tranforms[i].position;
 		}
 
-		List<Vector3> tempVectorPoint = new List<Vector3>();
+		List<Vector3> vectorPoints = new List<Vector3>();
 
 		// Each segment is split into samples every vectorPointDistance, but samples within twice
 		// that distance of the segment end are dropped. With a length of 0.05 and a spacing of
 		// 0.01, the samples are 0, 0.01 and 0.02, and then the next segment's start.
 		for(int i=0;i<points.Length-1;i++)
 		{
-			tempVectorPoint.Add(points[i]);
+			vectorPoints.Add(points[i]);
 			float dist =  vectorPointDistance;
 			float total = Vector3.Distance(points[i],points[i+1]);
 
@@ -164,16 +164,16 @@ public class CiruitBoardCard : MonoBehaviour
 			{
 				if(total-dist>vectorPointDistance*2.0f)
 				{
-					tempVectorPoint.Add(Vector3.Lerp( points[i] , points[i+1] , dist / total));
+					vectorPoints.Add(Vector3.Lerp( points[i] , points[i+1] , dist / total));
 				}
 				dist += vectorPointDistance;
 			}
 		}
 		// This needs at least one trace point, or the index is out of range.
-		tempVectorPoint.Add(points[points.Length-1]);
+		vectorPoints.Add(points[points.Length-1]);
 		
 		
-		return tempVectorPoint;
+		return vectorPoints;
 	}
 
 	IEnumerator HandleTraceInput(bool resetLine)

@@ -67,12 +67,12 @@ public class DanceScene : MonoBehaviour
         // SupportedScenes is a comma-separated list; one entry is picked at random, e.g. "A, B"
         // gives "A" or "B" after Trim. Random.Range with int bounds excludes the upper bound, so
         // every index is valid.
-        string[] array = this.selectedDanceInfo.SupportedScenes.Split(new char[]
+        string[] availableScenes = this.selectedDanceInfo.SupportedScenes.Split(new char[]
         {
             ','
         });
-        int num = UnityEngine.Random.Range(0, array.Length);
-        string sceneName = array[num].Trim();
+        int randomSceneIndex = UnityEngine.Random.Range(0, availableScenes.Length);
+        string sceneName = availableScenes[randomSceneIndex].Trim();
         string dancePrefabName = this.selectedDanceInfo.AssetIdentifier;
         Singleton<FlurryController>.Instance.DanceStart();
         spinner.Show("LOADING");
@@ -243,10 +243,10 @@ public class DanceScene : MonoBehaviour
     {
         ShowSpinner ("LOADING");
         if (result.Success) {
-            List<int> list = Singleton<GameParameters>.Instance.User.completedTutorialDances;
+            List<int> completedTutorialDances = Singleton<GameParameters>.Instance.User.completedTutorialDances;
             // The achievement fires only when exactly three tutorial dances are recorded as
             // completed at this point.
-            if (list.Count == 3) {
+            if (completedTutorialDances.Count == 3) {
                 AchievementsUtil.AwardAchievement ("ACHIEVEMENT_ID_TUTORIALS_COMPLETED");
             }
         }

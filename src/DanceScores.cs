@@ -397,7 +397,7 @@ public class DanceScores : MonoBehaviour
   public int GetTargetScore()
   {
     //Current phase is not complete yet.
-    var count = InterludeCounter - 1;
+    var phaseIndex = InterludeCounter - 1;
 
     //Get the array of score thresholds for the given level and song.
     int[] phaseScores = null;
@@ -419,11 +419,11 @@ public class DanceScores : MonoBehaviour
         break;
     }
 
-    // count is the index of the current phase. With InterludeCounter 3 it reads phaseScores[2].
+    // phaseIndex is the index of the current phase. With InterludeCounter 3 it reads phaseScores[2].
     // Past the end of the array the target is 0, so any score passes.
-    if (phaseScores != null && count < phaseScores.Length)
+    if (phaseScores != null && phaseIndex < phaseScores.Length)
     {
-      int i = phaseScores[count];
+      int i = phaseScores[phaseIndex];
       return i;
     }
 
@@ -547,26 +547,26 @@ public class DanceScores : MonoBehaviour
       // is set.
       float fontSizeOffset = 0.3f * depth;
 
-      Hashtable object_data = new Hashtable();
-      object_data["text"] = text;
-      object_data["position"] = uiPos;
-      object_data["growthSize"] = baseGrowthSize + fontSizeOffset;
-      object_data["upSpeed"] = 200f;
+      Hashtable popupData = new Hashtable();
+      popupData["text"] = text;
+      popupData["position"] = uiPos;
+      popupData["growthSize"] = baseGrowthSize + fontSizeOffset;
+      popupData["upSpeed"] = 200f;
       if (notification.Data.ContainsKey("isGood"))
       {
         bool isGood = (bool)notification.Data["isGood"];
         if (isGood == true)
         {
-          object_data["growthSize"] = goodGrowthSize + fontSizeOffset;
+          popupData["growthSize"] = goodGrowthSize + fontSizeOffset;
         }
       }
-      object_data["color"] = Color.white;
+      popupData["color"] = Color.white;
       if (notification.Data.ContainsKey("color"))
       {
-        object_data["color"] = notification.Data["color"];
+        popupData["color"] = notification.Data["color"];
       }
 
-      NotificationCenter.PostNotification("NotificationScreenScore", this, object_data);
+      NotificationCenter.PostNotification("NotificationScreenScore", this, popupData);
 
       if (depth == 6)
       {

@@ -30,7 +30,7 @@ public class InputUtils
 	/// </summary>
 	public static bool IsPointInPolygon(Vector2[] polygonVertices, Vector2 point)
 	{
-		bool c = false;
+		bool isInside = false;
 		
 		// j starts at the last vertex, so the first edge checked is the one that closes the
 		// polygon.
@@ -44,10 +44,10 @@ public class InputUtils
 			if ( ( Vi.y > point.y ) != ( Vj.y > point.y) &&
                 (point.x < (Vj.x - Vi.x) * (point.y - Vi.y) / (Vj.y - Vi.y) + Vi.x) )
             {
-				c = !c;
+				isInside = !isInside;
             }
 		}
 		
-		return c;
+		return isInside;
 	}
 }

@@ -74,11 +74,11 @@ public class RobotController : MonoBehaviour
 	#endregion
 
 	/// <summary>
-	/// Plays an animation; t is the time it blends in over (0 switches at once).
+	/// Plays an animation; fadeLength is the time it blends in over (0 switches at once).
 	/// </summary>
-	public void StartAnimation(string animationName, float t = 0f)
+	public void StartAnimation(string animationName, float fadeLength = 0f)
 	{
-		robot.Play(animationName, t);
+		robot.Play(animationName, fadeLength);
 	}
 
 	/// <summary>

@@ -45,7 +45,7 @@ public class SwipeButtonInput : ButtonInput
 
         if (touchInformation == null)
         {
-            TouchInformation temp = InputTracker.Instance.GetTouchDownForCollider(
+            TouchInformation touchDownInformation = InputTracker.Instance.GetTouchDownForCollider(
                 boxCollider
                 );
 
@@ -57,7 +57,7 @@ public class SwipeButtonInput : ButtonInput
             }
 
           
-            if (temp != null)
+            if (touchDownInformation != null)
             {
                 if(IsInsideTapWindow(timeInfo))
                 {
@@ -65,7 +65,7 @@ public class SwipeButtonInput : ButtonInput
                     StoreScoreTime(timeInfo);
                     SendTouchNotification(NotificationButtonTouched, timeInfo, Button.HitState.Progress);
 
-                    touchInformation = temp;
+                    touchInformation = touchDownInformation;
 
                     this.Button.Sprite.enabled = false;
                     this.Button.HitIndicatorLine.vectorObject.gameObject.SetActive(false);
@@ -77,7 +77,7 @@ public class SwipeButtonInput : ButtonInput
                     }
                     // The dragged copy starts under the finger while the real sprite and hit line
                     // are hidden.
-                    draggableSprite.localPosition = TransformScreenPosition(temp.downPosition);
+                    draggableSprite.localPosition = TransformScreenPosition(touchDownInformation.downPosition);
 
                     ParticleSystem particleSystem = ButtonParticles.Instance.GetParticleSystemForButton(Button.ButtonType.Swipe, isMagnatized, 1);
                     SpawnEmitter(particleSystem, draggableSprite.transform);

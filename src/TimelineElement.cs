@@ -153,32 +153,32 @@ public class TimelineElement : MonoBehaviour
 	{
 		// The payload includes the duration so listeners can tell how long the phase lasts without
 		// holding a reference to the element.
-		Hashtable ht = new Hashtable();
-		ht["timeInfo"] 	= timeInfo;
-		ht["duration"] = this.duration;
+		Hashtable notificationData = new Hashtable();
+		notificationData["timeInfo"] 	= timeInfo;
+		notificationData["duration"] = this.duration;
 		
 		switch (this.elementType) 
 		{
 		case TimelineElementType.PhaseRhythm:
-			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseStartedRhythm, this, ht);
+			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseStartedRhythm, this, notificationData);
 			break;
 		case TimelineElementType.PhaseInterlude:
-			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseStartedInterlude, this, ht);
+			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseStartedInterlude, this, notificationData);
 			break;
 		case TimelineElementType.PhaseCircuitBoard:
-			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseStartedCircuit, this, ht);
+			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseStartedCircuit, this, notificationData);
 			break;
 		case TimelineElementType.PhaseSpecialDance:
-			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseStartedSpecial, this, ht);
+			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseStartedSpecial, this, notificationData);
 			break;
 		case TimelineElementType.PhaseFreestyle:
-			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseStartedFreestyle, this, ht);
+			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseStartedFreestyle, this, notificationData);
 			break;
 		case TimelineElementType.PhaseFinalPose:
-			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseStartedFinalPose, this, ht);
+			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseStartedFinalPose, this, notificationData);
 			break;
 		case TimelineElementType.TutorialSkipButton:
-			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseStartedTutorialSkipButton, this, ht);
+			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseStartedTutorialSkipButton, this, notificationData);
 			break;	
 		default:
 			break;
@@ -206,37 +206,37 @@ public class TimelineElement : MonoBehaviour
 	/// <param name='timeInfo'>Current time info.</param>
 	protected virtual void OnElementTimeExited(TimeInfo timeInfo)
 	{
-		Hashtable ht = new Hashtable();
-		ht.Add("timeInfo", timeInfo);
-		ht.Add("element", this);
+		Hashtable notificationData = new Hashtable();
+		notificationData.Add("timeInfo", timeInfo);
+		notificationData.Add("element", this);
 		
 		// Exiting can also happen by seeking back before the start; listeners can tell the two
 		// cases apart with this flag.
 		bool isTimePastEnd = timeInfo.CurrentBeat >= this.GetStartTime() + this.GetDuration();
-		ht.Add("isTimePastEnd", isTimePastEnd);
+		notificationData.Add("isTimePastEnd", isTimePastEnd);
 		
 		switch (this.elementType) 
 		{
 		case TimelineElementType.PhaseRhythm:
-			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseFinishedRhythm, this, ht);
+			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseFinishedRhythm, this, notificationData);
 			break;
 		case TimelineElementType.PhaseInterlude:
-			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseFinishedInterlude, this, ht);
+			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseFinishedInterlude, this, notificationData);
 			break;
 		case TimelineElementType.PhaseCircuitBoard:
-			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseFinishedCircuit, this, ht);
+			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseFinishedCircuit, this, notificationData);
 			break;
 		case TimelineElementType.PhaseSpecialDance:
-			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseFinishedSpecial, this, ht);
+			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseFinishedSpecial, this, notificationData);
 			break;
 		case TimelineElementType.PhaseFreestyle:
-			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseFinishedFreestyle, this, ht);
+			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseFinishedFreestyle, this, notificationData);
 			break;
 		case TimelineElementType.PhaseFinalPose:
-			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseFinishedFinalPose, this, ht);
+			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseFinishedFinalPose, this, notificationData);
 			break;
 		case TimelineElementType.TutorialSkipButton:
-			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseFinishedTutorialSkipButton, this, ht);
+			NotificationCenter.PostNotification(TimelineElement.NotificationPhaseFinishedTutorialSkipButton, this, notificationData);
 			break;		
 		default:
 			break;
@@ -281,34 +281,34 @@ public class TimelineElement : MonoBehaviour
 	}
 	
 	public List<T> GetSubElements<T>() where T : TimelineElement {
-		var list = new List<T>();
+		var result = new List<T>();
 		foreach (Transform child in transform)
 		{
-			var t = child.GetComponent<T>();
-			if (t != null)
+			var element = child.GetComponent<T>();
+			if (element != null)
 			{
-				list.Add(t);
+				result.Add(element);
 			}
 		}
 		
-		return list;
+		return result;
 	}
 	
 	public static TimelineElement CreateElement(TimelineBar timelineBar, int time, int duration, TimelineElementType elementType)
 	{
-		var go = new GameObject("Element");
-		go.transform.parent = timelineBar.transform;
-		go.transform.localPosition = Vector3.zero;
+		var elementObject = new GameObject("Element");
+		elementObject.transform.parent = timelineBar.transform;
+		elementObject.transform.localPosition = Vector3.zero;
 
 		TimelineElement newElement = null;
 		
 		// Countdown phases get their own subclass; every other type uses the base component.
 		if (elementType == TimelineElementType.PhaseCountdown) {
-			var countdown = go.AddComponent<CountDown>();
+			var countdown = elementObject.AddComponent<CountDown>();
 			newElement = countdown;
 		}
 		else {
-			newElement = go.AddComponent<TimelineElement>();
+			newElement = elementObject.AddComponent<TimelineElement>();
 		}
 		// The type is assigned after the timing is set, so UpdateName is called again to pick up
 		// the correct type.
@@ -385,12 +385,12 @@ public class TimelineElement : MonoBehaviour
 		this.tutorialImage.gameObject.SetActive(true);
 
 		this.tutorialImage.alpha = 1;
-		float fadeInTime = 0f;
-		float fadeInDuration = 0.3f;
-		while (fadeInTime < fadeInDuration)
+		float fadeOutTime = 0f;
+		float fadeOutDuration = 0.3f;
+		while (fadeOutTime < fadeOutDuration)
 		{
-			fadeInTime += Time.deltaTime;
-			float progress = fadeInTime / fadeInDuration;
+			fadeOutTime += Time.deltaTime;
+			float progress = fadeOutTime / fadeOutDuration;
 			this.tutorialImage.alpha = 1 - progress * progress;
 			yield return 0;
 		}
