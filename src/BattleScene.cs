@@ -117,8 +117,7 @@ public class BattleScene : MonoBehaviour
 	private IEnumerator StartBattle(Object dancePrefabObject, string sceneName, Dance.Difficulty difficulty, string dancePrefabName){
 		if (dancePrefabObject != null) {
 			// Load Dance Scene
-			AsyncOperation asyncLoading = Application.LoadLevelAdditiveAsync(sceneName);
-			yield return asyncLoading;
+			yield return Application.LoadLevelAdditiveAsync(sceneName);
 			// Place robots
 			yield return StartCoroutine(ConstructRobot("PlayerRobot", "Spawnpoints/RobotSpawnpoint", battle.playerReplay, true, delegate(RobotController loadedRobotController) {
 				playerRobotController = loadedRobotController;

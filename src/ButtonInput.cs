@@ -46,8 +46,7 @@ public abstract class ButtonInput : MonoBehaviour
 	protected Vector3 TransformScreenPosition(Vector3 screenPosition)
 	{
 		Vector3 worldTouchPosition = GUICamera.ScreenToWorldPoint(screenPosition);
-		Vector3 transformedPosition = transform.InverseTransformPoint(worldTouchPosition);
-		return transformedPosition;
+		return transform.InverseTransformPoint(worldTouchPosition);
 	}
 	
 	protected void StoreScoreTime(TimeInfo timeInfo)

@@ -89,8 +89,7 @@ public class Dance : MonoBehaviour
 		{
 			// Smoothed clock: the frame-accumulated estimate minus its average drift from
 			// audio.time, minus the user's audio driver latency.
-			TimeInfo ti = new TimeInfo((estimatedAudioTime - audioTimeDifferenceRunningAverage - UserStats.AudioDriverLatency), beatsPerMinute, beatOffsetInSeconds);
-			return ti;						
+			return new TimeInfo((estimatedAudioTime - audioTimeDifferenceRunningAverage - UserStats.AudioDriverLatency), beatsPerMinute, beatOffsetInSeconds);
 		}
 	} 
 
@@ -573,9 +572,7 @@ public class Dance : MonoBehaviour
 		});
 
 		// N interludes split the song into N + 1 sections. Example: 2 interludes give 3 sections.
-		int battleSectionCount = interludes.Count + 1;
-
-		return battleSectionCount;
+		return interludes.Count + 1;
 	}
 
 	public int GetBattleSectionStartWithInterlude(int sectionNumber)
@@ -600,9 +597,7 @@ public class Dance : MonoBehaviour
 		// Section k starts at interlude k-1. This relies on ReloadElements having sorted the
 		// elements; interludes stay in the list after playback has passed them.
 		TimelineElement interlude = interludes[sectionNumber - 1];
-		int result = interlude.GetStartTime();
-
-		return result;
+		return interlude.GetStartTime();
 	}
 	
 	public int GetBattleSectionStart(int sectionNumber)
@@ -627,9 +622,7 @@ public class Dance : MonoBehaviour
 		TimelineElement interlude = interludes[sectionNumber - 1];
 		// Here the start is taken after the interlude, at its start plus duration, unlike
 		// GetBattleSectionStartWithInterlude.
-		int result = interlude.GetStartTime() + interlude.duration;
-		
-		return result;
+		return interlude.GetStartTime() + interlude.duration;
 	}
 	
 	public void SetDanceDifficulty(Difficulty difficulty)

@@ -90,8 +90,7 @@ public class DanceScene : MonoBehaviour
         {
             // The stage scene is added alongside this one, so the controllers referenced by this
             // component stay loaded.
-            AsyncOperation asyncLoading = Application.LoadLevelAdditiveAsync(sceneName);
-            yield return asyncLoading;
+            yield return Application.LoadLevelAdditiveAsync(sceneName);
             RobotConstructorUtil.Configuration robotConfiguration = Singleton<GameParameters>.Instance.User.GetRobotConfiguration();
 
             // The robot is created asynchronously; the callback sets robotController before the

@@ -423,8 +423,7 @@ public class DanceScores : MonoBehaviour
     // Past the end of the array the target is 0, so any score passes.
     if (phaseScores != null && phaseIndex < phaseScores.Length)
     {
-      int i = phaseScores[phaseIndex];
-      return i;
+      return phaseScores[phaseIndex];
     }
 
     return 0;
@@ -438,7 +437,7 @@ public class DanceScores : MonoBehaviour
   {
     // Reports only the current phase. Once an interlude end has appended a new phase, this returns
     // all zeros, so read it before that happens.
-    BattleTurnScoresDTO battleTurnScoresDto = new BattleTurnScoresDTO
+    return new BattleTurnScoresDTO
     {
       TurnScore = CurrentScorePhase.PhaseScore,
       PerfectScore = CurrentScorePhase.PerfectScore,
@@ -453,8 +452,6 @@ public class DanceScores : MonoBehaviour
       Combo = CurrentScorePhase.Combo,
       Magnetism = CurrentScorePhase.Magnetism,
     };
-
-    return battleTurnScoresDto;
   }
   #endregion
 

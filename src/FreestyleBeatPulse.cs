@@ -12,7 +12,7 @@ public class FreestyleBeatPulse : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		beatPulseTexture = GetComponent<UITexture>() as UITexture;
+		beatPulseTexture = GetComponent<UITexture>();
 		// Starts with the same colour at zero alpha, so nothing shows before the first beat.
 		beatPulseTexture.color = new Color(beatPulseColor.r, beatPulseColor.g, beatPulseColor.b, 0);
 			

@@ -204,11 +204,9 @@ public class RoomsController : MonoBehaviour
             activeRoom.SetActive(false);
         }
 
-        var newActiveRoom = FindChildWithName(roomName);
-
         // Can become null when no child has the model's name; later swaps then only skip the hide
         // step.
-        activeRoom = newActiveRoom;
+        activeRoom = FindChildWithName(roomName);
 
         if (activeRoom != null)
         {

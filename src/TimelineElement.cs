@@ -141,8 +141,7 @@ public class TimelineElement : MonoBehaviour
 		var startTime = GetStartTime();
 		var endTime = startTime + GetDuration();
 		
-		var inRange = (beat >= startTime && beat < endTime);
-		return inRange;
+		return (beat >= startTime && beat < endTime);
 	}
 	
 	/// <summary>
@@ -304,8 +303,7 @@ public class TimelineElement : MonoBehaviour
 		
 		// Countdown phases get their own subclass; every other type uses the base component.
 		if (elementType == TimelineElementType.PhaseCountdown) {
-			var countdown = elementObject.AddComponent<CountDown>();
-			newElement = countdown;
+			newElement = elementObject.AddComponent<CountDown>();
 		}
 		else {
 			newElement = elementObject.AddComponent<TimelineElement>();
@@ -342,8 +340,7 @@ public class TimelineElement : MonoBehaviour
 		{
 			// Local time is dance time minus the cycle's start, where the cycle's time is in beats
 			// and is converted to time units here.
-			var timeInfoLocal = new TimeInfo(timeInfo.CurrentTime - timeInfo.BeatToTime(cycle.time), timeInfo.BeatsPerMinute,timeInfo.BeatOffset);
-			return timeInfoLocal;
+			return new TimeInfo(timeInfo.CurrentTime - timeInfo.BeatToTime(cycle.time), timeInfo.BeatsPerMinute,timeInfo.BeatOffset);
 		}
 		
 	}

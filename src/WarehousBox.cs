@@ -54,8 +54,7 @@ public class WarehousBox : MonoBehaviour
 		// screenPos is a viewport position.
 		screenPos.z = -(partTarget.position.z - cam.transform.position.z);
 		
-		Vector3 newTargetPos = cam.ViewportToWorldPoint(screenPos);
-		partTarget.position = newTargetPos;
+		partTarget.position = cam.ViewportToWorldPoint(screenPos);
 	}
 	
 	public void SkipPickupBox(RobotPartInfoDTO receivedPart)
