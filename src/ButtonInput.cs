@@ -86,7 +86,7 @@ public abstract class ButtonInput : MonoBehaviour
 		// negative.
 		float tollerance = 0.4f;
 		float normalizedHitPercent = 1 - Mathf.Abs(distanceFromPerfectTime) / tollerance;
-		int scoreFromTime = (int)(1000f * normalizedHitPercent);
+		int scoreFromTime = (int)(GameConstants.ScoreButton * normalizedHitPercent);
 		
 		Vector3 buttonSpritePosition = InputUtils.WorldToTransformedViewport(GUICamera, _button.transform.position);
 		
@@ -147,7 +147,7 @@ public abstract class ButtonInput : MonoBehaviour
 	{
 		float buttonScoreTime = timeInfo.BeatToTime(_button.time);
 		float timeDiff = Mathf.Abs(timeInfo.CurrentTime - buttonScoreTime);
-		float TAP_WINDOW = 0.4f;
+		float TAP_WINDOW = GameConstants.ButtonHitWindowBad;
 		// Window is symmetric: 0.4s early through 0.4s late counts as inside.
 		if (timeDiff <= TAP_WINDOW)
 		{
@@ -161,7 +161,7 @@ public abstract class ButtonInput : MonoBehaviour
 		float buttonScoreTime = timeInfo.BeatToTime(_button.time);
 		float timeDiff = timeInfo.CurrentTime - buttonScoreTime;
 		
-		float TAP_WINDOW = 0.4f;
+		float TAP_WINDOW = GameConstants.ButtonHitWindowBad;
 		// Late only once more than 0.4s past the beat time, so IsLate and IsInsideTapWindow never
 		// both hold.
 		if (timeDiff > TAP_WINDOW)

@@ -135,10 +135,10 @@ public class SwipeButtonInput : ButtonInput
         // A dot product of at least 0.8 means the drag lies within about 37 degrees of the swipe
         // direction.
         float dot = Vector3.Dot(drag.normalized, swipeDirection);
-        bool swipedCorrectDirection = dot >= 0.8f;
+        bool swipedCorrectDirection = dot >= GameConstants.ButtonSwipeDirectionThreshold;
 
         // Drags of 50 pixels or less count as misses whatever their direction.
-        if (drag.magnitude > 50 && swipedCorrectDirection)
+        if (drag.magnitude > GameConstants.ButtonSwipeDistanceThreshold && swipedCorrectDirection)
         {
             isSwiped = true;
             HandleButtonHit(timeInfo);

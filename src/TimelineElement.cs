@@ -88,7 +88,7 @@ public class TimelineElement : MonoBehaviour
 		// Circuit board phases always run 208 beats, whatever duration was set, and this is
 		// applied before the range test below.
 		if (this.elementType == TimelineElementType.PhaseCircuitBoard) {
-			this.duration = 208;
+			this.duration = GameConstants.CircuitBoardDuration;
 		}
 
 		bool isBeatInside = IsBeatInsideElement(currentBeat);
