@@ -45,7 +45,7 @@ public class SwipeButtonInput : ButtonInput
 
         if (touchInformation == null)
         {
-            TouchInformation temp = InputTracker.Instance.GetTouchDownForCollider(
+            TouchInformation touchDownInformation = InputTracker.Instance.GetTouchDownForCollider(
                 boxCollider
                 );
 
@@ -57,7 +57,7 @@ public class SwipeButtonInput : ButtonInput
             }
 
           
-            if (temp != null)
+            if (touchDownInformation != null)
             {
                 if(IsInsideTapWindow(timeInfo))
                 {
@@ -65,7 +65,7 @@ public class SwipeButtonInput : ButtonInput
                     StoreScoreTime(timeInfo);
                     SendTouchNotification(NotificationButtonTouched, timeInfo, Button.HitState.Progress);
 
-                    touchInformation = temp;
+                    touchInformation = touchDownInformation;
 
                     this.Button.Sprite.enabled = false;
                     this.Button.HitIndicatorLine.vectorObject.gameObject.SetActive(false);
@@ -77,7 +77,7 @@ public class SwipeButtonInput : ButtonInput
                     }
                     // The dragged copy starts under the finger while the real sprite and hit line
                     // are hidden.
-                    draggableSprite.localPosition = TransformScreenPosition(temp.downPosition);
+                    draggableSprite.localPosition = TransformScreenPosition(touchDownInformation.downPosition);
 
                     ParticleSystem particleSystem = ButtonParticles.Instance.GetParticleSystemForButton(Button.ButtonType.Swipe, isMagnatized, 1);
                     SpawnEmitter(particleSystem, draggableSprite.transform);
@@ -135,10 +135,10 @@ public class SwipeButtonInput : ButtonInput
         // A dot product of at least 0.8 means the drag lies within about 37 degrees of the swipe
         // direction.
         float dot = Vector3.Dot(drag.normalized, swipeDirection);
-        bool swipedCorrectDirection = dot >= 0.8f;
+        bool swipedCorrectDirection = dot >= GameConstants.ButtonSwipeDirectionThreshold;
 
         // Drags of 50 pixels or less count as misses whatever their direction.
-        if (drag.magnitude > 50 && swipedCorrectDirection)
+        if (drag.magnitude > GameConstants.ButtonSwipeDistanceThreshold && swipedCorrectDirection)
         {
             isSwiped = true;
             HandleButtonHit(timeInfo);
