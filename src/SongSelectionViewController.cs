@@ -232,13 +232,13 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 	protected override void WillTransitionIn()
 	{
 		SetButtons();
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("title", "DANCE SELECTION");
-		NotificationCenter.PostNotification("NotificationSetMenuTitle", this, hashtable);
+		Hashtable titleData = new Hashtable();
+		titleData.Add("title", "DANCE SELECTION");
+		NotificationCenter.PostNotification("NotificationSetMenuTitle", this, titleData);
 		MainMenuViewController.currentActivePanel = this;
-		Hashtable hashtable2 = new Hashtable();
-		hashtable2.Add("room", RoomsController.RoomType.Room_Entrance);
-		NotificationCenter.PostNotification("NotificationRoomSetRoom", this, hashtable2);
+		Hashtable roomData = new Hashtable();
+		roomData.Add("room", RoomsController.RoomType.Room_Entrance);
+		NotificationCenter.PostNotification("NotificationRoomSetRoom", this, roomData);
 		LeaderBoardDAL.GetFriendSongScores(GetFriendSongScoresCallback);
 		selectedDance = null;
 		switchRobotViewController.ShowCircuitBoard();
@@ -279,17 +279,17 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 		foreach (int id in user.newSongs)
 		{
 			DanceInfoDTO dance = Singleton<GameParameters>.Instance.GameInfo.Dances.Find((DanceInfoDTO x) => x.ID == id);
-			int dadID = danceList.IndexOf(dance);
-			if (dadID >= 0)
+			int danceIndex = danceList.IndexOf(dance);
+			if (danceIndex >= 0)
 			{
-				ScrollToIndex(dadID, true, false);
+				ScrollToIndex(danceIndex, true, false);
 				do
 				{
 					yield return null;
 				}
 				while (IsTransitioning);
 				DanceListViewCell cell = (DanceListViewCell)listView.DequeueOrCreateListViewCell(CellPrefab);
-				CellForRowAtIndex(listView, dadID);
+				CellForRowAtIndex(listView, danceIndex);
 				yield return StartCoroutine(UnlockSongAnimation(dance));
 			}
 		}
@@ -392,34 +392,34 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 		}
 		User user = Singleton<GameParameters>.Instance.User;
 		RobotAffinityConfiguration currentRobotAffinityConfiguration = user.GetCurrentRobotAffinityConfiguration();
-		bool flag = false;
+		bool hasMatchingPart = false;
 		if (currentRobotAffinityConfiguration.Legs.Affintys.Contains(selectedDance.AffinityType))
 		{
-			flag = true;
+			hasMatchingPart = true;
 		}
 		if (currentRobotAffinityConfiguration.Torso.Affintys.Contains(selectedDance.AffinityType))
 		{
-			flag = true;
+			hasMatchingPart = true;
 		}
 		if (currentRobotAffinityConfiguration.ArmLeft.Affintys.Contains(selectedDance.AffinityType))
 		{
-			flag = true;
+			hasMatchingPart = true;
 		}
 		if (currentRobotAffinityConfiguration.ArmRight.Affintys.Contains(selectedDance.AffinityType))
 		{
-			flag = true;
+			hasMatchingPart = true;
 		}
 		if (currentRobotAffinityConfiguration.Head.Affintys.Contains(selectedDance.AffinityType))
 		{
-			flag = true;
+			hasMatchingPart = true;
 		}
-		if (flag)
+		if (hasMatchingPart)
 		{
 			AnimationCurve animationCurve = switchRobotViewController.highlightCurve;
-			float time = animationCurve.keys[animationCurve.length - 1].time;
-			float num = Time.time % time;
-			float a = animationCurve.Evaluate(num / time);
-			Color color = new Color(1f, 1f, 1f, a);
+			float curveLength = animationCurve.keys[animationCurve.length - 1].time;
+			float loopTime = Time.time % curveLength;
+			float alpha = animationCurve.Evaluate(loopTime / curveLength);
+			Color color = new Color(1f, 1f, 1f, alpha);
 			clubSprite.color = color;
 			popSprite.color = color;
 			streetSprite.color = color;
@@ -440,34 +440,34 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 	public override void Update()
 	{
 		base.Update();
-		Vector3 vector = new Vector3(cellOffsetX, 603f, 0f);
-		float num = (float)Screen.height / 720f;
-		vector *= num;
-		int num2 = -1;
-		float num3 = 0f;
-		foreach (Transform item in listView.transform)
+		Vector3 center = new Vector3(cellOffsetX, 603f, 0f);
+		float resMult = (float)Screen.height / 720f;
+		center *= resMult;
+		int closestIndex = -1;
+		float minDist = 0f;
+		foreach (Transform child in listView.transform)
 		{
-			int result = -1;
+			int index = -1;
 			// Only dance cells are named with their row index, so children with other names, such
 			// as the padding cell, are skipped.
-			if (!int.TryParse(item.name, out result))
+			if (!int.TryParse(child.name, out index))
 			{
 				continue;
 			}
-			Vector3 vector2 = GUICamera.WorldToScreenPoint(item.position);
-			Vector3 vector3 = vector2 - vector;
-			if (num2 == -1 || vector3.sqrMagnitude < num3)
+			Vector3 pos = GUICamera.WorldToScreenPoint(child.position);
+			Vector3 offset = pos - center;
+			if (closestIndex == -1 || offset.sqrMagnitude < minDist)
 			{
-				num2 = result;
-				num3 = vector3.sqrMagnitude;
+				closestIndex = index;
+				minDist = offset.sqrMagnitude;
 			}
 		}
 		// Selection is not changed while a scroll transition runs, so passing cells do not each
 		// trigger a selection, a sound and a preview.
-		if (num2 >= 0 && num2 < danceList.Count && !IsTransitioning)
+		if (closestIndex >= 0 && closestIndex < danceList.Count && !IsTransitioning)
 		{
-			selectedIndex = num2;
-			DanceInfoDTO danceInfoDTO = danceList[num2];
+			selectedIndex = closestIndex;
+			DanceInfoDTO danceInfoDTO = danceList[closestIndex];
 			if (selectedDance != danceInfoDTO)
 			{
 				SelectDance(danceInfoDTO);
@@ -493,8 +493,8 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 		}
 		// The padding width is 850 reference units converted from screen height. At 720 pixels
 		// tall it is 850; at 1440 it is 425.
-		float x = 720f / (float)Screen.height * 850f;
-		return new Vector2(x, CellPrefab.height);
+		float width = 720f / (float)Screen.height * 850f;
+		return new Vector2(width, CellPrefab.height);
 	}
 
 	/// <summary>
@@ -507,9 +507,9 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 		if (index >= danceList.Count)
 		{
 			BoxCollider boxCollider = null;
-			UIWidget uIWidget = null;
+			UIWidget widget = null;
 			Rigidbody rigidbody = null;
-			UIDragScrollView uIDragScrollView = null;
+			UIDragScrollView dragScrollView = null;
 			ListViewCell listViewCell = null;
 			if (paddingCell == null)
 			{
@@ -519,32 +519,32 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 				paddingCell.transform.localScale = Vector3.one;
 				paddingCell.layer = base.gameObject.layer;
 				boxCollider = paddingCell.AddComponent<BoxCollider>();
-				uIWidget = paddingCell.AddComponent<UIWidget>();
+				widget = paddingCell.AddComponent<UIWidget>();
 				rigidbody = paddingCell.AddComponent<Rigidbody>();
-				uIDragScrollView = paddingCell.AddComponent<UIDragScrollView>();
+				dragScrollView = paddingCell.AddComponent<UIDragScrollView>();
 				listViewCell = paddingCell.AddComponent<ListViewCell>();
 			}
 			else
 			{
 				boxCollider = paddingCell.GetComponent<BoxCollider>();
-				uIWidget = paddingCell.GetComponent<UIWidget>();
+				widget = paddingCell.GetComponent<UIWidget>();
 				rigidbody = paddingCell.GetComponent<Rigidbody>();
-				uIDragScrollView = paddingCell.GetComponent<UIDragScrollView>();
+				dragScrollView = paddingCell.GetComponent<UIDragScrollView>();
 				listViewCell = paddingCell.GetComponent<ListViewCell>();
 			}
 			// Screen width minus two cell widths, converted to 720-high units. At 1280x720 with a
 			// 300-wide cell this gives 680.
-			float num = 720f / (float)Screen.height * ((float)Screen.width - CellPrefab.width * 2f);
-			boxCollider.size = new Vector3(num, CellPrefab.height, 1f);
-			boxCollider.center = new Vector3(num / 2f, CellPrefab.height * 0.5f, 0f);
-			uIWidget.pivot = UIWidget.Pivot.TopLeft;
-			uIWidget.width = (int)num;
-			uIWidget.height = (int)CellPrefab.height;
-			uIWidget.autoResizeBoxCollider = true;
+			float padding = 720f / (float)Screen.height * ((float)Screen.width - CellPrefab.width * 2f);
+			boxCollider.size = new Vector3(padding, CellPrefab.height, 1f);
+			boxCollider.center = new Vector3(padding / 2f, CellPrefab.height * 0.5f, 0f);
+			widget.pivot = UIWidget.Pivot.TopLeft;
+			widget.width = (int)padding;
+			widget.height = (int)CellPrefab.height;
+			widget.autoResizeBoxCollider = true;
 			rigidbody.isKinematic = true;
 			rigidbody.useGravity = false;
-			uIDragScrollView.scrollView = base.GetComponent<UIScrollView>();
-			listViewCell.width = num;
+			dragScrollView.scrollView = base.GetComponent<UIScrollView>();
+			listViewCell.width = padding;
 			listViewCell.height = CellPrefab.height;
 			return listViewCell;
 		}
@@ -584,28 +584,28 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 
 	private void SetLabel(string labelName, string text)
 	{
-		UILabel uILabel = FindChildWithName<UILabel>(labelName);
-		if (uILabel != null)
+		UILabel label = FindChildWithName<UILabel>(labelName);
+		if (label != null)
 		{
-			uILabel.text = text;
+			label.text = text;
 		}
 	}
 
 	private void SetStars(string starsParentName, int numStars)
 	{
-		UIWidget uIWidget = FindChildWithName<UIWidget>(starsParentName);
-		Transform transform = uIWidget.transform.FindChild("img_star_0");
-		Transform transform2 = uIWidget.transform.FindChild("img_star_1");
-		Transform transform3 = uIWidget.transform.FindChild("img_star_2");
-		transform.gameObject.SetActive(numStars > 0);
-		transform2.gameObject.SetActive(numStars > 1);
-		transform3.gameObject.SetActive(numStars > 2);
+		UIWidget starsParent = FindChildWithName<UIWidget>(starsParentName);
+		Transform star0 = starsParent.transform.FindChild("img_star_0");
+		Transform star1 = starsParent.transform.FindChild("img_star_1");
+		Transform star2 = starsParent.transform.FindChild("img_star_2");
+		star0.gameObject.SetActive(numStars > 0);
+		star1.gameObject.SetActive(numStars > 1);
+		star2.gameObject.SetActive(numStars > 2);
 	}
 
-	private void SetActive(string name, bool value)
+	private void SetActive(string childName, bool value)
 	{
-		Transform transform = FindChildWithName<Transform>(name);
-		transform.gameObject.SetActive(value);
+		Transform child = FindChildWithName<Transform>(childName);
+		child.gameObject.SetActive(value);
 	}
 
 	/// <summary>
@@ -624,7 +624,7 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 		{
 			danceHighScores = new DanceHighScores();
 		}
-		bool flag = IsDanceLocked(dance);
+		bool locked = IsDanceLocked(dance);
 		SetLabel("lbl_dance_selected_title", dance.Name);
 		SetLabel("lbl_dance_selected_genre", dance.Genre);
 		SetLabel("lbl_battery_cost", dance.BatteryCost.ToString());
@@ -635,27 +635,27 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 		SetStars("easy_star_ranking", danceHighScores.EasyStars);
 		SetStars("medium_star_ranking", danceHighScores.NormalStars);
 		SetStars("hard_star_ranking", danceHighScores.HardStars);
-		UISprite uISprite = FindChildWithName<UISprite>("img_locked_icon_large");
-		if (uISprite != null)
+		UISprite lockedIcon = FindChildWithName<UISprite>("img_locked_icon_large");
+		if (lockedIcon != null)
 		{
-			uISprite.gameObject.SetActive(flag);
+			lockedIcon.gameObject.SetActive(locked);
 		}
-		SetActive("easy", !flag);
-		SetActive("medium", !flag);
-		SetActive("hard", !flag);
-		SetActive("img_battery_cost_icon", !flag);
-		SetActive("lbl_battery_cost", !flag);
+		SetActive("easy", !locked);
+		SetActive("medium", !locked);
+		SetActive("hard", !locked);
+		SetActive("img_battery_cost_icon", !locked);
+		SetActive("lbl_battery_cost", !locked);
 		SetActive("btn_unlock", false);
-		SetActive("lbl_level_to_unlock_label", flag);
-		SetActive("lbl_level_to_unlock", flag);
+		SetActive("lbl_level_to_unlock_label", locked);
+		SetActive("lbl_level_to_unlock", locked);
 		// Play shows only in song-select mode and Challenge only in challenge mode, matching
 		// SetButtons.
-		SetActive("button_play", !flag && selectedFriend == null);
-		SetActive("button_challenge", !flag && selectedFriend != null);
-		UISprite uISprite2 = FindChildWithName<UISprite>("img_dance_selected_bg");
-		if (uISprite2 != null)
+		SetActive("button_play", !locked && selectedFriend == null);
+		SetActive("button_challenge", !locked && selectedFriend != null);
+		UISprite selectedBackground = FindChildWithName<UISprite>("img_dance_selected_bg");
+		if (selectedBackground != null)
 		{
-			uISprite2.color = dance.AlbumColorSelected;
+			selectedBackground.color = dance.AlbumColorSelected;
 		}
 		CheckMagnetismTutorial();
 		switchRobotViewController.StartHighlightAffinityParts(selectedDance.AffinityType);
@@ -688,10 +688,10 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 		FriendScoreListEntry friendScoreListEntry = Singleton<GameParameters>.Instance.FriendScoreList.Find((FriendScoreListEntry s) => s.SongId == danceId && s.Difficulty == intDifficulty);
 		if (friendScoreListEntry != null && friendScoreListEntry.Entries.Count > 1)
 		{
-			UIWidget uIWidget = FindChildWithName<UIWidget>("no_friend_scores");
-			if (uIWidget != null)
+			UIWidget noFriendScores = FindChildWithName<UIWidget>("no_friend_scores");
+			if (noFriendScores != null)
 			{
-				uIWidget.gameObject.SetActive(false);
+				noFriendScores.gameObject.SetActive(false);
 			}
 			friendScoreWidgets[0].Widget.gameObject.SetActive(friendScoreListEntry.Entries.Count >= 1);
 			friendScoreWidgets[1].Widget.gameObject.SetActive(friendScoreListEntry.Entries.Count >= 2);
@@ -710,10 +710,10 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 			friendScoreWidgets[0].Widget.gameObject.SetActive(false);
 			friendScoreWidgets[1].Widget.gameObject.SetActive(false);
 			friendScoreWidgets[2].Widget.gameObject.SetActive(false);
-			UIWidget uIWidget2 = FindChildWithName<UIWidget>("no_friend_scores");
-			if (uIWidget2 != null)
+			UIWidget noFriendScores = FindChildWithName<UIWidget>("no_friend_scores");
+			if (noFriendScores != null)
 			{
-				uIWidget2.gameObject.SetActive(true);
+				noFriendScores.gameObject.SetActive(true);
 			}
 		}
 	}
@@ -726,8 +726,8 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 			SetActive("img_easy_selection_border", buttonEasy.IsSelected);
 			if (selectedDance != null)
 			{
-				UISprite component = buttonEasy.GetComponent<UISprite>();
-				component.color = ((!buttonEasy.IsSelected) ? selectedDance.AlbumColor : selectedDance.AlbumColorSelected);
+				UISprite sprite = buttonEasy.GetComponent<UISprite>();
+				sprite.color = ((!buttonEasy.IsSelected) ? selectedDance.AlbumColor : selectedDance.AlbumColorSelected);
 			}
 		}
 		if (buttonMedium != null)
@@ -736,8 +736,8 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 			SetActive("img_medium_selection_border", buttonMedium.IsSelected);
 			if (selectedDance != null)
 			{
-				UISprite component2 = buttonMedium.GetComponent<UISprite>();
-				component2.color = ((!buttonMedium.IsSelected) ? selectedDance.AlbumColor : selectedDance.AlbumColorSelected);
+				UISprite sprite = buttonMedium.GetComponent<UISprite>();
+				sprite.color = ((!buttonMedium.IsSelected) ? selectedDance.AlbumColor : selectedDance.AlbumColorSelected);
 			}
 		}
 		if (buttonHard != null)
@@ -746,8 +746,8 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 			SetActive("img_hrad_selection_border", buttonHard.IsSelected);
 			if (selectedDance != null)
 			{
-				UISprite component3 = buttonHard.GetComponent<UISprite>();
-				component3.color = ((!buttonHard.IsSelected) ? selectedDance.AlbumColor : selectedDance.AlbumColorSelected);
+				UISprite sprite = buttonHard.GetComponent<UISprite>();
+				sprite.color = ((!buttonHard.IsSelected) ? selectedDance.AlbumColor : selectedDance.AlbumColorSelected);
 			}
 		}
 	}
@@ -815,8 +815,8 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 	/// </summary>
 	private void CheckMagnetismTutorial()
 	{
-		int num = PlayerPrefs.GetInt("MagnetismTutorial", -1);
-		if (num > 0)
+		int tutorialState = PlayerPrefs.GetInt("MagnetismTutorial", -1);
+		if (tutorialState > 0)
 		{
 			return;
 		}
@@ -826,7 +826,7 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 		{
 			if (currentRobotAffinityConfiguration[i].Affintys.Contains(selectedDance.AffinityType))
 			{
-				if (num == -1)
+				if (tutorialState == -1)
 				{
 					break;
 				}
@@ -930,9 +930,9 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 		{
 			AlertPopupViewController alert = AlertPopupViewController.CreatePopup();
 			openPopups.Add(alert);
-			alert.ShowWithMessages("ERROR-5", "FRIENDS UNAVAILABLE", "ERROR", "Could not upgrade your account with facebook.", delegate(AlertPopupViewController obj)
+			alert.ShowWithMessages("ERROR-5", "FRIENDS UNAVAILABLE", "ERROR", "Could not upgrade your account with facebook.", delegate(AlertPopupViewController popup)
 			{
-				obj.Hide();
+				popup.Hide();
 				if (openPopups.Contains(alert))
 				{
 					openPopups.Remove(alert);
@@ -1207,7 +1207,7 @@ public class SongSelectionViewController : HorizontalListViewController<DanceLis
 	/// A null or empty error means success: the loading popup closes and the server start request
 	/// is sent with the spinner showing.
 	/// </summary>
-	private void AssetBundles_DownloadCallback(AssetBundleDTO assetBundles, string error)
+	private void AssetBundles_DownloadCallback(AssetBundleDTO assetBundle, string error)
 	{
 		if (string.IsNullOrEmpty(error))
 		{
