@@ -30,19 +30,18 @@ public class BattleFinishedViewController : FENRIREX.ViewController
 		// The sprite named "btn_next_battle" is disabled here and re-enabled only by
 		// OnGetUserBattleList, so Show must not run after that callback or it would grey the
 		// button out again.
-		UISprite rematch = FindChildWithName<UISprite>("btn_next_battle");
+		UISprite nextBattleButton = FindChildWithName<UISprite>("btn_next_battle");
 
-		rematch.color = new Color(1f, 1f, 1f, 0.6f);
-		rematch.collider.enabled = false;
+		nextBattleButton.color = new Color(1f, 1f, 1f, 0.6f);
+		nextBattleButton.collider.enabled = false;
 
 		if (danceFinished)
 		{
-			// The local named nextBattle holds the "btn_rematch" sprite; rematch is offered only
-			// when the dance was actually finished.
-			UISprite nextBattle = FindChildWithName<UISprite>("btn_rematch");
+			// Rematch is offered only when the dance was actually finished.
+			UISprite rematchButton = FindChildWithName<UISprite>("btn_rematch");
 		
-			nextBattle.color = new Color(1f, 1f, 1f, 1f);
-			nextBattle.collider.enabled = true;
+			rematchButton.color = new Color(1f, 1f, 1f, 1f);
+			rematchButton.collider.enabled = true;
 		}
 
 		// OnGetUserBattleList reads currentBattle to exclude the battle just played, so Show is
@@ -106,10 +105,10 @@ public class BattleFinishedViewController : FENRIREX.ViewController
 
 			if(battlesWaiting.Count > 0)
 			{
-				UISprite rematch = FindChildWithName<UISprite>("btn_next_battle");
+				UISprite nextBattleButton = FindChildWithName<UISprite>("btn_next_battle");
 
-				rematch.color = new Color(1f, 1f, 1f, 1f);
-				rematch.collider.enabled = true;
+				nextBattleButton.color = new Color(1f, 1f, 1f, 1f);
+				nextBattleButton.collider.enabled = true;
 
 				nextBattle = battlesWaiting[0];
 			}
@@ -245,16 +244,16 @@ public class BattleFinishedViewController : FENRIREX.ViewController
 	{
 		Battle battle = new Battle(battleDTO);
 
-		List<string> rowList = new List<string>();
+		List<string> replayIDs = new List<string>();
 		// Assumes exactly two players at indices 0 and 1; fewer throws.
-		rowList.Add (battleDTO.Players [0].ReplayID);
-		rowList.Add (battleDTO.Players [1].ReplayID);
+		replayIDs.Add (battleDTO.Players [0].ReplayID);
+		replayIDs.Add (battleDTO.Players [1].ReplayID);
 
 		// Stored before the request so GetReplaysListCallback can pick the battle up from
 		// GameParameters.
 		Singleton<GameParameters>.Instance.CurrentBattle = battle;
 
-		ReplayDAL.GetReplaysList(rowList, GetReplaysListCallback);
+		ReplayDAL.GetReplaysList(replayIDs, GetReplaysListCallback);
 	}
 
 	void GetReplaysListCallback(Result result)

@@ -32,10 +32,9 @@ public class BattleOpponentsViewController : HorizontalListViewController<Oppone
     /// <summary>
     /// Keeps only friends whose hasApp flag is true; those are the only ones listed and battleable.
     /// </summary>
-    private static Predicate<FriendDTO> pc = delegate(FriendDTO f)
+    private static Predicate<FriendDTO> hasAppFilter = delegate(FriendDTO f)
     {
-        bool hasApp = true;
-        return f.hasApp == hasApp;
+        return f.hasApp;
     };
 
     /// <summary>
@@ -46,7 +45,7 @@ public class BattleOpponentsViewController : HorizontalListViewController<Oppone
     {
         friends.Clear();
         friends.AddRange(friendsDTO.friends);
-        this.robotDancePartyFriends = friends.FindAll(pc);
+        this.robotDancePartyFriends = friends.FindAll(hasAppFilter);
         GameObject playWithFriendsPanel = FindChildWithName("no_friends_popup");
         if (playWithFriendsPanel != null)
         {
@@ -259,26 +258,26 @@ public class BattleOpponentsViewController : HorizontalListViewController<Oppone
 
 
 
-        OpponentListViewCell cell2 = listView.DequeueOrCreateListViewCell(this.CellPrefab) as OpponentListViewCell;
+        OpponentListViewCell friendCell = listView.DequeueOrCreateListViewCell(this.CellPrefab) as OpponentListViewCell;
         // The row index stored in the name is what Update and OnCellSelected parse back.
-        cell2.name = index.ToString();
+        friendCell.name = index.ToString();
         
         FriendDTO friend = this.robotDancePartyFriends[index];
-        cell2.Name = friend.name;
+        friendCell.Name = friend.name;
 
         UserBattleScoreDTO score = Singleton<GameParameters>.Instance.User.OpponentScores.Find(delegate(UserBattleScoreDTO o) {return o.OpponentUserId == friend.rdpId;});
         if (score == null)
         {
             // Shown as wins-losses with at least two digits each; 3 wins and 12 losses gives
             // "03-12", and no record gives "00-00".
-            cell2.History = "00-00";
+            friendCell.History = "00-00";
         }
         else
         {
             string battleHistory = (score.Wins > 9 ? score.Wins.ToString() : score.Wins.ToString("00"));
             battleHistory += "-";
             battleHistory += (score.Losses > 9 ? score.Losses.ToString() : score.Losses.ToString("00"));
-            cell2.History = battleHistory;
+            friendCell.History = battleHistory;
         }
 
         if (friend.facebookId == null)
@@ -289,7 +288,7 @@ public class BattleOpponentsViewController : HorizontalListViewController<Oppone
         
         // Keyed by picture id; of two friends with the same id, such as two with an empty id, the
         // later cell is kept.
-        this.cells[friend.facebookId] = cell2;
+        this.cells[friend.facebookId] = friendCell;
         
         // The image is requested on every cell creation; OnImageRequestFinished matches the result
         // back by the same id string.
@@ -297,7 +296,7 @@ public class BattleOpponentsViewController : HorizontalListViewController<Oppone
             friend.facebookId,
             string.Format("https://graph.facebook.com/{0}/picture?width=200&height=200", friend.facebookId),
             false);
-        return cell2;
+        return friendCell;
     }
 
     protected override void OnCellSelected(FENRIREX.ListView listView, FENRIREX.ListViewCell cell)
@@ -487,11 +486,11 @@ public class BattleOpponentsViewController : HorizontalListViewController<Oppone
             this.HideSpinner();
             AlertPopupViewController alert = AlertPopupViewController.CreatePopup();
             this.openPopups.Add(alert);
-            alert.ShowWithMessages("ERROR-5", "FRIENDS UNAVAILABLE", "ERROR", "Could not upgrade your account with facebook.", delegate(AlertPopupViewController alert2){
-                alert2.Hide();
-                if (this.openPopups.Contains(alert2))
+            alert.ShowWithMessages("ERROR-5", "FRIENDS UNAVAILABLE", "ERROR", "Could not upgrade your account with facebook.", delegate(AlertPopupViewController popup){
+                popup.Hide();
+                if (this.openPopups.Contains(popup))
                 {
-                    this.openPopups.Remove(alert2);
+                    this.openPopups.Remove(popup);
                 }
                 
                 });
@@ -512,11 +511,11 @@ public class BattleOpponentsViewController : HorizontalListViewController<Oppone
             this.HideSpinner();
             AlertPopupViewController alert = AlertPopupViewController.CreatePopup();
             this.openPopups.Add(alert);
-            alert.ShowWithMessages("ERROR-5", "FRIENDS UNAVAILABLE", "ERROR", "Could not upgrade your account with facebook.", delegate(AlertPopupViewController alert2){
-                alert2.Hide();
-                if (this.openPopups.Contains(alert2))
+            alert.ShowWithMessages("ERROR-5", "FRIENDS UNAVAILABLE", "ERROR", "Could not upgrade your account with facebook.", delegate(AlertPopupViewController popup){
+                popup.Hide();
+                if (this.openPopups.Contains(popup))
                 {
-                    this.openPopups.Remove(alert2);
+                    this.openPopups.Remove(popup);
                 }
                 
                 });
@@ -528,8 +527,8 @@ public class BattleOpponentsViewController : HorizontalListViewController<Oppone
         this.HideSpinner();
         if (result.Success)
         {
-            UserFriendsDTO friends = result.GetData<UserFriendsDTO>();
-            this.LoadFriends(friends);
+            UserFriendsDTO friendsDTO = result.GetData<UserFriendsDTO>();
+            this.LoadFriends(friendsDTO);
             this.ReloadList();
             // The invite popup gets the full friend list, not only friends who already have the
             // app.
@@ -539,11 +538,11 @@ public class BattleOpponentsViewController : HorizontalListViewController<Oppone
         {
             AlertPopupViewController alert = AlertPopupViewController.CreatePopup();
             this.openPopups.Add(alert);
-            alert.ShowWithMessages("ERROR-6", "FRIENDS UNAVAILABLE", "ERROR", "Something went wrong retrieving your friends:\n" + result.ErrorInfo.Message, delegate(AlertPopupViewController alert2){
-                alert2.Hide();
-                if (this.openPopups.Contains(alert2))
+            alert.ShowWithMessages("ERROR-6", "FRIENDS UNAVAILABLE", "ERROR", "Something went wrong retrieving your friends:\n" + result.ErrorInfo.Message, delegate(AlertPopupViewController popup){
+                popup.Hide();
+                if (this.openPopups.Contains(popup))
                 {
-                    this.openPopups.Remove(alert2);
+                    this.openPopups.Remove(popup);
                 }
                 
                 });

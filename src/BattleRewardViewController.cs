@@ -57,8 +57,7 @@ public class BattleRewardViewController : FENRIREX.ViewController
 			// Textures are added in the order each load completes, one at a time, so the roulette
 			// cycles them in list order; a failed or non-texture load still adds null.
 			yield return Singleton<AssetBundles>.Instance.LoadAsset(icon, "Icons/", true, (asset) => {
-				Texture texture = asset as Texture;
-				flashIconTextures.Add(texture);
+				flashIconTextures.Add(asset as Texture);
 			});
 		}
 	}
@@ -84,7 +83,7 @@ public class BattleRewardViewController : FENRIREX.ViewController
 			{
 				// Each flash lasts 0.05 s while spinning; after the tap the five slowdown steps
 				// wait 0.05, 0.06, 0.072, 0.0864 and about 0.104 s.
-				float speed = 0.05f;
+				float flashDuration = 0.05f;
 				rewardMessageLabel.gameObject.SetActive(false);
 				tapMessageLabel.gameObject.SetActive(true);
 				rewardNameLabel.gameObject.SetActive(false);
@@ -92,29 +91,27 @@ public class BattleRewardViewController : FENRIREX.ViewController
 				// Reset for every reward so a tap left over from the previous reward does not skip
 				// this spin.
 				tapped = false;
-				int texID = 0;
+				int textureIndex = 0;
 				
 				// Swap icons until click
 				while(!tapped)
 				{	
 					// Go forward the textureList
-					texID = (texID + 1) % flashIconTextures.Count;
-					Texture retTexture = flashIconTextures[texID];
-					rewardTexture.mainTexture = retTexture;
+					textureIndex = (textureIndex + 1) % flashIconTextures.Count;
+					rewardTexture.mainTexture = flashIconTextures[textureIndex];
 					AudioController.Play("AwardsScreenRoll");
-					yield return new WaitForSeconds(speed);
+					yield return new WaitForSeconds(flashDuration);
 				}
 				
 				// 5 more flash textures
 				for(int i = 0; i < 5; i++)
 				{
 					// Go forward the textureList
-					texID = (texID + 1) % flashIconTextures.Count;
-					Texture retTexture = flashIconTextures[texID];
-					rewardTexture.mainTexture = retTexture;
+					textureIndex = (textureIndex + 1) % flashIconTextures.Count;
+					rewardTexture.mainTexture = flashIconTextures[textureIndex];
 					AudioController.Play("AwardsScreenRoll");
-					yield return new WaitForSeconds(speed);
-					speed *= 1.2f;
+					yield return new WaitForSeconds(flashDuration);
+					flashDuration *= 1.2f;
 				}		
 				
 			}
@@ -126,8 +123,7 @@ public class BattleRewardViewController : FENRIREX.ViewController
 			if(reward.icon != null)
 			{
 				yield return Singleton<AssetBundles>.Instance.LoadAsset(reward.icon, "Icons/", true, (asset) => {
-					Texture texture = asset as Texture;
-					rewardTexture.mainTexture = texture;
+					rewardTexture.mainTexture = asset as Texture;
 				});
 			}
 			

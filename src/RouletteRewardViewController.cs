@@ -75,10 +75,10 @@ public class RouletteRewardViewController : FENRIREX.ViewController
 		}
 		
 		if (message != null) {
-			UILabel CouponAcquireText = FindChildWithName<UILabel> ("lbl_win_lose_subline");
-			UILabel CouponAcquire = FindChildWithName<UILabel> ("lbl_win_lose");
-			CouponAcquireText.text = message.Messages;
-			CouponAcquire.text = message.AlertTitle;
+			UILabel winLoseSublineLabel = FindChildWithName<UILabel> ("lbl_win_lose_subline");
+			UILabel winLoseLabel = FindChildWithName<UILabel> ("lbl_win_lose");
+			winLoseSublineLabel.text = message.Messages;
+			winLoseLabel.text = message.AlertTitle;
 		}
 	
 		// Stored for the continue button, which only appears after every reward has been shown.
@@ -98,7 +98,7 @@ public class RouletteRewardViewController : FENRIREX.ViewController
 	{
 		foreach (RewardDescription reward in rewards) {
 			if (animateRoulette) {
-				float speed = 0.05f;
+				float flashDuration = 0.05f;
 			
 				rewardMessageLabel.gameObject.SetActive(false);
 				tapMessageLabel.gameObject.SetActive(true);
@@ -110,16 +110,16 @@ public class RouletteRewardViewController : FENRIREX.ViewController
 				// this spin.
 				tapped = false;
 				
-				int texID = 0;
+				int textureIndex = 0;
 				
 				while(!tapped){
 					// The index is advanced before use, so the first icon shown is index 1. The
 					// modulo wraps it back to 0.
-					texID = (texID + 1) % flashIconTextures.Count;
+					textureIndex = (textureIndex + 1) % flashIconTextures.Count;
 					
-					rewardTexture.mainTexture = flashIconTextures[texID];
+					rewardTexture.mainTexture = flashIconTextures[textureIndex];
 					AudioController.Play("AwardsScreenRoll");
-					yield return new WaitForSeconds(speed);
+					yield return new WaitForSeconds(flashDuration);
 				}
 				
 			
@@ -128,11 +128,11 @@ public class RouletteRewardViewController : FENRIREX.ViewController
 				// Slow-down after the tap: each wait is 1.2 times the last, 0.05, 0.06, 0.072,
 				// 0.0864, 0.1037 s, about 0.37 s in all.
 				for (int i = 0; i < 5; ++i) {
-					texID = (texID + 1) % flashIconTextures.Count;
-					rewardTexture.mainTexture = flashIconTextures[texID];
+					textureIndex = (textureIndex + 1) % flashIconTextures.Count;
+					rewardTexture.mainTexture = flashIconTextures[textureIndex];
 					AudioController.Play("AwardsScreenRoll");
-					yield return new WaitForSeconds(speed);
-					speed *= 1.2f;
+					yield return new WaitForSeconds(flashDuration);
+					flashDuration *= 1.2f;
 				}
 			}
 			
@@ -142,8 +142,7 @@ public class RouletteRewardViewController : FENRIREX.ViewController
 			
 			if (reward.icon != null) {
 				yield return Singleton<AssetBundles>.Instance.LoadAsset(reward.icon, "Icons/", true, asset => {
-					Texture icon = asset as Texture;
-					rewardTexture.mainTexture = icon;
+					rewardTexture.mainTexture = asset as Texture;
 				});
 			}
 
