@@ -144,14 +144,14 @@ public class DanceLoadScreenViewController : ViewController
     private IEnumerator DownloadProgress()
     {
         loadingTextLabel.text = "ONE TIME DANCE DOWNLOAD. PROGRESS... 00%";
-        float loadProgress = -1;
+        float lastProgress = -1;
         // Stops polling once progress reaches 1; completion is handled by the download callback.
         while (assetBundleDownloader.Progress < 1.0f)
         {
-            if (Mathf.Abs(loadProgress - assetBundleDownloader.Progress) > 0.001f)
+            if (Mathf.Abs(lastProgress - assetBundleDownloader.Progress) > 0.001f)
             {
                 SetProgress(assetBundleDownloader.Progress);
-                loadProgress = assetBundleDownloader.Progress;
+                lastProgress = assetBundleDownloader.Progress;
             }
             yield return null;
         }
@@ -166,7 +166,7 @@ public class DanceLoadScreenViewController : ViewController
         Singleton<FlurryController>.Instance.SongDownloadEnd(Singleton<GameParameters>.Instance.User.SelectedDance, "cancelled");
     }
 
-    private void AssetBundles_DownloadCallback(AssetBundleDTO assetBundles, string error)
+    private void AssetBundles_DownloadCallback(AssetBundleDTO assetBundle, string error)
     {
         if (string.IsNullOrEmpty(error))
         {
@@ -197,7 +197,7 @@ public class DanceLoadScreenViewController : ViewController
 
     private IEnumerator RotateSplashScreens()
     {
-        int count = 0;
+        int textureIndex = 0;
         UITexture splashTexture1 = FindChildWithName<UITexture>("tex_splash1");
         UITexture splashTexture2 = FindChildWithName<UITexture>("tex_splash2");
         if (splashTexture1 == null || splashTexture2 == null)
@@ -214,11 +214,11 @@ public class DanceLoadScreenViewController : ViewController
         }
 
         // The first image fades in alone on tex_splash1 before the two textures start alternating.
-        splashTexture1.mainTexture = splashScreenTextures[count];
+        splashTexture1.mainTexture = splashScreenTextures[textureIndex];
         
         StartCoroutine(FadeTexture(splashTexture1, true));
 
-        count++;
+        textureIndex++;
 
         yield return new WaitForSeconds(5.0f);
 
@@ -233,30 +233,30 @@ public class DanceLoadScreenViewController : ViewController
 
             // The two textures swap roles each 5 s, one fading out while the other fades in with
             // the next image.
-            splashTexture2.mainTexture = splashScreenTextures[count];
+            splashTexture2.mainTexture = splashScreenTextures[textureIndex];
 
             StartCoroutine(FadeTexture(splashTexture1, false));
             StartCoroutine(FadeTexture(splashTexture2, true));
 
-            count++;
+            textureIndex++;
             // Wraps the index; the count is read again each time, so images arriving later join
             // the rotation.
-            if (count >= splashScreenTextures.Count)
+            if (textureIndex >= splashScreenTextures.Count)
             {
-                count = 0;
+                textureIndex = 0;
             }
 
             yield return new WaitForSeconds(5.0f);
 
-            splashTexture1.mainTexture = splashScreenTextures[count];
+            splashTexture1.mainTexture = splashScreenTextures[textureIndex];
 
             StartCoroutine(FadeTexture(splashTexture2, false));
             StartCoroutine(FadeTexture(splashTexture1, true));
 
-            count++;
-            if (count >= splashScreenTextures.Count)
+            textureIndex++;
+            if (textureIndex >= splashScreenTextures.Count)
             {
-                count = 0;
+                textureIndex = 0;
             }
 
             yield return new WaitForSeconds(5.0f);

@@ -36,10 +36,10 @@ public class DanceLoadingSceneTutorialPrizeViewController : ViewController
         if (message != null)
         {
             UILabel title = this.FindChildWithName<UILabel>("lbl_panel_title");
-            UILabel messageL = this.FindChildWithName<UILabel>("lbl_panel_message");
+            UILabel messageLabel = this.FindChildWithName<UILabel>("lbl_panel_message");
 
             title.text = message.AlertTitle;
-            messageL.text = message.Messages;
+            messageLabel.text = message.Messages;
         }
     }
 }

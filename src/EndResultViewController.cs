@@ -29,21 +29,21 @@ public class EndResultViewController : FENRIREX.ViewController
 
         NotificationCenter.AddObserver("NotificationDancePlaybackEnded", OnDanceEnded);
 
-        UILabel battery_cost = FindChildWithName<UILabel>("lbl_battery_cost");
+        UILabel batteryCostLabel = FindChildWithName<UILabel>("lbl_battery_cost");
 
-        if (battery_cost != null)
+        if (batteryCostLabel != null)
         {
-            battery_cost.text = GameParameters.Instance.User.SelectedDance.BatteryCost.ToString();
+            batteryCostLabel.text = GameParameters.Instance.User.SelectedDance.BatteryCost.ToString();
         }
 
         currentDifficulty = GameParameters.Instance.User.SelectedDifficulty;
         currentDance = GameParameters.Instance.User.SelectedDance;
         nextDance = GetNextDance();
 
-        UILabel next_battery_cost = FindChildWithName<UILabel>("lbl_next_battery_cost");
-        if (next_battery_cost != null)
+        UILabel nextBatteryCostLabel = FindChildWithName<UILabel>("lbl_next_battery_cost");
+        if (nextBatteryCostLabel != null)
         {
-            next_battery_cost.text = nextDance.BatteryCost.ToString();
+            nextBatteryCostLabel.text = nextDance.BatteryCost.ToString();
         }
 
         GameObject shareButton = FindChildWithName("btn_share");
@@ -250,14 +250,14 @@ public class EndResultViewController : FENRIREX.ViewController
         }
         else
         {
-            AssetBundleDTO ab = GameParameters.Instance.AssetBundlesList.Find(a => a.Name == nextDance.AssetBundle);
+            AssetBundleDTO assetBundle = GameParameters.Instance.AssetBundlesList.Find(a => a.Name == nextDance.AssetBundle);
 
-            if (ab == null)
+            if (assetBundle == null)
             {
                 return false;
             }
 
-            if (AssetBundles.Instance.CanAssetBundleLoadedFromCache(ab))
+            if (AssetBundles.Instance.CanAssetBundleLoadedFromCache(assetBundle))
             {
                 return true;
             }
@@ -276,8 +276,8 @@ public class EndResultViewController : FENRIREX.ViewController
         // dance is returned.
         if (currentDance.ID == 1000)
         {
-            UISprite next_sprite = FindChildWithName<UISprite>("btn_next_song");
-            next_sprite.depth = -1;
+            UISprite nextSongButton = FindChildWithName<UISprite>("btn_next_song");
+            nextSongButton.depth = -1;
             return currentDance;
         }
 
@@ -315,8 +315,8 @@ public class EndResultViewController : FENRIREX.ViewController
 
             if (nextDance == null)
             {
-                UISprite next_sprite = FindChildWithName<UISprite>("btn_next_song");
-                next_sprite.depth = -1;
+                UISprite nextSongButton = FindChildWithName<UISprite>("btn_next_song");
+                nextSongButton.depth = -1;
                 return currentDance;
             }
             else

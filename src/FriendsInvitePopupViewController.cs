@@ -168,11 +168,11 @@ public class FriendsInvitePopupViewController : ViewController
         bool success = (bool)notification.Data["success"];
         if (success)
         {
-            string name = (string) notification.Data["imageName"];
+            string imageName = (string) notification.Data["imageName"];
             Texture2D texture = notification.Data["image"] as Texture2D;
 
             PersonListViewCell cell;
-            cells.TryGetValue(name, out cell);
+            cells.TryGetValue(imageName, out cell);
 
             if (cell != null && cell.gameObject != null)
             {
@@ -288,7 +288,6 @@ public class FriendsInvitePopupViewController : ViewController
 
         string[] users = { friend.facebookId };
 
-        FacebookDelegate gateDelegate = AppRequestCallback;
-        FB.AppRequest("Come play this great game!", users, string.Empty, null, null, string.Empty, string.Empty, gateDelegate);
+        FB.AppRequest("Come play this great game!", users, string.Empty, null, null, string.Empty, string.Empty, AppRequestCallback);
     }
  }

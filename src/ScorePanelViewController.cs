@@ -42,18 +42,18 @@ public class ScorePanelViewController : MonoBehaviour
 		
 		// Parented beside this panel, 20 units above the given position, on the same layer so the
 		// same camera draws it. Destroyed after 1 second.
-		GameObject gameObject = new GameObject("Hit sprite");
-		gameObject.transform.parent = transform.parent;
-		gameObject.transform.localPosition = position + Vector3.up*20;// 20
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.layer = this.gameObject.layer;
+		GameObject scoreObject = new GameObject("Hit sprite");
+		scoreObject.transform.parent = transform.parent;
+		scoreObject.transform.localPosition = position + Vector3.up*20;// 20
+		scoreObject.transform.localScale = Vector3.one;
+		scoreObject.layer = this.gameObject.layer;
 		
-		ScoreLabel scoreLabel = gameObject.AddComponent<ScoreLabel> ();
+		ScoreLabel scoreLabel = scoreObject.AddComponent<ScoreLabel> ();
 		scoreLabel.growthSize = growthSize;
 		scoreLabel.upSpeed = upSpeed;// programatically set
 		
 		
-		UILabel label = gameObject.AddComponent<UILabel> ();
+		UILabel label = scoreObject.AddComponent<UILabel> ();
 		label.text = text;
 		label.trueTypeFont = Resources.Load<Font>("Fonts/FredokaOne-Regular");
 		
@@ -63,6 +63,6 @@ public class ScorePanelViewController : MonoBehaviour
 		label.width = 200;
 		label.depth = 100;
 		
-		Destroy (gameObject, 1.0f);
+		Destroy (scoreObject, 1.0f);
 	}
 }
