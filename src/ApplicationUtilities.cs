@@ -31,22 +31,22 @@ public class ApplicationUtilities : MonoBehaviour {
     {
         // The plugin's static methods take the current Unity activity as their first argument, so
         // it is fetched from UnityPlayer here.
-        AndroidJavaClass class1 = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject obj1 = class1.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaClass class2 = new AndroidJavaClass("com.solnenix.triangleutilities.ApplicationUtilities");
+        AndroidJavaClass unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject currentActivity = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity");
+        AndroidJavaClass pluginClass = new AndroidJavaClass("com.solnenix.triangleutilities.ApplicationUtilities");
 
-        return class2.CallStatic<bool>("CanOpenURL", obj1, url);
+        return pluginClass.CallStatic<bool>("CanOpenURL", currentActivity, url);
     }
 
     private static bool OpenURL_Android(string url)
     {
-        AndroidJavaClass class1 = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaClass unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 
-        AndroidJavaObject obj1 = class1.GetStatic<AndroidJavaObject>("currentActivity");
+        AndroidJavaObject currentActivity = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity");
 
-        AndroidJavaClass class2 = new AndroidJavaClass("com.solnenix.triangleutilities.ApplicationUtilities");
+        AndroidJavaClass pluginClass = new AndroidJavaClass("com.solnenix.triangleutilities.ApplicationUtilities");
 
-        return class2.CallStatic<bool>("OpenURL", obj1, url);
+        return pluginClass.CallStatic<bool>("OpenURL", currentActivity, url);
     }
 
 	#endregion

@@ -960,7 +960,7 @@ public class FlurryController : Singleton<FlurryController>
 		LogEvent ("Buy Item", parameters);
 	}
 	
-	public void BuyGachaCompleted (GachaPool gachaPool, List<RobotPart> robotParts, int cost, bool chanceIncreasPossible, int numberOfSteps, float change)
+	public void BuyGachaCompleted (GachaPool gachaPool, List<RobotPart> robotParts, int cost, bool chanceIncreasPossible, int numberOfSteps, float chance)
 	{
 		List<RobotPartInfoDTO> parts = Singleton<GameParameters>.Instance.GameInfo.RobotParts;
 		
@@ -1002,7 +1002,7 @@ public class FlurryController : Singleton<FlurryController>
 			parameters.Add ("Increased chance", "not avaiable");
 		
 		parameters.Add ("Number of increase steps", numberOfSteps.ToString ());
-		parameters.Add ("Change percentage", change.ToString ());
+		parameters.Add ("Change percentage", chance.ToString ());
 		
 		LogEvent ("Buy Gacha", parameters);
 	}

@@ -111,12 +111,12 @@ public class LoginDAL
                                     Message = error.description
                                 };
 
-                                var result2 = new Result
+                                var failedResult = new Result
                                 {
                                     ErrorInfo = errorResult
                                 };
 
-                                callback(result2);
+                                callback(failedResult);
                             }
                             break;
                     }
@@ -132,12 +132,12 @@ public class LoginDAL
                         Message = e.ToString()
                     };
 
-                    var result2 = new Result
+                    var failedResult = new Result
                     {
                         ErrorInfo = errorResult
                     };
 
-                    callback(result2);
+                    callback(failedResult);
                 }
             }
 

@@ -63,7 +63,7 @@ public class ServerCall : MonoBehaviour
 
         var newObject = new GameObject("Network call: " + urlMethodCall);
 
-        var instanceOfMonoBehaviour = newObject.AddComponent<ServerCall>();
+        var serverCall = newObject.AddComponent<ServerCall>();
 
         var url = CreateURL(urlMethodCall);
 
@@ -75,9 +75,9 @@ public class ServerCall : MonoBehaviour
 
         var postData = ConvertHashtableToJSON(callData);
 
-        instanceOfMonoBehaviour.StartCoroutine(ExecuteFormCall(url, postData, newObject, callBack, progressCall, internetRequired));
+        serverCall.StartCoroutine(ExecuteFormCall(url, postData, newObject, callBack, progressCall, internetRequired));
 
-        return instanceOfMonoBehaviour;
+        return serverCall;
     }
 
     /// <summary>
@@ -106,14 +106,14 @@ public class ServerCall : MonoBehaviour
     {
         var newObject = new GameObject("Network call: AssetBundlesInfo");
         
-        var instanceOfMonoBehaviour = newObject.AddComponent<ServerCall>();
+        var serverCall = newObject.AddComponent<ServerCall>();
         
         var url = GameConstants.AssetServerURL;
         url = url + "AssetBundles/" + platform + "/1.0.7/";
         
-        instanceOfMonoBehaviour.StartCoroutine(ExecuteFormCall(url, null, newObject, callBack, null, true));
+        serverCall.StartCoroutine(ExecuteFormCall(url, null, newObject, callBack, null, true));
 
-        return instanceOfMonoBehaviour;
+        return serverCall;
     }
 
     #region conversionThings
@@ -287,21 +287,21 @@ public class ServerCall : MonoBehaviour
         if (customData.ContainsKey("progressCallback"))
             progressCall = customData["progressCallback"] as ProgressCallback;
 
-        ServerCall instanceOfMonoBehaviour = null;
+        ServerCall serverCall = null;
         // The original object may already be destroyed, since Destroy ran at the end of the failed
         // attempt. In that case Unity's null check fails and a fresh host object is created.
         if (callObject != null)
         {
-            instanceOfMonoBehaviour = callObject.GetComponent<ServerCall>();
+            serverCall = callObject.GetComponent<ServerCall>();
         }
         else
         {
             callObject = new GameObject("Network call: " + url);
 
-            instanceOfMonoBehaviour = callObject.AddComponent<ServerCall>();
+            serverCall = callObject.AddComponent<ServerCall>();
         }
 
-        instanceOfMonoBehaviour.StartCoroutine(ExecuteFormCall(url, postData, callObject, callBack, progressCall, true));
+        serverCall.StartCoroutine(ExecuteFormCall(url, postData, callObject, callBack, progressCall, true));
     }
 
     private static string CreateURL(string urlMethodCall)

@@ -52,33 +52,33 @@ public class UserRobotConfiguration
 	{
 		get
 		{
-			List<RobotPart> bla = new List<RobotPart>();
+			List<RobotPart> parts = new List<RobotPart>();
 			if (Legs != null)
 			{
-				bla.Add(Legs);
+				parts.Add(Legs);
 			}
 			if (Torso != null)
 			{
-				bla.Add(Torso);
+				parts.Add(Torso);
 			}
 			if (ArmLeft != null)
 			{
-				bla.Add(ArmLeft);
+				parts.Add(ArmLeft);
 			}
 			if (ArmRight != null)
 			{
-				bla.Add(ArmRight);
+				parts.Add(ArmRight);
 			}
 			if (Head != null)
 			{
-				bla.Add(Head);
+				parts.Add(Head);
 			}
 			if (Accessory != null)
 			{
-				bla.Add(Accessory);
+				parts.Add(Accessory);
 			}
 
-			return bla;
+			return parts;
 		}
 	}
 }
@@ -308,18 +308,18 @@ public class User
 		UserRobotConfiguration userRobotConfig = RobotConfigurations[SelectedRobot];
 		List<RobotPartInfoDTO> robotPartInfos = Singleton<GameParameters>.Instance.GameInfo.RobotParts;
 
-		RobotConstructorUtil.Configuration bla = new RobotConstructorUtil.Configuration();
+		RobotConstructorUtil.Configuration configuration = new RobotConstructorUtil.Configuration();
 		// Only slots 0-4 (legs to head) are copied; the accessory at index 5 is never passed to
 		// the constructor configuration. Every one of those slots must be non-null and match a
 		// part info, or this throws.
 		for (int i = 0; i < 5; i++)
 		{
 			RobotPartInfoDTO partInfo = robotPartInfos.Find(rpi => rpi.ID == userRobotConfig[i].RobotPartInfoID);
-			bla.Models[i] = partInfo.AssetIdentifier;
-			bla.Damaged[i] = userRobotConfig[i].Durability == 0;
+			configuration.Models[i] = partInfo.AssetIdentifier;
+			configuration.Damaged[i] = userRobotConfig[i].Durability == 0;
 		}
-		bla.CircuitBoardID = userRobotConfig.CircuitBoardID;
-		return bla;
+		configuration.CircuitBoardID = userRobotConfig.CircuitBoardID;
+		return configuration;
 	}
 
 	public List<UserRobotConfigurationDTO> GetUserRobotConfigurationDTOs()

@@ -274,24 +274,24 @@ public class UserDAL
     /// </summary>
     private static void UpgradeUserWithFB(FBResult result)
     {
-        var dict = Json.Deserialize(result.Text) as Dictionary<string, object>;
-        if (result.Error != null || dict == null || !dict.ContainsKey("id") || !dict.ContainsKey("birthday") || !dict.ContainsKey("first_name") || !dict.ContainsKey("last_name"))
+        var profile = Json.Deserialize(result.Text) as Dictionary<string, object>;
+        if (result.Error != null || profile == null || !profile.ContainsKey("id") || !profile.ContainsKey("birthday") || !profile.ContainsKey("first_name") || !profile.ContainsKey("last_name"))
         {
             upgradeCallback(null);
             upgradeCallback = null;
             return;
         }
 
-        var dictData = new Dictionary<string, string>();
-        dictData.Add("UPGRADE_TYPE", "facebook");
-        dictData.Add("FACEBOOK_ID", dict["id"].ToString());
-        dictData.Add("FACEBOOK_TOKEN", FB.AccessToken);
-        dictData.Add("BIRTHDAY", dict["birthday"].ToString());
-        dictData.Add("FIRST_NAME", dict["first_name"].ToString());
-        dictData.Add("LAST_NAME", dict["last_name"].ToString());
-        dictData.Add("PHOTO", "https://graph.facebook.com/" + dict["id"].ToString() + "/picture");
+        var upgradeParameters = new Dictionary<string, string>();
+        upgradeParameters.Add("UPGRADE_TYPE", "facebook");
+        upgradeParameters.Add("FACEBOOK_ID", profile["id"].ToString());
+        upgradeParameters.Add("FACEBOOK_TOKEN", FB.AccessToken);
+        upgradeParameters.Add("BIRTHDAY", profile["birthday"].ToString());
+        upgradeParameters.Add("FIRST_NAME", profile["first_name"].ToString());
+        upgradeParameters.Add("LAST_NAME", profile["last_name"].ToString());
+        upgradeParameters.Add("PHOTO", "https://graph.facebook.com/" + profile["id"].ToString() + "/picture");
 
-        Ixdalor.Auth.executeUserUpgradeWithParams(new List<string>(dictData.Keys), new List<string>(dictData.Values), OnIxdalorUpgradeCompleteWithFacebook);
+        Ixdalor.Auth.executeUserUpgradeWithParams(new List<string>(upgradeParameters.Keys), new List<string>(upgradeParameters.Values), OnIxdalorUpgradeCompleteWithFacebook);
     }
 
     private static void OnIxdalorUpgradeCompleteWithFacebook(Ixdalor.CancelableAPIStatus status, Ixdalor.Error error)

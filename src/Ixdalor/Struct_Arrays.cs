@@ -49,8 +49,8 @@ namespace Ixdalor {
 			// device and 24 on a 64-bit one.
 			UInt32 sizeOfString = (UInt32)IntPtr.Size;
 			for(int i = 0; i < length; i++) {
-				UInt32 index = (UInt32)i * sizeOfString;
-				IntPtr subPointer = Marshal.ReadIntPtr(elements, (int)index);
+				UInt32 offset = (UInt32)i * sizeOfString;
+				IntPtr subPointer = Marshal.ReadIntPtr(elements, (int)offset);
 				// Null strings are skipped, so the list can be shorter than length.
 				string item = StringFactory(subPointer);
 				if (item != null)
@@ -86,8 +86,8 @@ namespace Ixdalor {
 			UInt32 sizeOfInt = 4;
 			for(int i = 0; i < length; i++) {
 				// Four bytes per int, so element 5 starts at byte 20.
-				UInt32 index = (UInt32)i * sizeOfInt;
-				int item = BitConverter.ToInt32(BitConverter.GetBytes(Marshal.ReadInt32(elements, (int)index)), 0);
+				UInt32 offset = (UInt32)i * sizeOfInt;
+				int item = BitConverter.ToInt32(BitConverter.GetBytes(Marshal.ReadInt32(elements, (int)offset)), 0);
 				items.Add(Convert.toCS_Integer(item));
 			}
 			
@@ -118,10 +118,10 @@ namespace Ixdalor {
 			List<double> items = new List<double>(length);
 			
 			// Eight bytes per double, so element 2 starts at byte 16.
-			UInt32 sizeOfInt = 8;
+			UInt32 sizeOfDouble = 8;
 			for(int i = 0; i < length; i++) {
-				UInt32 index = (UInt32)i * sizeOfInt;
-				double item = BitConverter.ToDouble(BitConverter.GetBytes(Marshal.ReadInt64(elements, (int)index)), 0);
+				UInt32 offset = (UInt32)i * sizeOfDouble;
+				double item = BitConverter.ToDouble(BitConverter.GetBytes(Marshal.ReadInt64(elements, (int)offset)), 0);
 				items.Add(Convert.toCS_Double(item));
 			}
 			
@@ -151,11 +151,11 @@ namespace Ixdalor {
 		
 			List<bool> items = new List<bool>(length);
 			
-			UInt32 sizeOfInt = 1;
+			UInt32 sizeOfBool = 1;
 			for(int i = 0; i < length; i++) {
-				UInt32 index = (UInt32)i * sizeOfInt;
+				UInt32 offset = (UInt32)i * sizeOfBool;
 				// One byte per element, and any nonzero byte reads as true.
-				bool item = BitConverter.ToBoolean(BitConverter.GetBytes((short)Marshal.ReadByte(elements, (int)index)), 0);
+				bool item = BitConverter.ToBoolean(BitConverter.GetBytes((short)Marshal.ReadByte(elements, (int)offset)), 0);
 				items.Add(Convert.toCS_Bool(item));
 			}
 			
