@@ -8,7 +8,7 @@ public class AssetBundleDownloader : MonoBehaviour {
 	
 	private AssetBundleDownloader.DownloadAssetBundleComplete downloadAssetBundleCallback;
 	
-	public delegate void DownloadAssetBundleComplete(AssetBundleDTO assetBundles, String error);
+	public delegate void DownloadAssetBundleComplete(AssetBundleDTO assetBundleInfo, String error);
 	
 	private AssetBundles assetBundles;
 	

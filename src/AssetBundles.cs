@@ -336,24 +336,24 @@ public class AssetBundles : Singleton<AssetBundles>
 
 	#region Private AssetBundle Management
 
-	IEnumerator LoadAssetBundleFirstTime(AssetBundleDTO assetBundlesInfo, Action<bool, AssetBundleDTO> loadAssetBundleCallBack)
+	IEnumerator LoadAssetBundleFirstTime(AssetBundleDTO assetBundleInfo, Action<bool, AssetBundleDTO> loadAssetBundleCallBack)
 	{
-		yield return StartCoroutine(LoadAssetBundleCache(assetBundlesInfo, delegate(AssetBundle loadedAssetBundle)
+		yield return StartCoroutine(LoadAssetBundleCache(assetBundleInfo, delegate(AssetBundle loadedAssetBundle)
 		                                                 {
 			if(loadedAssetBundle == null)
 			{
-				loadAssetBundleCallBack (false, assetBundlesInfo);
+				loadAssetBundleCallBack (false, assetBundleInfo);
 				return;
 			}
     		
-			loadAssetBundleCallBack (true, assetBundlesInfo);
+			loadAssetBundleCallBack (true, assetBundleInfo);
 		}));
 	}
 
-	IEnumerator LoadAssetBundleCache(AssetBundleDTO assetBundlesInfo, Action<AssetBundle> callBack)
+	IEnumerator LoadAssetBundleCache(AssetBundleDTO assetBundleInfo, Action<AssetBundle> callBack)
 	{
 		// Join the local path and the bundle name together.
-		string localUrl = "file://" + GetAssetBundlePath(assetBundlesInfo.Name);
+		string localUrl = "file://" + GetAssetBundlePath(assetBundleInfo.Name);
 		WWW assetBundleFile = new WWW(localUrl);
 		
 		yield return assetBundleFile;
@@ -362,14 +362,14 @@ public class AssetBundles : Singleton<AssetBundles>
 		AssetBundle loadedAssetBundle = assetBundleFile.assetBundle;
 		if(loadedAssetBundle != null)
 		{
-			AddLoadedAssetbundle(assetBundlesInfo, loadedAssetBundle);
+			AddLoadedAssetbundle(assetBundleInfo, loadedAssetBundle);
 		}
 		callBack(loadedAssetBundle);
 	}
 
-	void AddLoadedAssetbundle(AssetBundleDTO assetBundlesInfo, AssetBundle assetBundle)
+	void AddLoadedAssetbundle(AssetBundleDTO assetBundleInfo, AssetBundle assetBundle)
 	{
-		string bundleName = assetBundlesInfo.Name;
+		string bundleName = assetBundleInfo.Name;
 		// Dictionary.Add throws if the name is already present, so callers check
 		// IsAssetBundleLoaded or assetBundleList first.
 		assetBundleList.Add(bundleName, assetBundle);
@@ -378,7 +378,7 @@ public class AssetBundles : Singleton<AssetBundles>
 		AssetBundleMetaData meta = AssetBundleMetaData.ConvertTextAsset(textAsset);
 		// Asset names are mapped once per DTO instance; reloading the same bundle after an unload
 		// keeps the existing name-to-bundle entries.
-		if(assetsList.ContainsValue(assetBundlesInfo))
+		if(assetsList.ContainsValue(assetBundleInfo))
 		{
 			return;
 		}
@@ -394,7 +394,7 @@ public class AssetBundles : Singleton<AssetBundles>
 			}
 			else
 			{
-				assetsList.Add(key, assetBundlesInfo);
+				assetsList.Add(key, assetBundleInfo);
 			}
 		}
 	}
