@@ -16,18 +16,14 @@ public class Battle
 
     public BattlePlayerDTO GetPlayer()
     {
-        BattlePlayerDTO player = currentBattle.Players.FirstOrDefault(p => p.PlayerID == Singleton<GameParameters>.Instance.User.ID);
-
-        return player;
+        return currentBattle.Players.FirstOrDefault(p => p.PlayerID == Singleton<GameParameters>.Instance.User.ID);
     }
 
     public BattlePlayerDTO GetOpponent()
     {
         // Returns the first player whose ID differs from the local user; with more than two
         // players others are ignored.
-        BattlePlayerDTO opponent = currentBattle.Players.FirstOrDefault(p => p.PlayerID != Singleton<GameParameters>.Instance.User.ID);
-
-        return opponent;
+        return currentBattle.Players.FirstOrDefault(p => p.PlayerID != Singleton<GameParameters>.Instance.User.ID);
     }
 
     public string DanceID

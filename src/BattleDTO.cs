@@ -30,8 +30,7 @@ public class BattleDTO : IComparable<BattleDTO>
     /// </summary>
     public BattlePlayerDTO GetPlayer()
     {
-        var player = Players.FirstOrDefault(p => p.PlayerID == GameParameters.Instance.User.ID);
-        return player;
+        return Players.FirstOrDefault(p => p.PlayerID == GameParameters.Instance.User.ID);
     }
 
     /// <summary>
@@ -39,8 +38,7 @@ public class BattleDTO : IComparable<BattleDTO>
     /// </summary>
     public BattlePlayerDTO GetOpponent()
     {
-        var opponent = Players.FirstOrDefault(p => p.PlayerID != GameParameters.Instance.User.ID);
-        return opponent;
+        return Players.FirstOrDefault(p => p.PlayerID != GameParameters.Instance.User.ID);
     }
     
     public Dance.Difficulty GetDanceDifficulty
@@ -60,8 +58,7 @@ public class BattleDTO : IComparable<BattleDTO>
     public bool IsCurrentPlayerTurn()
     {
         // A finished battle counts as the local player's turn whatever CurrentPlayerID says.
-        bool currentPlayerTurn = CurrentPlayerID == GameParameters.Instance.User.ID || State == BattleStateDTO.Finished;
-        return currentPlayerTurn;
+        return CurrentPlayerID == GameParameters.Instance.User.ID || State == BattleStateDTO.Finished;
     }
 
     public string GetOpponentName()
@@ -88,9 +85,7 @@ public class BattleDTO : IComparable<BattleDTO>
         }
 
         // Needs at least two players with non-null names.
-        string playerVSOpponentText = Players[0].Name.ToUpper() + " VS " + Players[1].Name.ToUpper();
-
-        return playerVSOpponentText;
+        return Players[0].Name.ToUpper() + " VS " + Players[1].Name.ToUpper();
     }
 
     public Color GetBattleStateColor()

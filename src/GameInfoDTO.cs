@@ -135,10 +135,9 @@ public class GameInfoDTO {
     /// </summary>
     public int GetRandomRobotPart( string type ) {
         var parts = RobotParts.FindAll(rp => rp.Type == type).ToList();
-        var randomPart = UnityEngine.Random.Range(0,parts.Count);
+        var randomIndex = UnityEngine.Random.Range(0,parts.Count);
 
-        var part = parts[ randomPart ];
-        return part.ID;
+        return parts[ randomIndex ].ID;
     }
 
     /// <summary>
@@ -151,8 +150,7 @@ public class GameInfoDTO {
         if (!RobotPartLevelRate.TryGetValue( experienceRate, out levelExpDictionary ))
               return -1;
         
-        int value = levelExpDictionary[level.ToString()];
-        return value;
+        return levelExpDictionary[level.ToString()];
     }
 
     /// <summary>

@@ -11,8 +11,7 @@ public static class JsonUtil {
 	
 	public static T FromJson<T>(string jsonString)
 	{
-		T result = JsonReader.Deserialize<T>(jsonString);
-		return result;
+		return JsonReader.Deserialize<T>(jsonString);
 	}
 	
 	public static string ToJson(object obj)

@@ -18,8 +18,7 @@ public class SplashScreenDTO {
     /// </summary>
     public string Name {
         get {
-            var fileInfo = new FileInfo(URL);
-            return fileInfo.Name;
+            return new FileInfo(URL).Name;
         }
     }
 }

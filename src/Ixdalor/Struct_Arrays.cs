@@ -28,9 +28,7 @@ namespace Ixdalor {
 			// Keep the source pointer on the copied struct.
 			cobjCS.thisObj = cobj;
 			
-			string csStr = StringFactory(cobjCS);
-			
-			return csStr;
+			return StringFactory(cobjCS);
 		}
 		private static string StringFactory(CString cobj) {
 			return Convert.toCS_String(cobj.c_str);
