@@ -36,9 +36,9 @@ public class GameParameters : Singleton<GameParameters>
 		{
 			foreach (DanceHighScores danceScores in friend.DanceScoresList)
 			{
-				AddFriendScore(friend, danceScores.SongID, 0, danceScores.EasyHighScore);
-				AddFriendScore(friend, danceScores.SongID, 1, danceScores.NormalHighScore);
-				AddFriendScore(friend, danceScores.SongID, 2, danceScores.HardHighScore);
+				AddFriendScore(friend, danceScores.SongID, (int)Dance.Difficulty.Easy, danceScores.EasyHighScore);
+				AddFriendScore(friend, danceScores.SongID, (int)Dance.Difficulty.Medium, danceScores.NormalHighScore);
+				AddFriendScore(friend, danceScores.SongID, (int)Dance.Difficulty.Hard, danceScores.HardHighScore);
 			}
 		}
 
