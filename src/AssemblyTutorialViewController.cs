@@ -38,8 +38,7 @@ public class AssemblyTutorialViewController : ViewController
 			GarageFilter filter = GetGarageFilterForType(part.Type);
 			if(!availableParts.ContainsKey(filter))
 			{
-				List<RobotPartData> dtos = new List<RobotPartData>();
-				availableParts.Add(filter, dtos);
+				availableParts.Add(filter, new List<RobotPartData>());
 			}
 			
 			availableParts[filter].Add(data);

@@ -128,8 +128,7 @@ public class ConsecutiveBonusViewController : HorizontalListViewController<Conse
 		{
 			float padding = 720.0f / Screen.height * ((Screen.width - CellPrefab.width) / 2.0f);
 
-			ListViewCell paddingCell = CreatePaddingCell(index, padding);
-			return paddingCell;
+			return CreatePaddingCell(index, padding);
 		}
 		
 		// Minus one because list index 0 is the leading padding cell.
@@ -217,15 +216,15 @@ public class ConsecutiveBonusViewController : HorizontalListViewController<Conse
 		
 		while(icons.Count > 0)
 		{
-			foreach (var invType in icons)
+			foreach (var icon in icons)
 			{
-				poolCell.IconTexture = invType;
+				poolCell.IconTexture = icon;
 				yield return new WaitForSeconds(0.25f);
 			}
 			
-			foreach (var invType in Enumerable.Reverse(icons))
+			foreach (var icon in Enumerable.Reverse(icons))
 			{
-				poolCell.IconTexture = invType;
+				poolCell.IconTexture = icon;
 				yield return new WaitForSeconds(0.25f);
 			}
 		}

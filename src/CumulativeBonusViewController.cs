@@ -134,8 +134,7 @@ public class CumulativeBonusViewController : HorizontalListViewController<Cumula
 		{
 			float padding = 720.0f / Screen.height * ((Screen.width - CellPrefab.width) / 2.0f);
 			
-			ListViewCell paddingCell = CreatePaddingCell(index, padding);
-			return paddingCell;
+			return CreatePaddingCell(index, padding);
 		}
 		
 		var item = cumulativeData[index-1];
@@ -159,8 +158,8 @@ public class CumulativeBonusViewController : HorizontalListViewController<Cumula
 		Singleton<AssetBundles>.Instance.LoadAsset(item.IconAssetIdentifier, "Icons/", true, (asset) => 
 		{
 			this.assetReferenceCounter.IncreaseReference(item.IconAssetIdentifier, 1);
-			Texture itemIt = asset as Texture;
-			if (!showsPartIcon) cell.IconTexture = itemIt;
+			Texture itemIcon = asset as Texture;
+			if (!showsPartIcon) cell.IconTexture = itemIcon;
 		});
 
 		if (item.ItemType == "part") 
@@ -294,14 +293,14 @@ public class CumulativeBonusViewController : HorizontalListViewController<Cumula
 			}
 		}
 		
-		foreach(string ic in this.milestonePartsPoolDateKeys)
+		foreach(string dataKey in this.milestonePartsPoolDateKeys)
 		{
-			CircuitBoardInfoDTO cbInf = Singleton<GameParameters>.Instance.GameInfo.CircuitBoards.Find( c => c.DataKey == ic );
-			if(cbInf != null)
+			CircuitBoardInfoDTO boardInfo = Singleton<GameParameters>.Instance.GameInfo.CircuitBoards.Find( c => c.DataKey == dataKey );
+			if(boardInfo != null)
 			{
-				yield return Singleton<AssetBundles>.Instance.LoadAsset(cbInf.AssetIdentifier + "_icon", "Icons/", true, (asset) =>
+				yield return Singleton<AssetBundles>.Instance.LoadAsset(boardInfo.AssetIdentifier + "_icon", "Icons/", true, (asset) =>
 				{
-					this.assetReferenceCounter.IncreaseReference(cbInf.AssetIdentifier + "_icon", 1);
+					this.assetReferenceCounter.IncreaseReference(boardInfo.AssetIdentifier + "_icon", 1);
 					Texture icon = asset as Texture;
 					icons.Add(icon);
 				});
@@ -310,12 +309,12 @@ public class CumulativeBonusViewController : HorizontalListViewController<Cumula
 		
 		if (this.receivedParts.Count > 0)
 		{
-			RobotPartInfoDTO robortPartInfoDTO = Singleton<GameParameters>.Instance.GameInfo.RobotParts.Find(p => p.ID == this.receivedParts[0].RobotPartInfoID);
-			if (robortPartInfoDTO != null)
+			RobotPartInfoDTO receivedPartInfo = Singleton<GameParameters>.Instance.GameInfo.RobotParts.Find(p => p.ID == this.receivedParts[0].RobotPartInfoID);
+			if (receivedPartInfo != null)
 			{
-				yield return Singleton<AssetBundles>.Instance.LoadAsset(robortPartInfoDTO.AssetIdentifier + "_" + robortPartInfoDTO.Type + "_icon", "Icons/", true, (asset) =>
+				yield return Singleton<AssetBundles>.Instance.LoadAsset(receivedPartInfo.AssetIdentifier + "_" + receivedPartInfo.Type + "_icon", "Icons/", true, (asset) =>
 				{
-					this.assetReferenceCounter.IncreaseReference(robortPartInfoDTO.AssetIdentifier + "_" + robortPartInfoDTO.Type + "_icon", 1);
+					this.assetReferenceCounter.IncreaseReference(receivedPartInfo.AssetIdentifier + "_" + receivedPartInfo.Type + "_icon", 1);
 					Texture icon = asset as Texture;
 					poolCell.IconTexture = receivedIcon = icon;
 				});
@@ -339,15 +338,15 @@ public class CumulativeBonusViewController : HorizontalListViewController<Cumula
 		
 		while(icons.Count > 0)
 		{
-			foreach (var invType in icons)
+			foreach (var icon in icons)
 			{
-				poolCell.IconTexture = invType;
+				poolCell.IconTexture = icon;
 				yield return new WaitForSeconds(0.25f);
 			}
 			
-			foreach (var invType in Enumerable.Reverse(icons))
+			foreach (var icon in Enumerable.Reverse(icons))
 			{
-				poolCell.IconTexture = invType;
+				poolCell.IconTexture = icon;
 				yield return new WaitForSeconds(0.25f);
 			}
 		}
