@@ -20,7 +20,7 @@ public class GachaRewardViewController : ViewController
 	
 	private int currentItem = -1;
 	
-	bool ignoreEquiptBTN;
+	bool canEquip;
 	bool partEquipt;
 	
 	private SpinnerPopupViewController spinner;
@@ -80,7 +80,7 @@ public class GachaRewardViewController : ViewController
 		
 		currentItem = 0;
 		partEquipt = false;
-		ignoreEquiptBTN = false;
+		canEquip = false;
 		// With no parts, -1 keeps UpdateLabels from reading receivedParts.
 		if (receivedParts.Count == 0)
 			currentItem = -1;
@@ -191,13 +191,13 @@ public class GachaRewardViewController : ViewController
 	{
 		// Equip only works once the reward panel is shown; the flag is false while a box is still
 		// being picked up.
-		if (!ignoreEquiptBTN)
+		if (!canEquip)
 		   return;
 	           
 		// Equips the best copy of this part type from uniqueParts, not necessarily the one just
 		// received.
-		RobotPart rp = uniqueParts.Find(p => p.RobotPartInfoID == CurrentRobotPartInfoDTO.ID);
-		if(rp == null)
+		RobotPart bestPart = uniqueParts.Find(p => p.RobotPartInfoID == CurrentRobotPartInfoDTO.ID);
+		if(bestPart == null)
 			return;
 	
 		User user = Singleton<GameParameters>.Instance.User;
@@ -206,26 +206,26 @@ public class GachaRewardViewController : ViewController
 		switch(CurrentRobotPartInfoDTO.Type)
 		{
 			case "legs":
-				config.Legs = rp;
+				config.Legs = bestPart;
 				break;
 			case "torso":
-				config.Torso = rp;
+				config.Torso = bestPart;
 				break;
 			case "arm_left":
-				config.ArmLeft = rp;
+				config.ArmLeft = bestPart;
 				break;
 			case "arm_right":
-				config.ArmRight = rp;
+				config.ArmRight = bestPart;
 				break;
 			case "head":
-				config.Head = rp;
+				config.Head = bestPart;
 				break;
 			default:
 				break;
 		}
 		
 		RobotPartData robotPartData = new RobotPartData()
-			{ robotPart = rp, robotPartInfoDTO = CurrentRobotPartInfoDTO};
+			{ robotPart = bestPart, robotPartInfoDTO = CurrentRobotPartInfoDTO};
 		Singleton<FlurryController>.Instance.UpdateRobotRig(false, robotPartData);
 		robotController.LoadRobot(CurrentRobotPartInfoDTO.Type);
 	
@@ -267,7 +267,7 @@ public class GachaRewardViewController : ViewController
 			rewardPanel.gameObject.SetActive(true);
 			// Panel is active but transparent until the box is unfolded or skipped.
 			rewardPanel.alpha = 0;
-			ignoreEquiptBTN = false;
+			canEquip = false;
 		}
 		
 		UpdateLabels ();
@@ -335,7 +335,7 @@ public class GachaRewardViewController : ViewController
 		if (rewardPanel != null)
 		{
 			rewardPanel.alpha = 1;
-			ignoreEquiptBTN = true;
+			canEquip = true;
 		}
 		
 		StartCoroutine(ShowContinuButton());
@@ -377,19 +377,19 @@ public class GachaRewardViewController : ViewController
 			rarity.text = robotPartInfo.Rarity.ToString();
 		}
 		
-		RobotPart[] rp = Singleton<GameParameters>.Instance.User.RobotParts.FindAll(
+		RobotPart[] ownedCopies = Singleton<GameParameters>.Instance.User.RobotParts.FindAll(
 		p => p.RobotPartInfoID == robotPartInfo.ID).ToArray();
 		
 		newIcon = FindChildWithName<UISprite>("img_new_gacha_part");
 		if(newIcon != null)
 		{
 			// Owning only the copies just received, one or more, means the part is new.
-			bool NewPart = rp.Length == receivedParts.Count(p => p.RobotPartInfoID == robotPartInfo.ID);
-			if(NewPart)
+			bool isNewPart = ownedCopies.Length == receivedParts.Count(p => p.RobotPartInfoID == robotPartInfo.ID);
+			if(isNewPart)
 			{
 				StartCoroutine("AnimateNewLabel");
 			}
-			newIcon.gameObject.SetActive(NewPart);
+			newIcon.gameObject.SetActive(isNewPart);
 		}
 	}
 	

@@ -396,36 +396,36 @@ public class GachaViewController : HorizontalListViewController<GachaListViewCel
 	{
 		if ( index >= gachaPoolList.Count )
 		{
-			GameObject obj = new GameObject("Padding cell");
-			obj.transform.parent = listView.transform;
-			obj.transform.localPosition = Vector3.zero;
-			obj.transform.localScale = Vector3.one;
-			obj.layer = gameObject.layer;
+			GameObject paddingObject = new GameObject("Padding cell");
+			paddingObject.transform.parent = listView.transform;
+			paddingObject.transform.localPosition = Vector3.zero;
+			paddingObject.transform.localScale = Vector3.one;
+			paddingObject.layer = gameObject.layer;
 			
 			// The padding width is the screen width minus two cells, converted to a 720-pixel-high
 			// layout. At 1280x720 with 400-wide cells it is 480.
 			float padWidth = 720f / Screen.height * (Screen.width - CellPrefab.width * 2f);
-			BoxCollider objCollider = obj.AddComponent<BoxCollider>();
-			objCollider.size = new Vector3(padWidth, CellPrefab.height, 1f);
-			objCollider.center = new Vector3(padWidth / 2f, CellPrefab.height / 2f, 0f);
+			BoxCollider paddingCollider = paddingObject.AddComponent<BoxCollider>();
+			paddingCollider.size = new Vector3(padWidth, CellPrefab.height, 1f);
+			paddingCollider.center = new Vector3(padWidth / 2f, CellPrefab.height / 2f, 0f);
 			
-			UIWidget objWidget = obj.AddComponent<UIWidget>();
-			objWidget.pivot = UIWidget.Pivot.TopLeft;
-			objWidget.width = (int)padWidth;
-			objWidget.height = (int)CellPrefab.height;
-			objWidget.autoResizeBoxCollider = true;
+			UIWidget paddingWidget = paddingObject.AddComponent<UIWidget>();
+			paddingWidget.pivot = UIWidget.Pivot.TopLeft;
+			paddingWidget.width = (int)padWidth;
+			paddingWidget.height = (int)CellPrefab.height;
+			paddingWidget.autoResizeBoxCollider = true;
 			
 			// A kinematic rigidbody without gravity keeps the added collider from being moved by
 			// physics while it still receives touches.
-			Rigidbody objBody = obj.AddComponent<Rigidbody>();
-			objBody.isKinematic = true;
-			objBody.useGravity = false;
+			Rigidbody paddingBody = paddingObject.AddComponent<Rigidbody>();
+			paddingBody.isKinematic = true;
+			paddingBody.useGravity = false;
 			
 			// Dragging the padding cell scrolls the list like a normal cell does.
-			UIDragScrollView dragScrollView = obj.AddComponent<UIDragScrollView>();
+			UIDragScrollView dragScrollView = paddingObject.AddComponent<UIDragScrollView>();
 			dragScrollView.scrollView = this.GetComponent<UIScrollView>();
 			
-			ListViewCell cell = obj.AddComponent<ListViewCell>();
+			ListViewCell cell = paddingObject.AddComponent<ListViewCell>();
 			cell.width = padWidth;
 			cell.height = CellPrefab.height;
 			return cell;
@@ -436,17 +436,17 @@ public class GachaViewController : HorizontalListViewController<GachaListViewCel
 		// name must stay a plain integer.
 		listCell.name = index.ToString();
 		
-		GachaPool fakeData = (gachaPoolList[index]);
+		GachaPool pool = gachaPoolList[index];
 		
 		// The first entry of newItemChances is shown as a whole percentage, truncated. A chance of
 		// 0.057 displays as 5. The list must hold at least one entry.
-		float mythicChance = (fakeData.newItemChances[0]);
-		int mythicPercent = (int)((float)mythicChance * 100.0f);
+		float newItemChance = pool.newItemChances[0];
+		int newItemPercent = (int)(newItemChance * 100.0f);
 		
-		listCell.Title = fakeData.name;
-		listCell.Type = fakeData.category;
-		listCell.Percentage = mythicPercent;
-		listCell.Rarity = string.Format("{0}-{1}", fakeData.minRarity, fakeData.maxRarity);
+		listCell.Title = pool.name;
+		listCell.Type = pool.category;
+		listCell.Percentage = newItemPercent;
+		listCell.Rarity = string.Format("{0}-{1}", pool.minRarity, pool.maxRarity);
 
 		return listCell;
 	}
@@ -649,9 +649,9 @@ public class GachaViewController : HorizontalListViewController<GachaListViewCel
 			return;
 		}
 
-		UISprite popIcon = FindChildWithName<UISprite>("img_gacha_magnetism_icon_disco");
-		if (popIcon != null)
-			popIcon.gameObject.SetActive(robotSet.Affinitys.Contains("Club"));
+		UISprite discoIcon = FindChildWithName<UISprite>("img_gacha_magnetism_icon_disco");
+		if (discoIcon != null)
+			discoIcon.gameObject.SetActive(robotSet.Affinitys.Contains("Club"));
 
 		UISprite stageIcon = FindChildWithName<UISprite>("img_gacha_magnetism_icon_stage");
 		if (stageIcon != null)
