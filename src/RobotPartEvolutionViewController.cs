@@ -161,7 +161,7 @@ public class RobotPartEvolutionViewController : FENRIREX.ViewController
 		UserRankInfoDTO nextUserRank = gameInfo.GetRankForLevel (danceResultReturn.OldUserLevel + 1);
 
 		// Get ture values.
-		int oldUserXP = currentUserRank.RequiredXP;
+		int levelStartXP = currentUserRank.RequiredXP;
 		int nextUserXP = nextUserRank.RequiredXP;
 
 		// Configure the level progress objects.
@@ -171,8 +171,8 @@ public class RobotPartEvolutionViewController : FENRIREX.ViewController
 				 + nextUserXP.ToString ();
 		// Fraction of the current level already earned. For example, rank at 100 XP, next at 300,
 		// old XP 150 gives 50/200 = 0.25.
-		userLevelProgressBar.value = (float)(danceResultReturn.OldUserXP - oldUserXP) 
-								   / (float)(nextUserXP - oldUserXP);
+		userLevelProgressBar.value = (float)(danceResultReturn.OldUserXP - levelStartXP) 
+								   / (float)(nextUserXP - levelStartXP);
 
 		// Animate the robot part evolution.
 		StartCoroutine (AnimateRobotPartEvolution ());
@@ -260,7 +260,7 @@ public class RobotPartEvolutionViewController : FENRIREX.ViewController
 				"head",
 			};
 			
-			List<UISprite> prefabs = new List<UISprite> {
+			List<UISprite> pointSprites = new List<UISprite> {
 				legsPoint,
 				torsoPoint,
 				armLeftPoint,
@@ -288,7 +288,7 @@ public class RobotPartEvolutionViewController : FENRIREX.ViewController
 				}
 				
 				string robotPart = keys [i];
-				UISprite robotPartPoint = prefabs [i];
+				UISprite robotPartPoint = pointSprites [i];
 				
 				// Get the game object from the robot controller specified by the key.
 				List<GameObject> points = robotController.robot.GetParticlePoint (robotPart);
@@ -365,7 +365,7 @@ public class RobotPartEvolutionViewController : FENRIREX.ViewController
 		yield return new WaitForSeconds (1.0f);
 	
 		float remainingXP = danceResultReturn.NewUserXP - danceResultReturn.OldUserXP;
-		float oldUserXP   = danceResultReturn.OldUserXP;
+		float shownXP   = danceResultReturn.OldUserXP;
 		int userLevel = danceResultReturn.OldUserLevel;
 
 		// Story for user's new level xp.
@@ -375,13 +375,13 @@ public class RobotPartEvolutionViewController : FENRIREX.ViewController
 			UserRankInfoDTO nextUserRank = gameInfo.GetRankForLevel (userLevel + 1);
 			
 			// Get ture values.
-			int oldUserXP2 = currentUserRank.RequiredXP;
+			int levelStartXP = currentUserRank.RequiredXP;
 			int nextUserXP = nextUserRank.RequiredXP;
 			
 			// Used as a rate: delta = deltaTime * span, so each level's bar fills in about one
 			// second whatever its XP span. For example, a span of 200 at 60 fps gives about 3.3 XP
 			// per frame.
-			float xpDifference = nextUserXP - oldUserXP2;
+			float xpDifference = nextUserXP - levelStartXP;
 			
 			// Check level up.
 			if(userLevel != danceResultReturn.OldUserLevel) {
@@ -390,27 +390,27 @@ public class RobotPartEvolutionViewController : FENRIREX.ViewController
 				userLevelProgressBar.value = 0.0f;
 				userCurrentLevelLabel.text = currentUserRank.Rank.ToString ();
 				userNextLevelLabel.text = nextUserRank.Rank.ToString ();
-				userXPLabel.text = ((int)oldUserXP).ToString () + "/" + nextUserXP.ToString ();
+				userXPLabel.text = ((int)shownXP).ToString () + "/" + nextUserXP.ToString ();
 				
 				// Wait for the next level animation.
 				yield return new WaitForSeconds (0.25f);
 			}
 			
 			// Start animate XP amount.
-			while((oldUserXP < danceResultReturn.NewUserXP) && (oldUserXP < nextUserXP)) 
+			while((shownXP < danceResultReturn.NewUserXP) && (shownXP < nextUserXP)) 
 			{
 				// Story animatition delta value.
 				float deltaValue = Time.deltaTime * xpDifference;
 				
 				// Update XP value.
 				remainingXP = Mathf.Max(remainingXP - deltaValue, 0.0f);
-				oldUserXP = Mathf.Min(Mathf.Min(oldUserXP + deltaValue, danceResultReturn.NewUserXP), nextUserXP);
+				shownXP = Mathf.Min(Mathf.Min(shownXP + deltaValue, danceResultReturn.NewUserXP), nextUserXP);
 				
 				// Update xp informations.
-				userXPLabel.text = ((int)oldUserXP).ToString () + "/" + nextUserXP.ToString ();
-				// oldUserXP is a float, so this divides as floats even though the thresholds are
+				userXPLabel.text = ((int)shownXP).ToString () + "/" + nextUserXP.ToString ();
+				// shownXP is a float, so this divides as floats even though the thresholds are
 				// ints.
-				userLevelProgressBar.value = ((oldUserXP) - (oldUserXP2)) / (nextUserXP - oldUserXP2);
+				userLevelProgressBar.value = ((shownXP) - (levelStartXP)) / (nextUserXP - levelStartXP);
 				
 				yield return null;
 			}
@@ -437,16 +437,16 @@ public class RobotPartEvolutionViewController : FENRIREX.ViewController
 		yield return new WaitForSeconds(0.1f);
 		
 		// Animate value chages.
-		bool savedDataReady = false;
+		bool xpAnimationsFinished = false;
 		
 		// Polls once per frame until all five panels report finishedXPAnimation.
-		while (!savedDataReady) {
-			savedDataReady = true;
+		while (!xpAnimationsFinished) {
+			xpAnimationsFinished = true;
 			
 			foreach(RobotPartStatus status in statusObjects)
 			{
 				if(!status.finishedXPAnimation) {
-					savedDataReady = false;
+					xpAnimationsFinished = false;
 				}
 			}
 			
@@ -500,8 +500,8 @@ public class RobotPartEvolutionViewController : FENRIREX.ViewController
 			robotController.StartAnimation (animation, 0.0f);
 			
 			// Handle particle prefab 
-			GameObject robotParticle = GameObject.Find("PlayerRobot");
-			RobotController robot = robotParticle.GetComponent<RobotController>();
+			GameObject newRobotGameObject = GameObject.Find("PlayerRobot");
+			RobotController robot = newRobotGameObject.GetComponent<RobotController>();
 			
 			foreach(var status in statusObjects) {
 				// Reads oldRobotPartInfo for every part, not only changedPart, so all five must be
@@ -746,13 +746,13 @@ public class RobotPartEvolutionViewController : FENRIREX.ViewController
 	private void SpawnParticles(List<GameObject> spawnParents, GameObject prefab)
 	{
 		foreach(var particlePoint in spawnParents) {
-			GameObject clone1 = Instantiate (prefab) as GameObject;
-			Vector3 position1 = clone1.transform.localPosition;
-			Quaternion rotation1 = clone1.transform.localRotation;
+			GameObject clone = Instantiate (prefab) as GameObject;
+			Vector3 localPosition = clone.transform.localPosition;
+			Quaternion localRotation = clone.transform.localRotation;
 			
-			clone1.transform.parent = particlePoint.transform;
-			clone1.transform.localPosition = position1;
-			clone1.transform.localRotation = rotation1;
+			clone.transform.parent = particlePoint.transform;
+			clone.transform.localPosition = localPosition;
+			clone.transform.localRotation = localRotation;
 		}
 	}
 }
