@@ -18,8 +18,7 @@ public class RobotCollectionListViewCell : ListViewCell
     /// </summary>
     private string CreateIconName(string assetIdentifier, string partType)
     {
-        String iconName = assetIdentifier + "_" + partType + "_icon";
-        return iconName;
+        return assetIdentifier + "_" + partType + "_icon";
     }
     
     /// <summary>

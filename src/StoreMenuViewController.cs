@@ -147,14 +147,13 @@ public class StoreMenuViewController : ViewController
 
     void LoadTexture(string child, string resourcePath)
     {
-        var texture = this.FindChildWithName<UITexture>(child);
-        if (texture == null)
+        var texControl = this.FindChildWithName<UITexture>(child);
+        if (texControl == null)
         {
             return;
         }
 
-        var tex = Resources.Load<Texture>(resourcePath);
-        texture.mainTexture = tex;
+        texControl.mainTexture = Resources.Load<Texture>(resourcePath);
 
         // A second load without an unload adds a duplicate entry; Remove clears only one of them.
         loadedResources.Add(child);
@@ -162,15 +161,15 @@ public class StoreMenuViewController : ViewController
 
     void UnloadTexture(string child)
     {
-        var texture = this.FindChildWithName<UITexture>(child);
-        if (texture != null)
+        var texControl = this.FindChildWithName<UITexture>(child);
+        if (texControl != null)
         {
-            var tex = texture.mainTexture;
-            texture.mainTexture = null;
+            var texture = texControl.mainTexture;
+            texControl.mainTexture = null;
 
-            if (tex != null && loadedResources.Contains(child) == true)
+            if (texture != null && loadedResources.Contains(child) == true)
             {
-                Resources.UnloadAsset(tex);
+                Resources.UnloadAsset(texture);
                 loadedResources.Remove(child);
             }
         }

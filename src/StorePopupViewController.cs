@@ -80,9 +80,9 @@ public class StorePopupViewController : FENRIREX.ViewController
                 itemIcon.mainTexture = null;
             
             // The soft-currency buy button only appears when the item has a soft price.
-            GameObject utilButton = FindChildWithName("button_buy_cpu");
-            if (utilButton != null)
-                utilButton.gameObject.SetActive(shopItemInfo.SoftCost > 0);
+            GameObject softBuyButton = FindChildWithName("button_buy_cpu");
+            if (softBuyButton != null)
+                softBuyButton.gameObject.SetActive(shopItemInfo.SoftCost > 0);
         }
         else
         {

@@ -163,9 +163,9 @@ public class StoreViewController : HorizontalListViewController<StoreListViewCel
     /// </summary>
     protected override void WillTransitionIn()
     {
-        Hashtable dic = new Hashtable();
-        dic.Add("title", "ITEMS");
-        NotificationCenter.PostNotification("NotificationSetMenuTitle", this, dic);
+        Hashtable title = new Hashtable();
+        title.Add("title", "ITEMS");
+        NotificationCenter.PostNotification("NotificationSetMenuTitle", this, title);
 
         MainMenuViewController.currentActivePanel = this;
         
@@ -305,17 +305,17 @@ public class StoreViewController : HorizontalListViewController<StoreListViewCel
         if (soft_label != null)
             soft_label.SetActive(shopItem.SoftCost > 0);
 
-        UILabel partgearsPrice = this.FindChildWithName<UILabel>("lbl_price_cpu");
-        if (partgearsPrice != null)
-            partgearsPrice.text = shopItem.SoftCost.ToString();
+        UILabel softPriceLabel = this.FindChildWithName<UILabel>("lbl_price_cpu");
+        if (softPriceLabel != null)
+            softPriceLabel.text = shopItem.SoftCost.ToString();
         
         GameObject gears_label = FindChildWithName("price_gears");
         if (gears_label != null)
             gears_label.SetActive(shopItem.PremiumCost > 0);
 
-        UILabel partsPrice = this.FindChildWithName<UILabel>("lbl_price_gears");
-        if (partsPrice != null)
-            partsPrice.text = shopItem.PremiumCost.ToString();
+        UILabel gearsPriceLabel = this.FindChildWithName<UILabel>("lbl_price_gears");
+        if (gearsPriceLabel != null)
+            gearsPriceLabel.text = shopItem.PremiumCost.ToString();
 
         GameObject priceLabel = FindChildWithName("lbl_price_label");
         if (priceLabel != null)
